@@ -1,0 +1,60 @@
+using System.Windows;
+using System.Windows.Controls;
+using Ixridor_1_1_1.communication;
+using Ixridor_1_1_1.component;
+using Ixridor_1_1_1.res;
+using Ixridor_1_1_1.util;
+using Ixridor_1_1_1.ui;
+using Ixridor_1_1_1.communication.messages;
+using Ixridor_1_1_1.pages.receiver;
+
+namespace Ixridor_1_1_1.pages.setupassistant
+{
+    public partial class StickAssignThrottle : UserControl, SetupAssistantPageInterface
+    {
+        /// <summary>
+        /// Index 18 of the channel selector means "no channel assigned"; no SelectionChanged
+        /// handler is attached, so Next is never gated here.
+        /// </summary>
+        private const int CHANNEL_OFF = 18;
+        private SetupAssistantFrame parentFrame;
+
+        public StickAssignThrottle(SetupAssistantFrame parentFrame)
+        {
+            this.parentFrame = parentFrame;
+            this.InitializeComponent();
+
+            this.Resources.MergedDictionaries.Add(IxridorInterface.dict);
+
+
+            this.channelSelector.SelectedIndex = CHANNEL_OFF;
+        }
+
+        public string getName()
+        {
+            return (string)this.FindResource("SETUP_PAGE_STICKASSIGN");
+        }
+
+        public bool canEnter()
+        {
+            return true;
+        }
+
+        public void activated()
+        {
+            IxridorInterface.rcInputEnabled = true;
+            this.channelSelector.AutoSelectChannel = true;
+        }
+
+        public void deactivated()
+        {
+            IxridorInterface.rcInputEnabled = false;
+            this.channelSelector.AutoSelectChannel = false;
+
+            // Stored on leaving the page, even if still off at index 18.
+            IxridorDevice.getInstance().setConfigValue("system.rcin_channelmapping.throttle", this.channelSelector.SelectedIndex);
+        }
+
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Launcher.Device
+{
+    public interface HandlerInterface
+    {
+        /// <summary>
+        /// Receives the launcher callbacks and the device, and returns a HandlerResultInterface.
+        /// </summary>
+        HandlerResultInterface handleDevice(LauncherInterface launcher, DeviceInterface device);
+    }
+}

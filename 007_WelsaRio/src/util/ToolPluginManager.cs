@@ -1,0 +1,59 @@
+using System;
+using System.Reflection;
+using System.IO;
+using System.Collections.Generic;
+
+using Launcher.Device;
+using Launcher.Tool;
+
+namespace WelsaRio.util
+{
+    public class ToolPluginManager {
+
+        /// <summary>
+        /// Returns null, not an empty collection, when the folder is missing. Every *.dll must be a
+        /// .NET assembly, or GetAssemblyName throws and the whole load fails.
+        /// </summary>
+        public static ICollection<ToolInterface> loadPlugins(string path) { 
+
+            if (Directory.Exists(path)) {
+                string[] dllFileNames = Directory.GetFiles(path, "*.dll");    
+
+                ICollection<Assembly> assemblies = new List<Assembly>(dllFileNames.Length);
+                foreach (string dllFile in dllFileNames) {
+                    AssemblyName an = AssemblyName.GetAssemblyName(dllFile);
+                    Assembly assembly = Assembly.Load(an);
+                    assemblies.Add(assembly);
+                }
+
+                Type pluginType = typeof(ToolInterface);
+                ICollection<Type> pluginTypes = new List<Type>();
+                foreach (Assembly assembly in assemblies){
+                    if (assembly != null) {
+                        // GetTypes throws ReflectionTypeLoadException if a type's dependency
+                        // cannot be resolved.
+                        Type[] types = assembly.GetTypes();
+
+                        foreach (Type type in types) {
+                            // Each matching type needs a public parameterless constructor for
+                            // Activator.CreateInstance below.
+                            if (!type.IsInterface && !type.IsAbstract && (type.GetInterface(pluginType.FullName) != null)) {
+                                pluginTypes.Add(type);
+                            }
+                        }
+                    }
+                }
+
+
+                ICollection<ToolInterface> plugins = new List<ToolInterface>(pluginTypes.Count);
+                foreach (Type type in pluginTypes) {
+                    ToolInterface plugin = (ToolInterface)Activator.CreateInstance(type);
+                    plugins.Add(plugin);
+                }
+
+                return plugins;
+            }
+            return null;
+        }
+    }
+}
