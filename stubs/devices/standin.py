@@ -1,0 +1,69 @@
+"""Stand-in base for the serial devices (not a real device): a pseudo-terminal that behaves like
+the devices' single-wire serial link.
+
+A device stand-in subclasses StandIn, sets `name` (the id it reports to the "v" probe) and
+overrides `handle(chunk)`. The base opens a pseudo-terminal, prints its path on the first line of
+standard output (the plug-ins and tests open that path as a serial port), echoes every byte it
+receives (the wire is shared, the code skips its own echo) and hands on what arrived as one chunk:
+the bytes up to a pause of `gap` seconds. `handle` returns the answer bytes, or None for silence.
+"""
+import os
+import pty
+import select
+import sys
+import termios
+import tty
+
+
+class StandIn:
+    name = "DEVICE"
+    gap = 0.02
+
+    def __init__(self):
+        self.master, self.slave = pty.openpty()
+        tty.setraw(self.slave)
+        attrs = termios.tcgetattr(self.slave)
+        attrs[3] &= ~termios.ECHO
+        termios.tcsetattr(self.slave, termios.TCSANOW, attrs)
+        self.path = os.ttyname(self.slave)
+
+    def probe_reply(self):
+        """The answer to the "v" probe after its echo: "\\r<name>\\rok"."""
+        return b"\r" + self.name.encode("latin-1") + b"\rok"
+
+    def handle(self, chunk):
+        """Answers a chunk; the base knows only the "v" probe."""
+        if chunk == b"v":
+            return self.probe_reply()
+        return None
+
+    def send(self, data):
+        os.write(self.master, data)
+
+    def serve(self):
+        print(self.path, flush=True)
+        buffer = b""
+        while True:
+            ready, _, _ = select.select([self.master], [], [], self.gap if buffer else None)
+            if ready:
+                try:
+                    data = os.read(self.master, 4096)
+                except OSError:
+                    data = b""
+                if data:
+                    self.send(data)  # single-wire echo
+                    buffer += data
+                    continue
+            if buffer:
+                chunk, buffer = buffer, b""
+                answer = self.handle(chunk)
+                if answer:
+                    self.send(answer)
+
+
+def main(device_class):
+    device = device_class(*sys.argv[1:])
+    try:
+        device.serve()
+    except KeyboardInterrupt:
+        pass
