@@ -1,0 +1,104 @@
+#!/usr/bin/env python3
+"""Stand-in for the Ixridor flight controller ("WS..." devices), not a real device.
+
+Usage: python3 ixridor.py [boot|1.1.1|1.3.6] [device name]   (default: 1.3.6, WS_7)
+
+Framing as the plug-ins use it, both ways: CB id lenLo lenHi crc payload, where crc is the
+1-Wire CRC-8 (reflected poly 0x8C) over the header with the crc slot at 0, then the payload.
+A frame with a bad CRC gets no answer. GETDEVICEMODE (0x00) answers 0 in bootloader mode and 1
+in application mode. Everything else goes to the mode module that runs now:
+  ixridor_boot.py   the bootloader (version, flash write/erase/sign, start application)
+  ixridor_111.py    application firmware 1.1.1
+  ixridor_136.py    application firmware 1.3.6
+Each module has a class Mode(device) with handle(msg_id, payload) returning a list of
+(id, payload) answers, one (id, payload) answer, or None for silence. A module switches modes
+with device.start_bootloader() or device.start_application(version).
+"""
+import importlib
+import os
+import sys
+
+sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
+from standin import StandIn, main  # noqa: E402
+
+SYNC = 0xCB
+GETDEVICEMODE = 0x00
+START_BOOTLOADER = 0x02
+
+
+def crc8(data, crc=0):
+    for byte in data:
+        crc ^= byte
+        for _ in range(8):
+            crc = (crc >> 1) ^ 0x8C if crc & 1 else crc >> 1
+    return crc
+
+
+def frame(msg_id, payload=b""):
+    header = bytes([SYNC, msg_id, len(payload) & 0xFF, len(payload) >> 8, 0])
+    crc = crc8(payload, crc8(header))
+    return header[:4] + bytes([crc]) + payload
+
+
+class Ixridor(StandIn):
+    def __init__(self, mode="1.3.6", name="WS_7"):
+        super().__init__()
+        self.name = name
+        self.buffer = b""
+        self.modes = {}
+        self.version = mode if mode != "boot" else "1.3.6"
+        self.bootloader = mode == "boot"
+
+    def mode(self):
+        key = "boot" if self.bootloader else self.version.replace(".", "")
+        if key not in self.modes:
+            self.modes[key] = importlib.import_module("ixridor_" + key).Mode(self)
+        return self.modes[key]
+
+    def start_bootloader(self):
+        self.bootloader = True
+
+    def start_application(self, version=None):
+        if version:
+            self.version = version
+        self.bootloader = False
+
+    def handle(self, chunk):
+        self.buffer += chunk
+        if self.buffer == b"v":
+            self.buffer = b""
+            return self.probe_reply()
+        out = b""
+        while True:
+            start = self.buffer.find(bytes([SYNC]))
+            if start < 0:
+                self.buffer = b""
+                break
+            self.buffer = self.buffer[start:]
+            if len(self.buffer) < 5:
+                break
+            length = self.buffer[2] | (self.buffer[3] << 8)
+            if len(self.buffer) < 5 + length:
+                break
+            header, payload = self.buffer[:5], self.buffer[5:5 + length]
+            self.buffer = self.buffer[5 + length:]
+            if crc8(payload, crc8(header[:4] + b"\0")) != header[4]:
+                continue  # a corrupt frame is not answered
+            for msg_id, data in self.answer(header[1], payload):
+                out += frame(msg_id, data)
+        return out or None
+
+    def answer(self, msg_id, payload):
+        if msg_id == GETDEVICEMODE:
+            return [(GETDEVICEMODE, bytes([0 if self.bootloader else 1]))]
+        if msg_id == START_BOOTLOADER and not self.bootloader:
+            self.start_bootloader()
+            return []
+        result = self.mode().handle(msg_id, payload)
+        if result is None:
+            return []
+        return result if isinstance(result, list) else [result]
+
+
+if __name__ == "__main__":
+    main(Ixridor)
