@@ -62,7 +62,7 @@ namespace OnlineUpdater
         private void OnDownloadLinkMouseUp(object sender, MouseButtonEventArgs e)
         {
             // Opens the URL with the default shell handler, usually the browser.
-            Process.Start("http://downloads.example/download/mpx_launcher.exe");
+            Process.Start(new ProcessStartInfo("http://downloads.example/download/mpx_launcher.exe") { UseShellExecute = true });
         }
     }
 }

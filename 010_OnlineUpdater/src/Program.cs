@@ -52,6 +52,8 @@ namespace OnlineUpdater
                     // "runas" with UseShellExecute asks Windows for elevation. If the user
                     // declines, Start throws, the catch swallows it, and the updater simply exits.
                     p.StartInfo.Verb = "runas";
+                    // The elevated copy gets the same arguments (-setfeed, -startupdate).
+                    p.StartInfo.Arguments = string.Join(" ", args.Select(a => "\"" + a + "\""));
                     p.StartInfo.WorkingDirectory = dir;
                     p.Start();
                 }
