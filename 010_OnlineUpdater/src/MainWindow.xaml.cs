@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -30,6 +31,12 @@ namespace OnlineUpdater
         public MainWindow()
         {
             InitializeComponent();
+            // The launcher's language (its registry value, else from the system's UI language).
+            string culture = CultureInfo.InstalledUICulture.Name;
+            object locale = culture.StartsWith("de") ? "deutsch" : culture.StartsWith("fr") ? "french" : "english";
+            try { locale = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Pribevo\Launcher").GetValue("Locale", locale); }
+            catch (Exception) { }
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/OnlineUpdater;component/src/res/lang/" + locale + ".xaml") });
             updateManager = new UpdateManager(Path.GetFullPath(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)));
 
             welcome.messageText.SetResourceReference(TextBlock.TextProperty, "WELCOME_TEXT");

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -102,6 +103,39 @@ namespace Tests.OnlineUpdate
             Assert.ThrowsAny<HttpRequestException>(() => new UpdateManager(appDir).newInstallerNeeded());
             Assert.ThrowsAny<HttpRequestException>(() => new UpdateManager(appDir).getComponentList());
             Assert.ThrowsAny<HttpRequestException>(() => new NewsManager(appDir).updateAvailable());
+        }
+
+        [Fact]
+        public void TesterFeedReplacesTheNormalOneUntilReset()
+        {
+            new UpdateManager(appDir).setFeedName("beta");
+            var beta = new UpdateManager(appDir);
+            Assert.Equal("beta", beta.getFeedName());
+            Assert.Equal("Beta test feed", beta.getFeedDescription());
+            Assert.All(beta.getComponentList(), c => Assert.True(c.isCurrent));
+            Assert.False(beta.getNewsManager().updateAvailable());
+
+            new UpdateManager(appDir).setFeedName("");
+            var normal = new UpdateManager(appDir);
+            Assert.Equal("", normal.getFeedDescription());
+            Assert.False(normal.getComponentList().Single(c => c.name == "manual").isCurrent);
+        }
+
+        [Fact]
+        public void LocalPackageInstallsWithoutTheServer()
+        {
+            pointAt(freePort());
+            string package = Path.Combine(appDir, "package.zip");
+            ZipFile.CreateFromDirectory(Path.Combine(StandIn.RepoRoot, "stubs", "update-feed"), package);
+            var updater = new UpdateManager(appDir);
+            updater.useLocalPackage(package);
+
+            var manual = updater.getComponentList().Single(c => !c.isCurrent);
+            updater.install(manual, (s, p) => { });
+            Assert.Equal(1, updater.getNewsManager().install());
+
+            Assert.All(updater.getComponentList(), c => Assert.True(c.isCurrent));
+            Assert.Equal(202612140800, new NewsManager(appDir).getLatestInstalled());
         }
 
         [Fact]

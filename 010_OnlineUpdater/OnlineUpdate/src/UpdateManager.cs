@@ -14,8 +14,7 @@ namespace OnlineUpdate
     /// Compares the installed version list (app_dir\versions.txt) with the one on the update feed
     /// and installs the components that differ. Where the feed lives is read from app_dir\update.ini.
     /// A feed holds versions.txt, one &lt;component&gt;.zip a component (its files, relative to the
-    /// app folder) and the news files news_&lt;locale&gt;.txt; it is a URL or, for a local package,
-    /// a folder.
+    /// app folder) and the news files news_&lt;locale&gt;.txt; it is a URL or a local package (zip).
     /// </summary>
     public class UpdateManager
     {
@@ -42,7 +41,7 @@ namespace OnlineUpdate
         private static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         internal readonly string appDir;
-        /// <summary>URL (ending in '/') or folder of the feed in use.</summary>
+        /// <summary>URL (ending in '/') or local package of the feed in use.</summary>
         internal string feedLocation;
         private List<KeyValuePair<string, string>> feedVersions;
 
@@ -147,14 +146,10 @@ namespace OnlineUpdate
             }
         }
 
-        /// <summary>
-        /// Makes a local package (a zip laid out like a feed) the feed of this manager.
-        /// </summary>
+        /// <summary>Makes a local package (a zip holding the files of a feed) the feed of this manager.</summary>
         public void useLocalPackage(string zipFile)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "OnlineUpdate_" + Path.GetRandomFileName());
-            ZipFile.ExtractToDirectory(zipFile, folder);
-            feedLocation = folder;
+            feedLocation = zipFile;
             feedVersions = null;
         }
 
@@ -228,23 +223,28 @@ namespace OnlineUpdate
         /// <summary>Copies a feed file; a missing file or an unreachable feed throws.</summary>
         private void copyFeedFile(string name, Stream target, Action<long, long> progress)
         {
-            HttpResponseMessage response = null;
-            Stream source;
-            long size;
-            if (feedLocation.StartsWith("http://") || feedLocation.StartsWith("https://"))
-            {
-                response = http.Send(new HttpRequestMessage(HttpMethod.Get, feedLocation + name), HttpCompletionOption.ResponseHeadersRead);
-                response.EnsureSuccessStatusCode();
-                source = response.Content.ReadAsStream();
-                size = response.Content.Headers.ContentLength ?? -1;
-            }
-            else
-            {
-                source = File.OpenRead(Path.Combine(feedLocation, name));
-                size = source.Length;
-            }
+            IDisposable owner = null;
+            Stream source = null;
             try
             {
+                long size;
+                if (feedLocation.StartsWith("http://") || feedLocation.StartsWith("https://"))
+                {
+                    HttpResponseMessage response = http.Send(new HttpRequestMessage(HttpMethod.Get, feedLocation + name), HttpCompletionOption.ResponseHeadersRead);
+                    owner = response;
+                    response.EnsureSuccessStatusCode();
+                    source = response.Content.ReadAsStream();
+                    size = response.Content.Headers.ContentLength ?? -1;
+                }
+                else
+                {
+                    ZipArchive package = ZipFile.OpenRead(feedLocation);
+                    owner = package;
+                    ZipArchiveEntry entry = package.GetEntry(name);
+                    if (entry == null) throw new FileNotFoundException(name + " is not in " + feedLocation);
+                    source = entry.Open();
+                    size = entry.Length;
+                }
                 byte[] block = new byte[16384];
                 long position = 0;
                 int read;
@@ -257,8 +257,8 @@ namespace OnlineUpdate
             }
             finally
             {
-                source.Dispose();
-                if (response != null) response.Dispose();
+                if (source != null) source.Dispose();
+                if (owner != null) owner.Dispose();
             }
         }
     }
