@@ -82,6 +82,14 @@ namespace Tests.OnlineUpdate
         }
 
         [Fact]
+        public void OlderBaseInstallerNeedsTheNewInstaller()
+        {
+            string versions = Path.Combine(appDir, "versions.txt");
+            File.WriteAllText(versions, File.ReadAllText(versions).Replace("installer=1", "installer=0"));
+            Assert.True(new UpdateManager(appDir).newInstallerNeeded());
+        }
+
+        [Fact]
         public void NewerNewsAreReportedUntilInstalledAndRead()
         {
             var news = new NewsManager(appDir);
