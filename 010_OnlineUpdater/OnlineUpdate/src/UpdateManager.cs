@@ -42,7 +42,7 @@ namespace OnlineUpdate
 
         internal readonly string appDir;
         /// <summary>URL (ending in '/') or local package of the feed in use.</summary>
-        internal string feedLocation;
+        private string feedLocation;
         private List<KeyValuePair<string, string>> feedVersions;
 
         public UpdateManager(string appDir)
