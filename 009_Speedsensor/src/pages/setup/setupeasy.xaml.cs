@@ -8,7 +8,6 @@ using System.Windows.Media;
 using Speedsensor.util;
 using Speedsensor.component;
 using Speedsensor.communication;
-using Speedsensor.communication.hardware;
 
 namespace Speedsensor.pages.setup
 {
