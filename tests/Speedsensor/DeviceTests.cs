@@ -41,7 +41,7 @@ namespace Tests.Speedsensor
             Assert.Equal(5L, device.getConfigValue("ID_Speed"));
             Assert.Equal(2000L, device.getConfigValue("threshold_maxSpeed"));
 
-            device.setConfigValue("threshold_maxSpeed", 1500);
+            device.setConfigValue("threshold_maxSpeed", 770); // 0x0302: both bytes go escaped on the wire
             device.setConfigValue("threshold_minHoehe", -32768);
             Assert.True(device.isSystemConfigChanged());
             device.sendConfiguration();
@@ -50,7 +50,7 @@ namespace Tests.Speedsensor
 
             device = Connect();
             device.readConfiguration();
-            Assert.Equal(1500L, device.getConfigValue("threshold_maxSpeed"));
+            Assert.Equal(770L, device.getConfigValue("threshold_maxSpeed"));
             Assert.Equal(-32768L, device.getConfigValue("threshold_minHoehe"));
             Assert.Equal(49L, device.getConfigValue("size"));
         }
