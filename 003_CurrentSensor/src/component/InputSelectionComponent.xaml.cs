@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using CurrentSensor.communication;
-using CurrentSensor.util.extension;
 
 namespace CurrentSensor.component
 {

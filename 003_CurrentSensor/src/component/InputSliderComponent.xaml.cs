@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CurrentSensor.util;
 using System;
-using CurrentSensor.util.extension;
 using CurrentSensor.communication;
 
 namespace CurrentSensor.component

@@ -11,6 +11,8 @@ namespace CurrentSensor.component
     /// </summary>
     public partial class InputSwitchComponent : UserControl
     {
+        private string communicationName;
+
         //constructor
         public InputSwitchComponent()
         {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Text.RegularExpressions;
 using CurrentSensor.util;
-using CurrentSensor.util.extension;
 
 namespace CurrentSensor.component
 {
