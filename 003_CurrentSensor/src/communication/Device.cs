@@ -524,9 +524,18 @@ namespace CurrentSensor.communication
             // The file is always loaded as SetupMessage, whatever the device type is.
             SetupMessage s = ch.loadFromFile(filename);
             if(ch.errorKeysSetMissingDefault.Count != 0){
-                System.Windows.MessageBox.Show("Configuration default values missing!");
+                showMissingDefaults();
             }
-            systemConfig = s;
+            if (type == "current")
+            {
+                systemConfig = s;
+            }
+            else
+            {
+                // The cell sensor takes the fields its smaller message holds.
+                systemConfig = new SetupMessageCellOnly();
+                copyFields(s, systemConfig);
+            }
 
             if (SystemConfigAvailable != null)
             {
@@ -546,7 +555,28 @@ namespace CurrentSensor.communication
         /// <param name="filename"></param>
         public void saveSystemConfigToFile(string filename)
         {
+            SetupMessage config = systemConfig as SetupMessage;
+            if (config == null)
+            {
+                // The file always holds the full setup: the cell sensor's fields over the defaults.
+                config = ConfigHelper.getDefaultConfig();
+                copyFields(systemConfig, config);
+            }
+            ConfigHelper.saveToFile(filename, config, version, type);
+        }
 
+        // A method of its own, so that the import also runs where WPF does not load (the tests).
+        private static void showMissingDefaults()
+        {
+            System.Windows.MessageBox.Show("Configuration default values missing!");
+        }
+
+        private static void copyFields(object from, object to)
+        {
+            foreach (KeyValuePair<string, long> field in ReflectionHelper.analyse("", from))
+            {
+                ReflectionHelper.setAttribute(field.Key, field.Value, to);
+            }
         }
 
 

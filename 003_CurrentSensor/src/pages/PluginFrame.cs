@@ -75,6 +75,8 @@ namespace CurrentSensor.pages
             btnSend.ToolTip = UITool.createTooltip(((string)FindResource("TOOLTIP_SAVESETTINGS")));
 
             CurrentSensorInterface.launcher.addMainMenuItem("device_reset_config", (string)FindResource("MENU_RESET_DEFAULT"));
+            CurrentSensorInterface.launcher.addMainMenuItem("device_import", (string)FindResource("MENU_IMPORT"));
+            CurrentSensorInterface.launcher.addMainMenuItem("device_export", (string)FindResource("MENU_EXPORT"));
             CurrentSensorInterface.launcher.MainMenuSelection += OnMainMenuSelection;
             Device.getInstance().ConnectionStateChanged += OnConnectionStateChanged;
             CurrentSensorInterface.launcher.getMainWindow().Closing += OnWindowClosing;
