@@ -12,6 +12,7 @@ using Xunit;
 namespace Tests.CurrentSensor
 {
     /// <summary>The current and cell sensor through 003's Device, against stubs/devices/currentsensor.py.</summary>
+    [Collection("CurrentSensor")]
     public class DeviceTests : IDisposable
     {
         private readonly List<StandIn> standIns = new List<StandIn>();
