@@ -49,6 +49,8 @@ def frame(payload):
 
 
 class CurrentSensor(StandIn):
+    gap = 0  # requests are parsed byte by byte, so answer as soon as one is complete
+
     def __init__(self, kind="current", version="2.1"):
         super().__init__()
         self.prefix = "SNCS" if kind == "cell" else "SNPS"
