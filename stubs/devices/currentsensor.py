@@ -20,12 +20,11 @@ As 003's Device class talks to it (every byte is echoed by the base):
   their own image files.
 """
 import os
-import re
 import struct
 import sys
 
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
-from standin import StandIn, main  # noqa: E402
+from standin import StandIn, hex_record, image_version, main  # noqa: E402
 
 STX, ETX, ESC = 0x02, 0x03, 0x1B
 SETUP_READ, SETUP_SAVE, JUMP_BOOTLOADER = 0x12, 0x14, 0xF2
@@ -123,26 +122,10 @@ class CurrentSensor(StandIn):
 
     def flash(self, line):
         """Checks one Intel HEX record; data is stored, the end record completes the image."""
-        try:
-            record = bytes.fromhex(line[1:].decode("ascii"))
-        except ValueError:
-            return b"E\x01"
-        if len(record) < 5 or len(record) != record[0] + 5:
-            return b"E\x01"
-        if sum(record) & 0xFF:
-            return b"E\x02"
-        address, kind = (record[1] << 8) | record[2], record[3]
-        if kind == 0x00:
-            for i, byte in enumerate(record[4:-1]):
-                self.image[address + i] = byte
-            return b"G"
-        if kind == 0x01:
-            data = bytes(self.image.get(a, 0xFF) for a in range(max(self.image, default=-1) + 1))
-            found = re.search(re.escape(self.prefix.encode()) + rb" AV([0-9][0-9.]*[0-9])", data)
-            self.flashed = found.group(1).decode("ascii") if found else None
-            return b"Z"
-        return b"E\x03"
-
+        answer = hex_record(line, self.image)
+        if answer == b"Z":
+            self.flashed = image_version(self.image, self.prefix)
+        return answer
 
 if __name__ == "__main__":
     main(CurrentSensor)

@@ -24,7 +24,7 @@ import struct
 import sys
 
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
-from standin import StandIn, main  # noqa: E402
+from standin import StandIn, hex_record, image_version, main  # noqa: E402
 
 STX, ETX, ESC = 0x02, 0x03, 0x1B
 SETUP_READ, SETUP_SAVE, STATUS_READ, JUMP_BOOTLOADER = 0x12, 0x14, 0x20, 0xF2
@@ -54,15 +54,6 @@ def frame(payload):
     for b in payload + bytes([checksum(payload)]):
         body += bytes([ESC, b + 0x20]) if b in (STX, ETX, ESC) else bytes([b])
     return bytes([STX]) + bytes(body) + bytes([ETX])
-
-
-def image_version(image):
-    """The version text that an image holds after "SNAS AV", or None."""
-    at = image.find(b"SNAS AV")
-    if at < 0:
-        return None
-    text = image[at + 7:].split(b"\0")[0].split(b"\r")[0]
-    return text.decode("latin-1") or None
 
 
 class SpeedSensor(StandIn):
@@ -188,27 +179,10 @@ class SpeedSensor(StandIn):
         return b""
 
     def record(self, line):
-        try:
-            data = bytes.fromhex(line[1:].decode("ascii"))
-        except ValueError:
-            return b"E\x01"
-        if len(data) < 5 or len(data) != data[0] + 5:
-            return b"E\x01"
-        if sum(data) & 0xFF:
-            return b"E\x02"
-        address, kind = (data[1] << 8) | data[2], data[3]
-        if kind == 0:
-            for i, byte in enumerate(data[4:-1]):
-                self.memory[address + i] = byte
-            return b"G"
-        if kind == 1:
-            image = bytearray(b"\xff" * (max(self.memory) + 1 if self.memory else 0))
-            for at, byte in self.memory.items():
-                image[at] = byte
-            self.flashed = image_version(bytes(image))
-            return b"Z"
-        return b"E\x03"
-
+        answer = hex_record(line, self.memory)
+        if answer == b"Z":
+            self.flashed = image_version(self.memory, "SNAS")
+        return answer
 
 if __name__ == "__main__":
     main(SpeedSensor)

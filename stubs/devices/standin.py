@@ -8,6 +8,7 @@ receives (the wire is shared, the code skips its own echo) and hands on what arr
 the bytes up to a pause of `gap` seconds. `handle` returns the answer bytes, or None for silence.
 """
 import os
+import re
 import pty
 import select
 import sys
@@ -59,6 +60,33 @@ class StandIn:
                 answer = self.handle(chunk)
                 if answer:
                     self.send(answer)
+
+
+def hex_record(line, memory):
+    """A loader's answer to one Intel HEX line of a firmware upload: b"G" stores a data record in
+    memory (address -> byte), b"Z" ends the image, b"E" + code refuses the line (1 format,
+    2 checksum, 3 record type)."""
+    try:
+        record = bytes.fromhex(line[1:].decode("ascii"))
+    except ValueError:
+        return b"E\x01"
+    if len(record) < 5 or len(record) != record[0] + 5:
+        return b"E\x01"
+    if sum(record) & 0xFF:
+        return b"E\x02"
+    address, kind = (record[1] << 8) | record[2], record[3]
+    if kind == 0x00:
+        for i, byte in enumerate(record[4:-1]):
+            memory[address + i] = byte
+        return b"G"
+    return b"Z" if kind == 0x01 else b"E\x03"
+
+
+def image_version(memory, prefix):
+    """The version text that a flashed image holds after "<prefix> AV", or None."""
+    image = bytes(memory.get(a, 0xFF) for a in range(max(memory, default=-1) + 1))
+    found = re.search(re.escape(prefix.encode()) + rb" AV([0-9][0-9.]*[0-9])", image)
+    return found.group(1).decode("ascii") if found else None
 
 
 def main(device_class):
