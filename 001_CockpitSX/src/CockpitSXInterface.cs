@@ -1,7 +1,6 @@
 namespace CockpitSX
 {
     using Launcher;
-    using Launcher.Hardware;
     using Launcher.Tool;
     using System;
     using System.IO;

@@ -5,7 +5,6 @@ namespace CockpitSX.pages
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
-    using Launcher.Hardware;
     using Launcher.Tool;
 
     public partial class Information : UserControl
