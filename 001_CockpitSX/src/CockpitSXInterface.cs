@@ -63,6 +63,8 @@ namespace CockpitSX
         public void registerTool(LauncherToolInterface launcher) {
             CockpitSXInterface.launcher = launcher;
             UITool.setAssemblyName();
+            // info.ini is ANSI text (code page 1252), which .NET offers only through this provider.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 
             // Locale files in this folder take precedence over the built-in resources, for both
             // strings and XAML.

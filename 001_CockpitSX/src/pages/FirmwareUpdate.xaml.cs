@@ -9,7 +9,6 @@ using System.IO;
 using CockpitSX.util;
 using System.Windows.Threading;
 using System.Threading;
-using ICSharpCode.SharpZipLib.Zip;
 
 
 namespace CockpitSX.pages
@@ -115,6 +114,11 @@ namespace CockpitSX.pages
 
             try
             {
+                // Closing is blocked until the copy ends; the success path and the catch block
+                // both allow it again.
+                CockpitSXInterface.launcher.preventClose((String)this.FindResource("FIRMWAREUPDATE_RUNNING_NOCLOSE"));
+                CockpitSXInterface.noclose = (String)this.FindResource("FIRMWAREUPDATE_RUNNING_NOCLOSE");
+
                 // CREATE BACKUP
                 if (makeBackup == true)
                 {
@@ -177,7 +181,7 @@ namespace CockpitSX.pages
                 // COPY FIRMWARE
                 setAction((String)this.FindResource("FIRMWAREUPDATE_ACTION_COPY_FIRMWARE"));
 
-                extract(this.updateFile, this.profiPath);
+                FirmwarePackage.extract(this.updateFile, this.profiPath, setProgress);
                 setProgress(100);
 
                 setAction((String)this.FindResource("FIRMWAREUPDATE_SUCCESS")); // SUCCESS
@@ -211,78 +215,6 @@ namespace CockpitSX.pages
                         toast.Show();
                     }));
             }
-        }
-
-        /// <summary>
-        /// Makes two passes over the archive. The first counts file entries so the second can
-        /// report progress as a percentage.
-        /// </summary>
-        public void extract(String filename, String targetpath)
-        {
-            int count = 0;
-            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            ZipInputStream zis = new ZipInputStream(fs);
-
-            ZipEntry item;
-            while ((item = zis.GetNextEntry()) != null)
-            {
-                if (item.IsFile)
-                    count++;
-            }
-
-            fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            zis = new ZipInputStream(fs);
-
-            int current = 0;
-            while ((item = zis.GetNextEntry()) != null)
-            {
-                if (item.IsFile)
-                {
-                    // Taken before copying, so it reflects the entry's size and can cut off the
-                    // unused tail of the buffer.
-                    int size = (int)zis.Length;
-                    
-                    String targetfile = resolveEntryPath(targetpath, item.Name);
-                    MemoryStream memstream = new MemoryStream();
-                    zis.CopyTo(memstream);
-                    memstream.Flush();
-
-                    Directory.CreateDirectory(Path.GetDirectoryName(targetfile));
-
-                    // GetBuffer can return an array larger than the data written, so it is trimmed
-                    // to the entry size.
-                    byte[] buf = memstream.GetBuffer();
-                    if (buf.Length > size)
-                        buf = buf.Take(size).ToArray();
-
-                    File.WriteAllBytes(targetfile, buf);
-
-                    memstream.Close();
-
-                    current++;
-                    if (count > 0)
-                        setProgress((int)(100d / count * current));
-                }
-            }
-        }
-		
-        /// <summary>
-        /// Resolves an entry name under targetpath and rejects any name that would land outside it,
-        /// such as one containing "..".
-        /// </summary>
-        private static String resolveEntryPath(String targetpath, String entryName)
-        {
-            String basePath = Path.GetFullPath(String.IsNullOrEmpty(targetpath) ? "." : targetpath);
-            // The trailing separator stops a sibling folder like "X:\dir2" from passing a prefix
-            // check against "X:\dir".
-            if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
-                basePath += Path.DirectorySeparatorChar;
-
-            String fullPath = Path.GetFullPath(Path.Combine(basePath, entryName));
-            if (!fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
-                throw new IOException("Archive entry outside target folder: " + entryName);
-
-            return fullPath;
         }
 
         private void setProgress(int progress)

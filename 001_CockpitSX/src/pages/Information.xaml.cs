@@ -30,23 +30,12 @@ namespace CockpitSX.pages
         /// </summary>
         private void ShowDeviceInfo() {
             CockpitSXInterface.deviceName = "";
-            if(Directory.Exists(CockpitSXInterface.rootDrive) && File.Exists(Path.Combine(CockpitSXInterface.rootDrive, "Device.ini")))
+            String[] formatVersions = CockpitSX.util.FirmwarePackage.readDeviceIni(CockpitSXInterface.rootDrive);
+            if (formatVersions != null)
             {
-                try
-                {
-                    String[] formatVersions = File.ReadAllLines(Path.Combine(CockpitSXInterface.rootDrive, "Device.ini"));
-                    // Only a file of exactly two lines is accepted: line one is the device name,
-                    // line two the software version.
-                    if (formatVersions.Count() == 2)
-                    {
-                        CockpitSXInterface.deviceName = formatVersions[0].Trim();
-                        device.Content = CockpitSXInterface.deviceName;
-                        software.Content = formatVersions[1].Trim();
-                    }
-                }
-                catch
-                {
-                }
+                CockpitSXInterface.deviceName = formatVersions[0];
+                device.Content = CockpitSXInterface.deviceName;
+                software.Content = formatVersions[1];
             }
          }
     }

@@ -19,15 +19,9 @@ namespace CockpitSX.pages
     /// </summary>
     public partial class Import : UserControl
     {
-        private int progress = 0;
         private int modelCount = 0;
-        private int containsGerman = 0;
-        private int containsEnglish = 0;
-        private int containsFrench = 0;
 
-        private bool copyAudioGerman = false;
-        private bool copyAudioEnglish = false;
-        private bool copyAudioFrench = false;
+        private CockpitSXBackup backup;
 
         private string backupFileName;
 
@@ -40,6 +34,11 @@ namespace CockpitSX.pages
             InitializeComponent();
 
             this.Resources.MergedDictionaries.Add(CockpitSXInterface.dict);
+
+            backup = new CockpitSXBackup("", "");
+            backup.ActionChanged += new EventHandler(OnActionChanged);
+            backup.ProgressChanged += new EventHandler(OnProgressChanged);
+            backup.FileCountChanged += new EventHandler(OnFileCountChanged);
 
             btnInstall.IsEnabled = false;
             lblFilename.Content = "";
@@ -91,13 +90,7 @@ namespace CockpitSX.pages
                 cbEnglish.IsEnabled = false;
                 cbFrench.IsEnabled = false;
                 btnInstall.IsEnabled = false;
-                // The language counters are kept after this scan and later serve as the
-                // denominators for per-file progress in restorePROFITX, so they must be reset for
-                // each new archive.
                 modelCount = 0;
-                containsGerman = 0;
-                containsEnglish = 0;
-                containsFrench = 0;
                 while (modelList.Children.Count > 0)
                 {
                     modelList.Children.RemoveAt(0);
@@ -108,84 +101,33 @@ namespace CockpitSX.pages
                 try
                 {
                     backupFileName = openFileDialog.FileName;
-                    ZipInputStream s = new ZipInputStream(File.OpenRead(backupFileName));
+                    backup.backupFileName = backupFileName;
 
-                    ZipEntry entry;
-                    while ((entry = s.GetNextEntry()) != null)
+                    foreach (ModelFile model in backup.scan())
                     {
-                        if (entry.IsFile)
-                        {
-                            string fn = entry.Name.ToUpper();
-                            if (fn.StartsWith("MODELDATA") && fn.EndsWith(".XML"))
-                            {
-                                modelCount++;
+                        modelCount++;
+                        // A missing modelType tag leaves the type as unknown.
+                        string type = StringResource.getResourceString("MODELEDITOR_MODELTYP_UNKNOWN");
+                        if (model.ModelType != null)
+                            type = StringResource.getResourceString("MODELEDITOR_MODELTYP_" + model.ModelType);
 
-                                // The entry length is read before copying; GetBuffer returns the
-                                // whole backing array, which can be longer than the data written,
-                                // so it is cut back to this size.
-                                int size = (int)s.Length;
-                                MemoryStream ms = new MemoryStream();
-                                s.CopyTo(ms);
-                                ms.Flush();
-                                byte[] ms_data = ms.GetBuffer();
-                                if (ms_data.Length > size)
-                                {
-                                    ms_data = ms_data.Take(size).ToArray();
-                                }
+                        ModelItem item = new ModelItem();
+                        item.Number = model.Number;
+                        item.Name = model.Name;
+                        item.Type = type;
+                        item.ModelID = "";
+                        item.Filename = model.Filename;
+                        item.EditVisible = false;
+                        modelList.Children.Add(item);
 
-                                // The name is expected as "NUMBER_NAME.XML"; with no underscore,
-                                // Substring throws and the outer catch drops the whole listing.
-                                fn = System.IO.Path.GetFileName(fn);
-                                string number = fn.Substring(0, fn.IndexOf("_"));
-                                string name = fn.Substring(fn.IndexOf("_") + 1);
-                                name = name.Substring(0, name.Length - ".xml".Length);
-                                string type = StringResource.getResourceString("MODELEDITOR_MODELTYP_UNKNOWN");
-
-                                try
-                                {
-                                    // A missing or unknown modelType tag only leaves the type as
-                                    // unknown, because this inner catch swallows the parse error.
-                                    string content = System.Text.Encoding.Default.GetString(ms_data);
-                                    string modelType = content.Substring(content.IndexOf("<modelType>") + "<modelType>".Length);
-                                    modelType = modelType.Substring(0, modelType.IndexOf("<")).Trim();
-                                    type = StringResource.getResourceString("MODELEDITOR_MODELTYP_" + modelType);
-                                }
-                                catch { }
-
-                                ModelItem item = new ModelItem();
-                                item.Number = Convert.ToInt32(number);
-                                item.Name = name;
-                                item.Type = type;
-                                item.ModelID = "";
-                                item.Filename = fn;
-                                item.EditVisible = false;
-                                modelList.Children.Add(item);
-
-                                modelListLabel.Visibility = System.Windows.Visibility.Visible;
-                                modelList.Visibility = System.Windows.Visibility.Visible;
-                            }
-                            // Prefix tests use a backslash, so only entry names stored with
-                            // backslash separators are counted as audio.
-                            if (fn.StartsWith("AUDIO\\DE"))
-                            {
-                                containsGerman++;
-                            }
-                            if (fn.StartsWith("AUDIO\\EN"))
-                            {
-                                containsEnglish++;
-                            }
-                            if (fn.StartsWith("AUDIO\\FR"))
-                            {
-                                containsFrench++;
-                            }
-                        }
+                        modelListLabel.Visibility = System.Windows.Visibility.Visible;
+                        modelList.Visibility = System.Windows.Visibility.Visible;
                     }
-                    s.Close();
 
                     lblModelCount.Content = modelCount;
-                    cbGerman.IsEnabled = (containsGerman > 0);
-                    cbEnglish.IsEnabled = (containsEnglish > 0);
-                    cbFrench.IsEnabled = (containsFrench > 0);
+                    cbGerman.IsEnabled = (backup.AudioCountDE > 0);
+                    cbEnglish.IsEnabled = (backup.AudioCountEN > 0);
+                    cbFrench.IsEnabled = (backup.AudioCountFR > 0);
                     lblFilename.Content = Path.GetFileName(backupFileName);
                     btnInstall.IsEnabled = true;
                 }
@@ -230,9 +172,10 @@ namespace CockpitSX.pages
 
                 // The checkbox states are copied into fields because the worker thread started
                 // below must not read WPF controls.
-                copyAudioGerman = cbGerman.IsChecked.Value;
-                copyAudioEnglish = cbEnglish.IsChecked.Value;
-                copyAudioFrench = cbFrench.IsChecked.Value;
+                backup.rootDrive = CockpitSXInterface.rootDrive;
+                backup.CopyAudioGerman = cbGerman.IsChecked.Value;
+                backup.CopyAudioEnglish = cbEnglish.IsChecked.Value;
+                backup.CopyAudioFrench = cbFrench.IsChecked.Value;
 
                 gridProgress.Visibility = System.Windows.Visibility.Visible;
                 modelListLabel.Visibility = System.Windows.Visibility.Collapsed;
@@ -244,8 +187,8 @@ namespace CockpitSX.pages
         }
 
         /// <summary>
-        /// Runs on a background thread; UI updates go only through setAction and setProgress, which
-        /// marshal to the dispatcher.
+        /// Runs on a background thread; close is blocked and menus removed for the whole run, and
+        /// both outcomes restore them on the UI thread.
         /// </summary>
         private void restorePROFITX()
         {
@@ -255,267 +198,15 @@ namespace CockpitSX.pages
                 return;
             }
 
-            try
+            // Removing the menu entries and blocking close keep the user from starting another
+            // backup or restore while device files are half written.
+            CockpitSXInterface.launcher.removeMainMenuItem("EXPORT");
+            CockpitSXInterface.launcher.removeMainMenuItem("IMPORT");
+            CockpitSXInterface.launcher.preventClose((string)FindResource("IMPORT_RUNNING_NOCLOSE"));
+            CockpitSXInterface.noclose = (string)FindResource("IMPORT_RUNNING_NOCLOSE");
+
+            if (backup.restore())
             {
-                // Removing the menu entries and blocking close keep the user from starting another
-                // backup or restore while device files are half written.
-                CockpitSXInterface.launcher.removeMainMenuItem("EXPORT");
-                CockpitSXInterface.launcher.removeMainMenuItem("IMPORT");
-                CockpitSXInterface.launcher.preventClose((string)FindResource("IMPORT_RUNNING_NOCLOSE"));
-                CockpitSXInterface.noclose = (string)FindResource("IMPORT_RUNNING_NOCLOSE");
-
-                try
-                {
-                    // Failure to unlock is ignored; the deletes below then fail silently per file
-                    // rather than aborting.
-                    DeviceUnlock.unlockDir(System.IO.Path.Combine(CockpitSXInterface.rootDrive , "MODELDATA"));
-                }
-                catch { }
-
-                setAction((string)FindResource("IMPORT_ACTION_DELETE_MODELDATA"));
-
-                string path = Path.Combine(CockpitSXInterface.rootDrive, "MODELDATA");
-                try
-                {
-                    // Old model files are deleted before copying so models missing from the
-                    // archive do not stay on the device.
-                    String[] files = Directory.GetFiles(path);
-                    foreach (string file in files)
-                    {
-                        try
-                        {
-                            File.Delete(file);
-                        }
-                        catch { }
-                    }
-                }
-                catch { }
-
-                setProgress(25);
-
-                setAction((string)FindResource("IMPORT_ACTION_COPY_MODELDATA"));
-
-                ZipInputStream s = new ZipInputStream(File.OpenRead(backupFileName));
-
-                ZipEntry entry;
-                while ((entry = s.GetNextEntry()) != null)
-                {
-                    if (entry.IsFile)
-                    {
-                        string filename = entry.Name;
-
-                        // Any XML entry with an underscore counts as model data, whatever its
-                        // folder; the extension is lowercased on write.
-                        if (filename.Contains("_") && (filename.ToUpper().EndsWith(".XML")))
-                        {
-                            filename = filename.Substring(0, filename.Length - 4) + ".xml";
-                            int size = (int)s.Length;
-
-                            string localfilename = System.IO.Path.Combine(CockpitSXInterface.rootDrive, filename);
-                            // Entries whose path resolves outside the device root are skipped and
-                            // never written.
-                            if (!isInsideRoot(CockpitSXInterface.rootDrive, localfilename))
-                            {
-                                continue;
-                            }
-                            MemoryStream ms = new MemoryStream();
-                            s.CopyTo(ms);
-                            ms.Flush();
-                            Directory.CreateDirectory(Path.GetDirectoryName(localfilename));
-                            byte[] ms_data = ms.GetBuffer();
-                            if (ms_data.Length > size)
-                            {
-                                ms_data = ms_data.Take(size).ToArray();
-                            }
-                            File.WriteAllBytes(localfilename, ms_data);
-                            ms.Close();
-                        }
-                    }
-                }
-
-                s.Close();
-
-                setProgress(50);
-
-                // The last 50% of the bar is split evenly among the selected languages, e.g. two
-                // languages give 25 each; with none, 50 is added below by setProgress(100).
-                int parts = (copyAudioGerman ? 1 : 0) + (copyAudioEnglish ? 1 : 0) + (copyAudioFrench ? 1 : 0);
-                int oneStep = 50;
-                if (parts > 0)
-                {
-                    oneStep = 50 / parts;
-                }
-
-                if (copyAudioGerman)
-                {
-                    // Each language's progress starts from the value reached so far, so the three
-                    // blocks stack regardless of which are selected.
-                    int current = getProgress();
-
-                    setAction((string)FindResource("IMPORT_ACTION_DELETE_GERMAN"));
-                    path = Path.Combine(CockpitSXInterface.rootDrive, "AUDIO\\DE");
-                    // Directory.Delete throws if the folder does not exist, which sends the whole
-                    // restore to the failure handler.
-                    Directory.Delete(path, true);
-                    Directory.CreateDirectory(path);
-
-                    setAction((string)FindResource("IMPORT_ACTION_COPY_GERMAN"));
-
-                    ZipInputStream germanStream = new ZipInputStream(File.OpenRead(backupFileName));
-
-                    ZipEntry germanEntry;
-                    int part = 0;
-                    while ((germanEntry = germanStream.GetNextEntry()) != null)
-                    {
-                        if (germanEntry.IsFile)
-                        {
-                            string filename = germanEntry.Name.ToUpper();
-
-                            if (filename.StartsWith("AUDIO\\DE"))
-                            {
-                                int size = (int)germanStream.Length;
-
-                                string localfilename = System.IO.Path.Combine(CockpitSXInterface.rootDrive, germanEntry.Name);
-                                if (!isInsideRoot(CockpitSXInterface.rootDrive, localfilename))
-                                {
-                                    continue;
-                                }
-                                MemoryStream ms = new MemoryStream();
-                                germanStream.CopyTo(ms);
-                                ms.Flush();
-                                Directory.CreateDirectory(Path.GetDirectoryName(localfilename));
-                                byte[] ms_data = ms.GetBuffer();
-                                if (ms_data.Length > size)
-                                {
-                                    ms_data = ms_data.Take(size).ToArray();
-                                }
-                                File.WriteAllBytes(localfilename, ms_data);
-                                ms.Close();
-
-                                part++;
-                                // Example: 30 of 120 files with oneStep 25 from 50 gives 50 + 6 =
-                                // 56.
-                                setProgress(current + (int)((double)part / (double)containsGerman * oneStep));
-                                setAction((string)FindResource("IMPORT_ACTION_COPY_GERMAN") + " (" + part + "/" + containsGerman+")");
-                            }
-                        }
-                    }
-                    germanStream.Close();
-
-                    // Setting the end value explicitly covers integer truncation and entries
-                    // skipped by the root check.
-                    setProgress(current + oneStep);
-                }
-
-                if (copyAudioEnglish)
-                {
-                    int current = getProgress();
-
-                    setAction((string)FindResource("IMPORT_ACTION_DELETE_ENGLISH"));
-                    path = Path.Combine(CockpitSXInterface.rootDrive, "AUDIO\\EN");
-                    Directory.Delete(path, true);
-                    Directory.CreateDirectory(path);
-
-                    setAction((string)FindResource("IMPORT_ACTION_COPY_ENGLISH"));
-
-                    ZipInputStream englishStream = new ZipInputStream(File.OpenRead(backupFileName));
-
-                    ZipEntry englishEntry;
-                    int part = 0;
-                    while ((englishEntry = englishStream.GetNextEntry()) != null)
-                    {
-                        if (englishEntry.IsFile)
-                        {
-                            string filename = englishEntry.Name.ToUpper();
-
-                            if (filename.StartsWith("AUDIO\\EN"))
-                            {
-                                int size = (int)englishStream.Length;
-
-                                string localfilename = System.IO.Path.Combine(CockpitSXInterface.rootDrive, englishEntry.Name);
-                                if (!isInsideRoot(CockpitSXInterface.rootDrive, localfilename))
-                                {
-                                    continue;
-                                }
-                                MemoryStream ms = new MemoryStream();
-                                englishStream.CopyTo(ms);
-                                ms.Flush();
-                                Directory.CreateDirectory(Path.GetDirectoryName(localfilename));
-                                byte[] ms_data = ms.GetBuffer();
-                                if (ms_data.Length > size)
-                                {
-                                    ms_data = ms_data.Take(size).ToArray();
-                                }
-                                File.WriteAllBytes(localfilename, ms_data);
-                                ms.Close();
-
-                                part++;
-                                setProgress(current + (int)((double)part / (double)containsEnglish * oneStep));
-                                setAction((string)FindResource("IMPORT_ACTION_COPY_ENGLISH") + " (" + part + "/" + containsEnglish + ")");
-                            }
-                        }
-                    }
-                    englishStream.Close();
-
-                    setProgress(current + oneStep);
-                }
-
-                if (copyAudioFrench)
-                {
-                    int current = getProgress();
-
-                    setAction((string)FindResource("IMPORT_ACTION_DELETE_FRENCH"));
-                    path = Path.Combine(CockpitSXInterface.rootDrive, "AUDIO\\FR");
-                    Directory.Delete(path, true);
-                    Directory.CreateDirectory(path);
-
-                    setAction((string)FindResource("IMPORT_ACTION_COPY_FRENCH"));
-
-                    ZipInputStream frenchStream = new ZipInputStream(File.OpenRead(backupFileName));
-
-                    ZipEntry frenchEntry;
-                    int part = 0;
-                    while ((frenchEntry = frenchStream.GetNextEntry()) != null)
-                    {
-                        if (frenchEntry.IsFile)
-                        {
-                            string filename = frenchEntry.Name.ToUpper();
-
-                            if (filename.StartsWith("AUDIO\\FR"))
-                            {
-                                int size = (int)frenchStream.Length;
-
-                                string localfilename = System.IO.Path.Combine(CockpitSXInterface.rootDrive, frenchEntry.Name);
-                                if (!isInsideRoot(CockpitSXInterface.rootDrive, localfilename))
-                                {
-                                    continue;
-                                }
-                                MemoryStream ms = new MemoryStream();
-                                frenchStream.CopyTo(ms);
-                                ms.Flush();
-                                Directory.CreateDirectory(Path.GetDirectoryName(localfilename));
-                                byte[] ms_data = ms.GetBuffer();
-                                if (ms_data.Length > size)
-                                {
-                                    ms_data = ms_data.Take(size).ToArray();
-                                }
-                                File.WriteAllBytes(localfilename, ms_data);
-                                ms.Close();
-
-                                part++;
-                                setProgress(current + (int)((double)part / (double)containsFrench * oneStep));
-                                setAction((string)FindResource("IMPORT_ACTION_COPY_FRENCH") + " (" + part + "/" + containsFrench + ")");
-                            }
-                        }
-                    }
-                    frenchStream.Close();
-
-                    setProgress(current + oneStep);
-                }
-
-                setProgress(100);
-                setAction((string)FindResource("IMPORT_SUCCESS"));
-
                 // Close is allowed again here; the menu items must be re-added on the UI thread,
                 // hence the BeginInvoke.
                 CockpitSXInterface.launcher.allowClose();
@@ -529,11 +220,8 @@ namespace CockpitSX.pages
                     CockpitSXInterface.mainFrame.switchTo(importFinished);
                 }));
             }
-            catch (Exception e)
+            else
             {
-                setAction((string)FindResource("IMPORT_FAILED"));
-                ErrorLogger.write(e, "Error while COCKPIT SX restore");
-
                 this.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
                     CockpitSXInterface.launcher.addMainMenuItem("EXPORT", (string)FindResource("MENU_EXPORT"));
@@ -541,7 +229,7 @@ namespace CockpitSX.pages
                     CockpitSXInterface.launcher.allowClose();
                     CockpitSXInterface.noclose = null;
 
-                    setProgress(0);
+                    pgProgress.Value = 0;
                     btnInstall.IsEnabled = true;
 
                     CockpitSX.component.MessageToast toast = new CockpitSX.component.MessageToast((string)FindResource("EXPORT_FAILED"), Window.GetWindow(CockpitSXInterface.launcher.getMainWindow()), true);
@@ -551,36 +239,33 @@ namespace CockpitSX.pages
         }
 
         /// <summary>
-        /// The value is stored on the calling thread so getProgress sees it at once, while the bar
-        /// updates later on the UI thread.
+        /// The backup reports a resource key, not text, so it is looked up here on the UI thread.
         /// </summary>
-        private void setProgress(int progress)
+        private void OnActionChanged(object sender, EventArgs args)
         {
-            this.progress = progress;
             this.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                pgProgress.Value = progress;
+                lblResult.Content = (string)FindResource(backup.Action);
             }));
         }
 
-        private int getProgress()
+        private void OnProgressChanged(object sender, EventArgs args)
         {
-            return progress;
+            this.Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                pgProgress.Value = backup.Progress;
+            }));
         }
 
         /// <summary>
-        /// Appending a separator stops a sibling such as "X:\ROOT2" from matching a root of
-        /// "X:\ROOT"; comparison ignores case like Windows paths.
+        /// Adds a running file count to the current action text, e.g. "(12/80)".
         /// </summary>
-        private static bool isInsideRoot(string root, string localfilename)
+        private void OnFileCountChanged(object sender, EventArgs args)
         {
-            string basePath = Path.GetFullPath(root);
-            if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) && !basePath.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
+            this.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                basePath += Path.DirectorySeparatorChar;
-            }
-            string fullPath = Path.GetFullPath(localfilename);
-            return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
+                lblResult.Content = (string)FindResource(backup.Action) + " (" + backup.FileIndex + "/" + backup.FileCount + ")";
+            }));
         }
 
         private void setAction(string text)

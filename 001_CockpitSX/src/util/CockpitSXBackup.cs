@@ -1,6 +1,8 @@
 using ICSharpCode.SharpZipLib.Zip;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace CockpitSX.util
 {
@@ -111,21 +113,21 @@ namespace CockpitSX.util
 
         public bool isAudioAvailableDE()
         {
-            return Directory.Exists(Path.Combine(rootDrive, "AUDIO\\DE"));
+            return Directory.Exists(Path.Combine(rootDrive, "AUDIO", "DE"));
         }
 
         public bool isAudioAvailableEN()
         {
-            return Directory.Exists(Path.Combine(rootDrive, "AUDIO\\EN"));
+            return Directory.Exists(Path.Combine(rootDrive, "AUDIO", "EN"));
         }
 
         public bool isAudioAvailableFR()
         {
-            return Directory.Exists(Path.Combine(rootDrive, "AUDIO\\FR"));
+            return Directory.Exists(Path.Combine(rootDrive, "AUDIO", "FR"));
         }
 
         /// <summary>
-        /// Counts model files under DATA using the same name rule as the backup. Returns 0 when the
+        /// Counts model files under MODELDATA using the same name rule as the backup. Returns 0 when the
         /// folder is missing or any IO error occurs, as exceptions are swallowed.
         /// </summary>
         public int getModelCount()
@@ -134,7 +136,7 @@ namespace CockpitSX.util
 
             try
             {
-                string dataPath = Path.Combine(rootDrive, "DATA");
+                string dataPath = Path.Combine(rootDrive, "MODELDATA");
                 if (Directory.Exists(dataPath))
                 {
 
@@ -145,7 +147,7 @@ namespace CockpitSX.util
                     {
                         string fileName = Path.GetFileName(f).ToUpper();
 
-                        if (fileName.StartsWith("PTX") && fileName.EndsWith(".MDL"))
+                        if (fileName.Contains("_") && fileName.EndsWith(".XML"))
                         {
                             result++;
                         }
@@ -166,14 +168,14 @@ namespace CockpitSX.util
         {
             bool result = false;
 
-            ErrorLogger.writeInfo("Profi TX backup started");
+            ErrorLogger.writeInfo("COCKPIT SX backup started");
 
             // Check if path is available
             if (!Directory.Exists(rootDrive))
             {
-                // Could not find Profi TX root drive
+                // Could not find COCKPIT SX root drive
                 setAction("EXPORT_ERROR_DRIVE_NOT_FOUND");
-                ErrorLogger.writeInfo("Profi TX drive not found!");
+                ErrorLogger.writeInfo("COCKPIT SX drive not found!");
                 return false;
             }
 
@@ -194,8 +196,8 @@ namespace CockpitSX.util
                 stream.UseZip64 = UseZip64.Off;
 
                 // Write all model files
-                ErrorLogger.writeInfo("Backing up model data: " + Path.Combine(rootDrive, "DATA"));
-                string dataPath = Path.Combine(rootDrive, "DATA");
+                ErrorLogger.writeInfo("Backing up model data: " + Path.Combine(rootDrive, "MODELDATA"));
+                string dataPath = Path.Combine(rootDrive, "MODELDATA");
                 if (Directory.Exists(dataPath))
                 {
 
@@ -206,14 +208,14 @@ namespace CockpitSX.util
                     {
                         string fileName = Path.GetFileName(f).ToUpper();
 
-                        // Only files whose upper-cased name starts with PTX and ends with .MDL
-                        // count as model files; the same rule as in getModelCount, so the count
+                        // Only files whose upper-cased name is NUMBER_NAME.XML count as model
+                        // files, as the model list shows them; the same rule as in getModelCount, so the count
                         // shown beforehand matches what is archived.
-                        if (fileName.StartsWith("PTX") && fileName.EndsWith(".MDL"))
+                        if (fileName.Contains("_") && fileName.EndsWith(".XML"))
                         {
                             // The entry name is upper-cased, so the archive always stores model
                             // names in capitals whatever case they have on the drive.
-                            var entry = new ZipEntry("DATA\\" + fileName);
+                            var entry = new ZipEntry("MODELDATA\\" + fileName);
                             entry.DateTime = DateTime.Now;
                             stream.PutNextEntry(entry);
 
@@ -238,13 +240,13 @@ namespace CockpitSX.util
 
                 if (CopyAudioGerman)
                 {
-                    ErrorLogger.writeInfo("Backing up german audio files: " + Path.Combine(rootDrive, "AUDIO\\DE"));
+                    ErrorLogger.writeInfo("Backing up german audio files: " + Path.Combine(rootDrive, "AUDIO", "DE"));
                     // Each language starts from wherever the previous step left Progress, so the
                     // order German, English, French determines the ranges each one covers.
                     int startProgress = Progress;
                     setAction("EXPORT_ACTION_COPY_GERMAN");
 
-                    var germanDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO\\DE"), "AUDIO\\DE", stream, true);
+                    var germanDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO", "DE"), "AUDIO\\DE", stream, true);
                     int fileCountAll = germanDirectoryCopy.getFileCount();
                     int fileCount = 0;
                     germanDirectoryCopy.FileCopied += (object sender, EventArgs args) =>
@@ -267,11 +269,11 @@ namespace CockpitSX.util
 
                 if (CopyAudioEnglish)
                 {
-                    ErrorLogger.writeInfo("Backing up english audio files: " + Path.Combine(rootDrive, "AUDIO\\EN"));
+                    ErrorLogger.writeInfo("Backing up english audio files: " + Path.Combine(rootDrive, "AUDIO", "EN"));
                     int startProgress = Progress;
                     setAction("EXPORT_ACTION_COPY_ENGLISH");
 
-                    var englishDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO\\EN"), "AUDIO\\EN", stream, true);
+                    var englishDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO", "EN"), "AUDIO\\EN", stream, true);
                     int fileCountAll = englishDirectoryCopy.getFileCount();
                     int fileCount = 0;
                     englishDirectoryCopy.FileCopied += (object sender, EventArgs args) =>
@@ -288,11 +290,11 @@ namespace CockpitSX.util
 
                 if (CopyAudioFrench)
                 {
-                    ErrorLogger.writeInfo("Backing up french audio files: " + Path.Combine(rootDrive, "AUDIO\\FR"));
+                    ErrorLogger.writeInfo("Backing up french audio files: " + Path.Combine(rootDrive, "AUDIO", "FR"));
                     int startProgress = Progress;
                     setAction("EXPORT_ACTION_COPY_FRENCH");
 
-                    var frenchDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO\\FR"), "AUDIO\\FR", stream, true);
+                    var frenchDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO", "FR"), "AUDIO\\FR", stream, true);
                     int fileCountAll = frenchDirectoryCopy.getFileCount();
                     int fileCount = 0;
                     frenchDirectoryCopy.FileCopied += (object sender, EventArgs args) =>
@@ -333,12 +335,251 @@ namespace CockpitSX.util
             catch (System.Exception e)
             {
                 setAction("EXPORT_FAILED");
-                ErrorLogger.write(e, "Error while PROFI TX backup");
+                ErrorLogger.write(e, "Error while COCKPIT SX backup");
             }
 
             return result;
         }
 
+
+        /// <summary>
+        /// Reads the archive backupFileName once to list its models (MODELDATA*.XML) and count its
+        /// audio files per language, so the user can pick what to restore before anything on the
+        /// device is touched. The counts are the denominators of restore's per-file progress.
+        /// Entry names may use either separator.
+        /// </summary>
+        public List<ModelFile> scan()
+        {
+            List<ModelFile> models = new List<ModelFile>();
+            AudioCountDE = 0;
+            AudioCountEN = 0;
+            AudioCountFR = 0;
+
+            ZipInputStream s = new ZipInputStream(File.OpenRead(backupFileName));
+
+            ZipEntry entry;
+            while ((entry = s.GetNextEntry()) != null)
+            {
+                if (entry.IsFile)
+                {
+                    string fn = entry.Name.ToUpper().Replace('\\', '/');
+                    if (fn.StartsWith("MODELDATA") && fn.EndsWith(".XML"))
+                    {
+                        // The entry length is read before copying; GetBuffer returns the
+                        // whole backing array, which can be longer than the data written,
+                        // so it is cut back to this size.
+                        int size = (int)s.Length;
+                        MemoryStream ms = new MemoryStream();
+                        s.CopyTo(ms);
+                        ms.Flush();
+                        byte[] ms_data = ms.GetBuffer();
+                        if (ms_data.Length > size)
+                        {
+                            ms_data = ms_data.Take(size).ToArray();
+                        }
+
+                        // The name is expected as "NUMBER_NAME.XML"; with no underscore,
+                        // Substring throws and the caller drops the whole listing.
+                        fn = System.IO.Path.GetFileName(fn);
+                        ModelFile model = ModelFile.fromName(fn);
+                        model.read(System.Text.Encoding.Default.GetString(ms_data));
+                        model.Filename = fn;
+                        models.Add(model);
+                    }
+                    if (fn.StartsWith("AUDIO/DE"))
+                    {
+                        AudioCountDE++;
+                    }
+                    if (fn.StartsWith("AUDIO/EN"))
+                    {
+                        AudioCountEN++;
+                    }
+                    if (fn.StartsWith("AUDIO/FR"))
+                    {
+                        AudioCountFR++;
+                    }
+                }
+            }
+            s.Close();
+            return models;
+        }
+
+        /// <summary>
+        /// Restores the archive backupFileName to rootDrive: the device's model files are replaced
+        /// by the archive's, then each chosen language folder by its audio files. Progress is 25
+        /// after the delete, 50 after the models, then audio shares, and 100 on success. Returns
+        /// true only when everything was written.
+        /// </summary>
+        public bool restore()
+        {
+            if (!Directory.Exists(rootDrive))
+            {
+                setAction("EXPORT_ERROR_DRIVE_NOT_FOUND");
+                return false;
+            }
+
+            try
+            {
+                try
+                {
+                    // Failure to unlock is ignored; the deletes below then fail silently per file
+                    // rather than aborting.
+                    DeviceUnlock.unlockDir(System.IO.Path.Combine(rootDrive, "MODELDATA"));
+                }
+                catch { }
+
+                setAction("IMPORT_ACTION_DELETE_MODELDATA");
+
+                string path = Path.Combine(rootDrive, "MODELDATA");
+                try
+                {
+                    // Old model files are deleted before copying so models missing from the
+                    // archive do not stay on the device.
+                    String[] files = Directory.GetFiles(path);
+                    foreach (string file in files)
+                    {
+                        try
+                        {
+                            File.Delete(file);
+                        }
+                        catch { }
+                    }
+                }
+                catch { }
+
+                setProgress(25);
+
+                setAction("IMPORT_ACTION_COPY_MODELDATA");
+
+                // Any XML entry with an underscore counts as model data, whatever its
+                // folder; the extension is lowercased on write.
+                unzip(filename => filename.Contains("_") && filename.EndsWith(".XML"),
+                    filename => filename.Substring(0, filename.Length - 4) + ".xml", null);
+
+                setProgress(50);
+
+                // The last 50% of the bar is split evenly among the selected languages, e.g. two
+                // languages give 25 each; with none, 50 is added below by setProgress(100).
+                int parts = (CopyAudioGerman ? 1 : 0) + (CopyAudioEnglish ? 1 : 0) + (CopyAudioFrench ? 1 : 0);
+                int oneStep = 50;
+                if (parts > 0)
+                {
+                    oneStep = 50 / parts;
+                }
+
+                if (CopyAudioGerman)
+                    restoreAudio("DE", "GERMAN", AudioCountDE, oneStep);
+                if (CopyAudioEnglish)
+                    restoreAudio("EN", "ENGLISH", AudioCountEN, oneStep);
+                if (CopyAudioFrench)
+                    restoreAudio("FR", "FRENCH", AudioCountFR, oneStep);
+
+                setProgress(100);
+                setAction("IMPORT_SUCCESS");
+                return true;
+            }
+            catch (Exception e)
+            {
+                setAction("IMPORT_FAILED");
+                ErrorLogger.write(e, "Error while COCKPIT SX restore");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Replaces AUDIO\&lt;language&gt; by the archive's entries for it. Each language's progress
+        /// starts from the value reached so far, so the blocks stack regardless of which are
+        /// selected.
+        /// </summary>
+        private void restoreAudio(string language, string name, int count, int oneStep)
+        {
+            int current = Progress;
+
+            setAction("IMPORT_ACTION_DELETE_" + name);
+            string path = Path.Combine(rootDrive, "AUDIO", language);
+            if (Directory.Exists(path))
+                Directory.Delete(path, true);
+            Directory.CreateDirectory(path);
+
+            setAction("IMPORT_ACTION_COPY_" + name);
+
+            int part = 0;
+            unzip(filename => filename.StartsWith("AUDIO/" + language), null, () =>
+            {
+                part++;
+                // Example: 30 of 120 files with oneStep 25 from 50 gives 50 + 6 = 56.
+                setProgress(current + (int)((double)part / (double)count * oneStep));
+                setFileCountProgress(part, count);
+            });
+
+            // Setting the end value explicitly covers integer truncation and entries
+            // skipped by the root check.
+            setProgress(current + oneStep);
+        }
+
+        /// <summary>
+        /// Writes each file entry whose upper-cased name (with '/' separators) take accepts to
+        /// rootDrive, under the name rename gives, if any. Entries whose path resolves outside the
+        /// device root are skipped and never written.
+        /// </summary>
+        private void unzip(Func<string, bool> take, Func<string, string> rename, Action written)
+        {
+            ZipInputStream s = new ZipInputStream(File.OpenRead(backupFileName));
+
+            ZipEntry entry;
+            while ((entry = s.GetNextEntry()) != null)
+            {
+                if (entry.IsFile && take(entry.Name.ToUpper().Replace('\\', '/')))
+                {
+                    string filename = rename != null ? rename(entry.Name) : entry.Name;
+                    int size = (int)s.Length;
+
+                    string localfilename = System.IO.Path.Combine(rootDrive, filename);
+                    if (!isInsideRoot(rootDrive, localfilename))
+                    {
+                        continue;
+                    }
+                    MemoryStream ms = new MemoryStream();
+                    s.CopyTo(ms);
+                    ms.Flush();
+                    Directory.CreateDirectory(Path.GetDirectoryName(localfilename));
+                    byte[] ms_data = ms.GetBuffer();
+                    if (ms_data.Length > size)
+                    {
+                        ms_data = ms_data.Take(size).ToArray();
+                    }
+                    File.WriteAllBytes(localfilename, ms_data);
+                    ms.Close();
+
+                    if (written != null)
+                        written();
+                }
+            }
+
+            s.Close();
+        }
+
+        /// <summary>
+        /// Appending a separator stops a sibling such as "X:\ROOT2" from matching a root of
+        /// "X:\ROOT"; comparison ignores case like Windows paths.
+        /// </summary>
+        private static bool isInsideRoot(string root, string localfilename)
+        {
+            string basePath = Path.GetFullPath(root);
+            if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) && !basePath.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
+            {
+                basePath += Path.DirectorySeparatorChar;
+            }
+            string fullPath = Path.GetFullPath(localfilename);
+            return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Audio files per language in the archive, counted by scan.
+        /// </summary>
+        public int AudioCountDE { get; set; }
+        public int AudioCountEN { get; set; }
+        public int AudioCountFR { get; set; }
 
         public int Progress { get; set; }
         public string Action { get; set; }

@@ -28,10 +28,8 @@ namespace CockpitSX.util.audio
             String indFile = System.IO.Path.Combine(rootPath,"Index226.ndx");
             Byte [] indata = System.IO.File.ReadAllBytes(indFile);
 
-            // Each full 16-byte record becomes one entry; because of the strict comparison, the
-            // last record is skipped when the file length is an exact multiple of 16, and a
-            // trailing partial record is ignored too.
-            for (int i = 0; i + 16 < indata.Length; i += 16)
+            // Each full 16-byte record becomes one entry; a trailing partial record is ignored.
+            for (int i = 0; i + 16 <= indata.Length; i += 16)
             {
                 String name = Encoding.ASCII.GetString(indata, i, 16);
                 name = name.Trim().Trim('\0');
