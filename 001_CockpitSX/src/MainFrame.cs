@@ -143,7 +143,6 @@ namespace CockpitSX
                     // rescan branch even if the queued UI work has not run yet.
                     CockpitSXInterface.rootDrive = "";
                     CockpitSXInterface.serialNumber = "";
-                    CockpitSXInterface.mainFrame = null;
                     CockpitSXInterface.noclose = null;
 
                     this.Dispatcher.BeginInvoke((Action)(() =>

@@ -99,10 +99,13 @@ namespace CockpitSX.pages
 
                 WaveOutEvent player = new WaveOutEvent();
                 player.Init(mr);
+                // Reader and output are released only when playback ends.
+                player.PlaybackStopped += delegate
+                {
+                    player.Dispose();
+                    mr.Close();
+                };
                 player.Play();
-
-                // The reader is closed right after Play is started.
-                mr.Close();
             }
             catch
             {
