@@ -7,10 +7,8 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using NAudio.Wave;
-using NAudio.Gui;
 
 using ProfiTX.component;
-using ProfiTX.core;
 using ProfiTX.util;
 
 namespace ProfiTX.pages

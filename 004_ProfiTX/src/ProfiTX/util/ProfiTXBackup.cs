@@ -1,5 +1,4 @@
 using ICSharpCode.SharpZipLib.Zip;
-using ProfiTX_Future.helper;
 using System;
 using System.IO;
 

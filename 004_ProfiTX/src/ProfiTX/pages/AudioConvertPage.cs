@@ -9,7 +9,7 @@ using ProfiTX.util.audio;
 
 namespace ProfiTX.pages
 {
-    public class AudioEditorPage : PageInterface
+    public class AudioConvertPage : PageInterface
     {
     	/// <summary>
     	/// Static, so a second page instance replaces the switch seen through this field.
@@ -17,9 +17,9 @@ namespace ProfiTX.pages
     	public static PageSwitchInterface pageSwitch;
     	private AudioConvert audio;
 
-        public AudioEditorPage(PageSwitchInterface pageSwitch)
+        public AudioConvertPage(PageSwitchInterface pageSwitch)
         {
-    		AudioEditorPage.pageSwitch = pageSwitch;
+    		AudioConvertPage.pageSwitch = pageSwitch;
             // The audio page subscribes to page changes itself and loads its list when shown.
             audio = new AudioConvert(pageSwitch);
         }
