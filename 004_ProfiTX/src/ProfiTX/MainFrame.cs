@@ -143,7 +143,6 @@ namespace ProfiTX
                     // rescan branch even if the queued UI work has not run yet.
                     ProfiTXInterface.rootDrive = "";
                     ProfiTXInterface.serialNumber = "";
-                    ProfiTXInterface.mainFrame = null;
                     ProfiTXInterface.noclose = null;
 
                     this.Dispatcher.BeginInvoke((Action)(() =>

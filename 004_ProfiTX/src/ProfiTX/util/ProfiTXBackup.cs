@@ -111,17 +111,17 @@ namespace ProfiTX.util
 
         public bool isAudioAvailableDE()
         {
-            return Directory.Exists(Path.Combine(rootDrive, "AUDIO\\DE"));
+            return Directory.Exists(Path.Combine(rootDrive, "AUDIO", "DE"));
         }
 
         public bool isAudioAvailableEN()
         {
-            return Directory.Exists(Path.Combine(rootDrive, "AUDIO\\EN"));
+            return Directory.Exists(Path.Combine(rootDrive, "AUDIO", "EN"));
         }
 
         public bool isAudioAvailableFR()
         {
-            return Directory.Exists(Path.Combine(rootDrive, "AUDIO\\FR"));
+            return Directory.Exists(Path.Combine(rootDrive, "AUDIO", "FR"));
         }
 
         /// <summary>
@@ -238,13 +238,13 @@ namespace ProfiTX.util
 
                 if (CopyAudioGerman)
                 {
-                    ErrorLogger.writeInfo("Backing up german audio files: " + Path.Combine(rootDrive, "AUDIO\\DE"));
+                    ErrorLogger.writeInfo("Backing up german audio files: " + Path.Combine(rootDrive, "AUDIO", "DE"));
                     // Each language starts from wherever the previous step left Progress, so the
                     // order German, English, French determines the ranges each one covers.
                     int startProgress = Progress;
                     setAction("EXPORT_ACTION_COPY_GERMAN");
 
-                    var germanDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO\\DE"), "AUDIO\\DE", stream, true);
+                    var germanDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO", "DE"), "AUDIO\\DE", stream, true);
                     int fileCountAll = germanDirectoryCopy.getFileCount();
                     int fileCount = 0;
                     germanDirectoryCopy.FileCopied += (object sender, EventArgs args) =>
@@ -267,11 +267,11 @@ namespace ProfiTX.util
 
                 if (CopyAudioEnglish)
                 {
-                    ErrorLogger.writeInfo("Backing up english audio files: " + Path.Combine(rootDrive, "AUDIO\\EN"));
+                    ErrorLogger.writeInfo("Backing up english audio files: " + Path.Combine(rootDrive, "AUDIO", "EN"));
                     int startProgress = Progress;
                     setAction("EXPORT_ACTION_COPY_ENGLISH");
 
-                    var englishDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO\\EN"), "AUDIO\\EN", stream, true);
+                    var englishDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO", "EN"), "AUDIO\\EN", stream, true);
                     int fileCountAll = englishDirectoryCopy.getFileCount();
                     int fileCount = 0;
                     englishDirectoryCopy.FileCopied += (object sender, EventArgs args) =>
@@ -288,11 +288,11 @@ namespace ProfiTX.util
 
                 if (CopyAudioFrench)
                 {
-                    ErrorLogger.writeInfo("Backing up french audio files: " + Path.Combine(rootDrive, "AUDIO\\FR"));
+                    ErrorLogger.writeInfo("Backing up french audio files: " + Path.Combine(rootDrive, "AUDIO", "FR"));
                     int startProgress = Progress;
                     setAction("EXPORT_ACTION_COPY_FRENCH");
 
-                    var frenchDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO\\FR"), "AUDIO\\FR", stream, true);
+                    var frenchDirectoryCopy = new DirectoryZIPCopy(Path.Combine(rootDrive, "AUDIO", "FR"), "AUDIO\\FR", stream, true);
                     int fileCountAll = frenchDirectoryCopy.getFileCount();
                     int fileCount = 0;
                     frenchDirectoryCopy.FileCopied += (object sender, EventArgs args) =>

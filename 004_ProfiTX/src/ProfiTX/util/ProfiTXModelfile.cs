@@ -50,6 +50,10 @@ namespace ProfiTX.util
         public string[] controllerMixer = new string[CONTROLMIXER_COUNT];
         public string[] timername = new string[TIMER_COUNT];
 
+        /// <summary>
+        /// The transmitter stores its texts as ANSI (code page 1252), one byte a character.
+        /// </summary>
+        private static readonly Encoding ANSI = ansiEncoding();
         private string filename;
         private byte[] modelData;
         private int offsetCRC;
@@ -198,11 +202,17 @@ namespace ProfiTX.util
             File.WriteAllBytes(filename, modelData);
         }
 
+        private static Encoding ansiEncoding()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            return Encoding.GetEncoding(1252);
+        }
+
         private string byteArrayToString(byte[] data)
         {
-            // Decodes with the system ANSI code page and strips spaces, then NULs. A name made
+            // Decodes as ANSI (code page 1252) and strips spaces, then NULs. A name made
             // only of padding becomes "".
-            string text = Encoding.Default.GetString(data).Trim();
+            string text = ANSI.GetString(data).Trim();
             return text.Trim('\0');
         }
 
@@ -212,7 +222,7 @@ namespace ProfiTX.util
             // length 12 becomes 5 bytes plus 7 spaces. A null text throws here.
             if (text.Length > length)
                 text = text.Substring(0, length);
-            byte[] data = Encoding.Default.GetBytes(text);
+            byte[] data = ANSI.GetBytes(text);
             if (data.Length < length)
             {
                 List<byte> bytes = new List<byte>();
