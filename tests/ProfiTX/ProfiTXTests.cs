@@ -156,6 +156,54 @@ namespace Tests.ProfiTX
             Assert.False(File.Exists(Path.Combine(target.Root, "..", "ESCAPED.WAV")));
         }
 
+        /// <summary>A firmware package as app_dir\profi_tx\3.30 holds it (the maker's can't be had).</summary>
+        private string package(string updateIni)
+        {
+            drive.Add(new byte[] { 0x33 }, "profi_tx", "3.30", "PTX330DE.BIN");
+            drive.Add(new byte[] { 0x44 }, "profi_tx", "3.30", "PTX12RF.HEX");
+            drive.Add(new byte[] { 1 }, "profi_tx", "3.30", "DE", "WAVE001.WAV");
+            drive.Add(new byte[] { 2 }, "profi_tx", "3.30", "DE", "INDEX226.NDX");
+            drive.Add(new byte[] { 3 }, "profi_tx", "3.30", "DE", "LIESMICH.TXT");
+            drive.Add(Encoding.ASCII.GetBytes(updateIni), "profi_tx", "3.30", "update.ini");
+            return drive.Path("profi_tx", "3.30");
+        }
+
+        [Fact]
+        public void FirmwareInstallCopiesImageRfFirmwareAndAnnouncements()
+        {
+            string folder = package("[english]\r\nRestart the transmitter.\r\n");
+            target.Add(new byte[] { 9 }, "Device.ini");
+            target.Add(new byte[] { 9 }, "AUDIO", "DE", "WAVE001.WAV");
+            var firmware = new ProfiTXFirmware("3.30", folder, target.Root) { firmwareLanguage = "DE", copyHFFirmware = true, copyAudioGerman = true };
+            Assert.Equal("PTX12RF.HEX", firmware.searchHFFirmware());
+
+            firmware.install();
+
+            Assert.Equal(100, firmware.Progress);
+            Assert.Equal("FIRMWAREUPDATE_SUCCESS", firmware.Action);
+            Assert.Equal(new[] { "PTX12RF.HEX", "PTX330DE.BIN" }, Directory.GetFiles(target.Path("UPDATE")).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(target.Path("AUDIO", "DE", "WAVE001.WAV")));
+            Assert.False(File.Exists(target.Path("AUDIO", "DE", "LIESMICH.TXT")));
+            Assert.False(File.Exists(target.Path("Device.ini")));
+
+            // The package has no French image.
+            firmware.firmwareLanguage = "FR";
+            Assert.Throws<FileNotFoundException>(() => firmware.install());
+        }
+
+        [Fact]
+        public void RfUpdateRuleIsTheFirstMatchingLineOfUpdateIni()
+        {
+            var firmware = new ProfiTXFirmware("3.30", package("[english]\r\nx\r\n[HF-UPDATE]\r\n<1.05 force-install\r\n1.05 - 1.10 select\r\n>1.10 unselect\r\n* select\r\n"), target.Root);
+
+            Assert.Equal("force-install", firmware.hfUpdateAction("1.0"));
+            Assert.Equal("select", firmware.hfUpdateAction("1.10"));
+            // Versions are decimals whatever the machine's culture: 1.5 is above 1.10.
+            Assert.Equal("unselect", firmware.hfUpdateAction("1.5"));
+            Assert.Equal("", firmware.hfUpdateAction("unknown"));
+            Assert.Equal("", new ProfiTXFirmware("3.30", target.Root, target.Root).hfUpdateAction("1.0"));
+        }
+
         [Fact]
         public void IndexFileListsEveryRecord()
         {

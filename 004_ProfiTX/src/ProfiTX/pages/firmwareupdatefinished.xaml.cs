@@ -25,7 +25,7 @@ namespace ProfiTX.pages
 			string locale = ProfiTXInterface.launcher.getData()["locale"];
 			if (File.Exists(updateini))
 			{
-				string[] lines = File.ReadAllLines(updateini, Encoding.Default);
+				string[] lines = File.ReadAllLines(updateini, ProfiTXModelfile.ANSI);
 				// Starts with a newline that the final Trim removes, so an empty result stays an
 				// empty string.
 				string local_message = '\n' + "";

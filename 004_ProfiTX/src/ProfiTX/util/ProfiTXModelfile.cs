@@ -51,9 +51,10 @@ namespace ProfiTX.util
         public string[] timername = new string[TIMER_COUNT];
 
         /// <summary>
-        /// The transmitter stores its texts as ANSI (code page 1252), one byte a character.
+        /// The transmitter and its update packages store texts as ANSI (code page 1252), one byte
+        /// a character.
         /// </summary>
-        private static readonly Encoding ANSI = ansiEncoding();
+        internal static readonly Encoding ANSI = ansiEncoding();
         private string filename;
         private byte[] modelData;
         private int offsetCRC;
