@@ -175,97 +175,15 @@ namespace ProfiTX.util
 
             // copy german audio
             if (copyAudioGerman == true)
-            {
-                int startProgress = getProgress();
-
-                setAction("FIRMWAREUPDATE_ACTION_COPY_GERMAN");
-
-                origin = Path.Combine(diskPath, "DE");
-                target = Path.Combine(profiPath, "AUDIO", "DE");
-
-                DirectoryCopy dc = new DirectoryCopy(origin, target, true);
-
-                dc.fileExtensionOK.Add(".wav");
-                dc.fileExtensionOK.Add(".ndx");
-
-                int fileCountAll = dc.getFileCount();
-                int fileCount = 0;
-
-                // Runs once per copied file. The running value is startProgress plus that
-                // language's share, scaled by files done over total files.
-                dc.FileCopied += delegate(object obj, EventArgs args)
-                {
-                    fileCount++;
-                    setProgress(startProgress + (int)(((double)fileCount / (double)fileCountAll) * progressAll));
-                    setAction("FIRMWAREUPDATE_ACTION_COPY_GERMAN", " (" + fileCount + "/" + fileCountAll + ")");
-                };
-
-                dc.copy();
-
-                // Snaps to the end of this language's share in case no FileCopied events
-                // fired.
-                setProgress(startProgress + progressAll);
-            }
+                copyAudio("DE", "GERMAN", progressAll);
 
             // copy english audio
             if (copyAudioEnglish == true)
-            {
-                int startProgress = getProgress();
-
-                setAction("FIRMWAREUPDATE_ACTION_COPY_ENGLISH");
-
-                origin = Path.Combine(diskPath, "EN");
-                target = Path.Combine(profiPath, "AUDIO", "EN");
-
-                DirectoryCopy dc = new DirectoryCopy(origin, target, true);
-
-                dc.fileExtensionOK.Add(".wav");
-                dc.fileExtensionOK.Add(".ndx");
-
-                int fileCountAll = dc.getFileCount();
-                int fileCount = 0;
-
-                dc.FileCopied += delegate(object obj, EventArgs args)
-                {
-                    fileCount++;
-                    setProgress(startProgress + (int)(((double)fileCount / (double)fileCountAll) * progressAll));
-                    setAction("FIRMWAREUPDATE_ACTION_COPY_ENGLISH", " (" + fileCount + "/" + fileCountAll + ")");
-                };
-
-                dc.copy();
-
-                setProgress(startProgress + progressAll);
-            }
+                copyAudio("EN", "ENGLISH", progressAll);
 
             // copy french audio
             if (copyAudioFrench == true)
-            {
-                int startProgress = getProgress();
-
-                setAction("FIRMWAREUPDATE_ACTION_COPY_FRENCH");
-
-                origin = Path.Combine(diskPath, "FR");
-                target = Path.Combine(profiPath, "AUDIO", "FR");
-
-                DirectoryCopy dc = new DirectoryCopy(origin, target, true);
-
-                dc.fileExtensionOK.Add(".wav");
-                dc.fileExtensionOK.Add(".ndx");
-
-                int fileCountAll = dc.getFileCount();
-                int fileCount = 0;
-
-                dc.FileCopied += delegate(object obj, EventArgs args)
-                {
-                    fileCount++;
-                    setProgress(startProgress + (int)(((double)fileCount / (double)fileCountAll) * progressAll));
-                    setAction("FIRMWAREUPDATE_ACTION_COPY_FRENCH", " (" + fileCount + "/" + fileCountAll + ")");
-                };
-
-                dc.copy();
-
-                setProgress(startProgress + progressAll);
-            }
+                copyAudio("FR", "FRENCH", progressAll);
 
             // PROFI-TX to user screen
             if(File.Exists(Path.Combine(profiPath, "Device.ini")) == true)
@@ -275,6 +193,43 @@ namespace ProfiTX.util
 
             setProgress(100);
             setAction("FIRMWAREUPDATE_SUCCESS");
+        }
+
+        /// <summary>
+        /// Copies the package's announcements for language (its .wav and .ndx files) to
+        /// AUDIO\<language>; name is the language in the action keys.
+        /// </summary>
+        private void copyAudio(string language, string name, int progressAll)
+        {
+            int startProgress = getProgress();
+
+            setAction("FIRMWAREUPDATE_ACTION_COPY_" + name);
+
+            string origin = Path.Combine(diskPath, language);
+            string target = Path.Combine(profiPath, "AUDIO", language);
+
+            DirectoryCopy dc = new DirectoryCopy(origin, target, true);
+
+            dc.fileExtensionOK.Add(".wav");
+            dc.fileExtensionOK.Add(".ndx");
+
+            int fileCountAll = dc.getFileCount();
+            int fileCount = 0;
+
+            // Runs once per copied file. The running value is startProgress plus that
+            // language's share, scaled by files done over total files.
+            dc.FileCopied += delegate(object obj, EventArgs args)
+            {
+                fileCount++;
+                setProgress(startProgress + (int)(((double)fileCount / (double)fileCountAll) * progressAll));
+                setAction("FIRMWAREUPDATE_ACTION_COPY_" + name, " (" + fileCount + "/" + fileCountAll + ")");
+            };
+
+            dc.copy();
+
+            // Snaps to the end of this language's share in case no FileCopied events
+            // fired.
+            setProgress(startProgress + progressAll);
         }
 
         /// <summary>

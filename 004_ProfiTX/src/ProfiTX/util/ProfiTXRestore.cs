@@ -160,155 +160,74 @@ namespace ProfiTX.util
                 oneStepPercent = 50 / count;
             }
             if (copyAudioGerman)
-            {
-                // Progress is measured from this language's starting value, which keeps each
-                // language within its own share.
-                int oldProgress = getProgress();
-                int countGerman = 0;
-                setAction("IMPORT_ACTION_DELETE_GERMAN");
-                string destDirectoryGerman = Path.Combine(rootDrive, "AUDIO", "DE");
-                if (Directory.Exists(destDirectoryGerman))
-                    Directory.Delete(destDirectoryGerman, true);
-                Directory.CreateDirectory(destDirectoryGerman);
-                setAction("IMPORT_ACTION_COPY_GERMAN");
-                ZipInputStream zg;
-                zg = new ZipInputStream(File.OpenRead(backupFileName));
-                ZipEntry entryg;
-                while ((entryg = zg.GetNextEntry()) != null)
-                {
-                    if (entryg.IsFile)
-                    {
-                        string filename = entryg.Name.Replace('\\', '/').ToUpper();
-                        if (filename.StartsWith("AUDIO/DE"))
-                        {
-                            int size = (int)zg.Length;
-                            string destFilename = resolveDestination(rootDrive, entryg.Name.Replace('\\', '/'));
-                            if (destFilename == null)
-                            {
-                                continue;
-                            }
-                            MemoryStream dest = new MemoryStream();
-                            zg.CopyTo(dest);
-                            dest.Flush();
-                            Directory.CreateDirectory(Path.GetDirectoryName(destFilename));
-                            byte[] data = dest.GetBuffer();
-                            if (data.Length > size)
-                            {
-                                data = data.Take(size).ToArray();
-                            }
-                            this.writeAudioFile(destFilename, data);
-                            dest.Close();
-                            countGerman++;
-                            // Scales the fraction of files copied so far into this language's
-                            // share. For example, after 5 of 20 files with a share of 25, the
-                            // progress becomes oldProgress + 6.
-                            setProgress(oldProgress + (int)((double)countGerman / (double)containsGerman * (double)oneStepPercent));
-                            setAction("IMPORT_ACTION_COPY_GERMAN", " (" + countGerman + "/" + containsGerman + ")");
-                        }
-                    }
-                }
-                zg.Close();
-                // Snaps to the exact end of this share, so later languages start from a
-                // consistent value even when entries were skipped.
-                setProgress(oldProgress + oneStepPercent);
-            }
+                restoreAudio("DE", "GERMAN", containsGerman, oneStepPercent);
             if (copyAudioEnglish)
-            {
-                int oldProgress = getProgress();
-                int countEnglish = 0;
-                setAction("IMPORT_ACTION_DELETE_ENGLISH");
-                string destDirectoryEnglish = Path.Combine(rootDrive, "AUDIO", "EN");
-                if (Directory.Exists(destDirectoryEnglish))
-                    Directory.Delete(destDirectoryEnglish, true);
-                Directory.CreateDirectory(destDirectoryEnglish);
-                setAction("IMPORT_ACTION_COPY_ENGLISH");
-                ZipInputStream ze;
-                ze = new ZipInputStream(File.OpenRead(backupFileName));
-                ZipEntry entrye;
-                while ((entrye = ze.GetNextEntry()) != null)
-                {
-                    if (entrye.IsFile)
-                    {
-                        string filename = entrye.Name.Replace('\\', '/').ToUpper();
-                        if (filename.StartsWith("AUDIO/EN"))
-                        {
-                            int size = (int)ze.Length;
-                            string destFilename = resolveDestination(rootDrive, entrye.Name.Replace('\\', '/'));
-                            if (destFilename == null)
-                            {
-                                continue;
-                            }
-                            MemoryStream dest = new MemoryStream();
-                            ze.CopyTo(dest);
-                            dest.Flush();
-                            Directory.CreateDirectory(Path.GetDirectoryName(destFilename));
-                            byte[] data = dest.GetBuffer();
-                            if (data.Length > size)
-                            {
-                                data = data.Take(size).ToArray();
-                            }
-                            this.writeAudioFile(destFilename, data);
-                            dest.Close();
-                            countEnglish++;
-                            setProgress(oldProgress + (int)((double)countEnglish / (double)containsEnglish * (double)oneStepPercent));
-                            setAction("IMPORT_ACTION_COPY_ENGLISH", " (" + countEnglish + "/" + containsEnglish + ")");
-                        }
-                    }
-                }
-                ze.Close();
-                setProgress(oldProgress + oneStepPercent);
-            }
+                restoreAudio("EN", "ENGLISH", containsEnglish, oneStepPercent);
             if (copyAudioFrench)
-            {
-                int oldProgress = getProgress();
-                int countFrench = 0;
-                setAction("IMPORT_ACTION_DELETE_FRENCH");
-                string destDirectoryFrench = Path.Combine(rootDrive, "AUDIO", "FR");
-                if (Directory.Exists(destDirectoryFrench))
-                    Directory.Delete(destDirectoryFrench, true);
-                Directory.CreateDirectory(destDirectoryFrench);
-                setAction("IMPORT_ACTION_COPY_FRENCH");
-                ZipInputStream zf;
-                zf = new ZipInputStream(File.OpenRead(backupFileName));
-                ZipEntry entryf;
-                while ((entryf = zf.GetNextEntry()) != null)
-                {
-                    if (entryf.IsFile)
-                    {
-                        string filename = entryf.Name.Replace('\\', '/').ToUpper();
-                        if (filename.StartsWith("AUDIO/FR"))
-                        {
-                            int size = (int)zf.Length;
-                            string destFilename = resolveDestination(rootDrive, entryf.Name.Replace('\\', '/'));
-                            if (destFilename == null)
-                            {
-                                continue;
-                            }
-                            MemoryStream dest = new MemoryStream();
-                            zf.CopyTo(dest);
-                            dest.Flush();
-                            Directory.CreateDirectory(Path.GetDirectoryName(destFilename));
-                            byte[] data = dest.GetBuffer();
-                            if (data.Length > size)
-                            {
-                                data = data.Take(size).ToArray();
-                            }
-                            this.writeAudioFile(destFilename, data);
-                            dest.Close();
-                            countFrench++;
-                            setProgress(oldProgress + (int)((double)countFrench / (double)containsFrench * (double)oneStepPercent));
-                            setAction("IMPORT_ACTION_COPY_FRENCH", " (" + countFrench + "/" + containsFrench + ")");
-                        }
-                    }
-                }
-                zf.Close();
-                setProgress(oldProgress + oneStepPercent);
-            }
+                restoreAudio("FR", "FRENCH", containsFrench, oneStepPercent);
 
             setProgress(100);
             setAction("IMPORT_SUCCESS");
         }
 
+
+        /// <summary>
+        /// Replaces AUDIO\<language> by the archive's entries for it; name is the language in the
+        /// action keys, contained its file count from scan.
+        /// </summary>
+        private void restoreAudio(string language, string name, int contained, int oneStepPercent)
+        {
+            // Progress is measured from this language's starting value, which keeps each
+            // language within its own share.
+            int oldProgress = getProgress();
+            int count = 0;
+            setAction("IMPORT_ACTION_DELETE_" + name);
+            string destDirectory = Path.Combine(rootDrive, "AUDIO", language);
+            if (Directory.Exists(destDirectory))
+                Directory.Delete(destDirectory, true);
+            Directory.CreateDirectory(destDirectory);
+            setAction("IMPORT_ACTION_COPY_" + name);
+            ZipInputStream z;
+            z = new ZipInputStream(File.OpenRead(backupFileName));
+            ZipEntry entry;
+            while ((entry = z.GetNextEntry()) != null)
+            {
+                if (entry.IsFile)
+                {
+                    string filename = entry.Name.Replace('\\', '/').ToUpper();
+                    if (filename.StartsWith("AUDIO/" + language))
+                    {
+                        int size = (int)z.Length;
+                        string destFilename = resolveDestination(rootDrive, entry.Name.Replace('\\', '/'));
+                        if (destFilename == null)
+                        {
+                            continue;
+                        }
+                        MemoryStream dest = new MemoryStream();
+                        z.CopyTo(dest);
+                        dest.Flush();
+                        Directory.CreateDirectory(Path.GetDirectoryName(destFilename));
+                        byte[] data = dest.GetBuffer();
+                        if (data.Length > size)
+                        {
+                            data = data.Take(size).ToArray();
+                        }
+                        this.writeAudioFile(destFilename, data);
+                        dest.Close();
+                        count++;
+                        // Scales the fraction of files copied so far into this language's
+                        // share. For example, after 5 of 20 files with a share of 25, the
+                        // progress becomes oldProgress + 6.
+                        setProgress(oldProgress + (int)((double)count / (double)contained * (double)oneStepPercent));
+                        setAction("IMPORT_ACTION_COPY_" + name, " (" + count + "/" + contained + ")");
+                    }
+                }
+            }
+            z.Close();
+            // Snaps to the exact end of this share, so later languages start from a
+            // consistent value even when entries were skipped.
+            setProgress(oldProgress + oneStepPercent);
+        }
 
         /// <summary>
         /// Writes only .WAV and .NDX files. Other names are silently ignored. If the first write
