@@ -197,7 +197,7 @@ namespace ProfiTX.util
 
         /// <summary>
         /// Copies the package's announcements for language (its .wav and .ndx files) to
-        /// AUDIO\<language>; name is the language in the action keys.
+        /// its folder under AUDIO; name is the language in the action keys.
         /// </summary>
         private void copyAudio(string language, string name, int progressAll)
         {

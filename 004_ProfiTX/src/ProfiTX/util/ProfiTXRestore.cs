@@ -172,8 +172,8 @@ namespace ProfiTX.util
 
 
         /// <summary>
-        /// Replaces AUDIO\<language> by the archive's entries for it; name is the language in the
-        /// action keys, contained its file count from scan.
+        /// Replaces the language's folder under AUDIO by the archive's entries for it; name is
+        /// the language in the action keys, contained its file count from scan.
         /// </summary>
         private void restoreAudio(string language, string name, int contained, int oneStepPercent)
         {
