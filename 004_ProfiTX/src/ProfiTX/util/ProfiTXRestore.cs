@@ -170,7 +170,6 @@ namespace ProfiTX.util
             setAction("IMPORT_SUCCESS");
         }
 
-
         /// <summary>
         /// Replaces the language's folder under AUDIO by the archive's entries for it; name is
         /// the language in the action keys, contained its file count from scan.
