@@ -569,7 +569,7 @@ namespace WelsaRio
 				// Reset before starting so that, while the legacy program runs, repeated
 				// DEVICE_FOUND events are held back by the check in onSearchEvent.
 				noDeviceFound=0;
-				string fileName=Path.Combine(@"Legacy\",li.programPath);
+				string fileName=Path.Combine(launcherData["app_dir"],@"Legacy\",li.programPath);
 				string commandLine=Path.GetFileName(fileName);
 				string workingDirectory=Path.GetDirectoryName(fileName);
 				string locale=launcherData["locale"];
@@ -1171,9 +1171,9 @@ namespace WelsaRio
 			try
 			{
 				string pathToLaunch=Path.Combine(launcherData["app_dir"],args.menuitem);
-				// The path is quoted so file names with spaces reach the shell as one argument;
-				// any failure is reported with a hint window.
-				System.Diagnostics.Process.Start("\""+pathToLaunch+"\"");
+				// The shell opens the document with its registered program; any failure is
+				// reported with a hint window.
+				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pathToLaunch){UseShellExecute=true});
 			}
 			catch(Exception){
 				//show hint that there is something wrong

@@ -57,26 +57,10 @@ namespace Legacy
                     string windowname = "ROYALpro DataManager";
                     string executablePath = System.IO.Path.Combine(launcher.getData()["app_dir"], "legacy\\royalpro");
 
-                    int comPortNumber = 1;
-                    // Without a "com_port" entry, port 1 is written to the registry.
-                    if (launcher.getData().ContainsKey("com_port")) {
-                        string comPortString = launcher.getData()["com_port"];
-                        // TrimStart removes any run of leading C, O or M characters in any order,
-                        // so "com3" and "COM3" both become "3".
-                        comPortString = comPortString.ToUpper().TrimStart(new char[] { 'C', 'O', 'M' });
-                        // A value that is not a whole number throws here. The catch below then
-                        // swallows it, handle returns null, and nothing is started.
-                        comPortNumber = Convert.ToInt16(comPortString);
-                    }
-
-                    string locale = launcher.getData()["locale"];
-                    // Only "deutsch" and "english" are passed on; any other locale, including
-                    // "french", falls back to English, giving "english.ln".
-                    if (locale != "deutsch" && locale != "english")
-                    {
-                        locale = "english";
-                    }
-                    string languageString = locale + ".ln";
+                    // A port that is no number throws; the catch below then swallows it, handle
+                    // returns null, and nothing is started.
+                    int comPortNumber = LegacyProgramStarter.getComPortNumber(launcher.getData());
+                    string languageString = LegacyProgramStarter.getLanguageFile(launcher.getData()["locale"]);
 
                     LegacyProgramStarter program = new LegacyProgramStarter(executableName, executablePath, comPortNumber, languageString);
                     program.exitEvent += new EventHandler<LegacyProgramStarter.LegacyProgramStarterEventArgs>(onLegacyProgramExit);

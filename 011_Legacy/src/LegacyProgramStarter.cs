@@ -24,6 +24,37 @@ namespace Legacy
         public event EventHandler<LegacyProgramStarterEventArgs> exitEvent;
 
         /// <summary>
+        /// The COM port number for the program, from the host's "com_port" entry.
+        /// </summary>
+        public static int getComPortNumber(System.Collections.Generic.Dictionary<string, string> data)
+        {
+            int comPortNumber = 1;
+            // Without a "com_port" entry, port 1 is written to the registry.
+            if (data.ContainsKey("com_port")) {
+                string comPortString = data["com_port"];
+                // TrimStart removes any run of leading C, O or M characters in any order,
+                // so "com3" and "COM3" both become "3".
+                comPortString = comPortString.ToUpper().TrimStart(new char[] { 'C', 'O', 'M' });
+                // A value that is not a whole number throws here.
+                comPortNumber = Convert.ToInt16(comPortString);
+            }
+            return comPortNumber;
+        }
+
+        /// <summary>
+        /// The language file for the host's locale: only "deutsch" and "english" are passed on; any
+        /// other locale, including "french", falls back to English, giving "english.ln".
+        /// </summary>
+        public static string getLanguageFile(string locale)
+        {
+            if (locale != "deutsch" && locale != "english")
+            {
+                locale = "english";
+            }
+            return locale + ".ln";
+        }
+
+        /// <summary>
         /// The registry values are written here, before start, so the program finds the current
         /// language and port when it launches. Each construction overwrites the previous values.
         /// </summary>

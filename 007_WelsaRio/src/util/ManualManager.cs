@@ -21,7 +21,9 @@ namespace WelsaRio.util
         /// </summary>
         public static void load(string file, string lang) {
             if (File.Exists(file)) {
-                string[] lines = File.ReadAllLines(file, System.Text.Encoding.Default);
+                // manual.ini is ANSI (Windows-1252) text.
+                System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+                string[] lines = File.ReadAllLines(file, System.Text.Encoding.GetEncoding(1252));
                 bool ignore = true;
                 list.Clear();
                 foreach(string l in lines) {

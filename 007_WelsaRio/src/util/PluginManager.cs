@@ -31,8 +31,14 @@ namespace WelsaRio.util
                 foreach (Assembly assembly in assemblies){
                     if (assembly != null) {
                         // GetTypes throws ReflectionTypeLoadException if a type's dependency
-                        // cannot be resolved.
-                        Type[] types = assembly.GetTypes();
+                        // cannot be resolved; the types that did load are still searched.
+                        Type[] types;
+                        try {
+                            types = assembly.GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException e) {
+                            types = Array.FindAll(e.Types, t => t != null);
+                        }
 
                         foreach (Type type in types) {
                             // Each matching type needs a public parameterless constructor for

@@ -1,0 +1,49 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using OnlineUpdate.onlineupdate;
+using WelsaRio.util;
+using Xunit;
+
+namespace Tests.WelsaRio
+{
+    public class AppFolderTests
+    {
+        [Fact]
+        public void PluginManagersSearchEveryAssemblyOfTheAppFolder()
+        {
+            // WelsaRio.dll and the plug-ins need WPF, which is missing here: the types that cannot
+            // load are skipped (the plug-in classes among them) and the search goes on.
+            Assert.Empty(PluginManager.loadPlugins(AppFolder.Path));
+            Assert.Empty(ToolPluginManager.loadPlugins(AppFolder.Path));
+        }
+
+        [Fact]
+        public void EveryAssemblyOfTheAppFolderIsListedForLoadingByName()
+        {
+            // The managers load each DLL of the app folder by its name, which .NET resolves only
+            // from WelsaRio.deps.json (there through a project reference of WelsaRio.csproj).
+            string deps = File.ReadAllText(Path.Combine(AppFolder.Path, "WelsaRio.deps.json"));
+            foreach (string dll in Directory.GetFiles(AppFolder.Path, "*.dll"))
+                Assert.Matches("[\"/]" + Regex.Escape(Path.GetFileName(dll)) + "\"", deps);
+        }
+
+        [Fact]
+        public void ManualManagerReadsTheLocaleSectionOfTheAnsiManualList()
+        {
+            ManualManager.load(AppFolder.File(@"manual\manual.ini"), "deutsch");
+            ManualManager.Item[] items = ManualManager.getList().ToArray();
+            Assert.Equal(2, items.Length);
+            Assert.IsType<ManualManager.SeparatorItem>(items[0]);
+            ManualManager.ManualItem manual = Assert.IsType<ManualManager.ManualItem>(items[1]);
+            Assert.Equal("Bedienungsanleitung für WelsaRio", manual.text);
+            Assert.True(File.Exists(AppFolder.File(manual.manualFile)), manual.manualFile);
+        }
+
+        [Fact]
+        public void ShippedNewsAreFoundAsInstalledNews()
+        {
+            Assert.Equal(202612010800L, new NewsManager(AppFolder.Path).getLatestInstalled());
+        }
+    }
+}
