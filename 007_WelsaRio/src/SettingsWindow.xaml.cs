@@ -103,6 +103,8 @@ namespace WelsaRio
                     string programDir = Path.GetFullPath(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
                     UpdateManager updater = new UpdateManager(programDir);
                     TesterSettingsWindow dlg = new TesterSettingsWindow();
+                    // The tester dialog's captions come from the same language dictionary.
+                    dlg.Resources.MergedDictionaries.Add(this.Resources.MergedDictionaries[0]);
                     dlg.Owner = this.Owner;
                     dlg.FeedName = updater.getFeedName();
                     dlg.ShowDialog();

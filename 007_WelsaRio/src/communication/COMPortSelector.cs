@@ -176,7 +176,7 @@ namespace WelsaRio.communication
 						adding = true;
 						this.Items.Clear();
 						text = text.Substring(0, text.IndexOf('('));
-						comport = text;
+						comport = text.Trim();
 						this.Items.Add(text.Trim());
 						this.SelectedIndex = 0;
 						adding = false;
