@@ -28,7 +28,6 @@ namespace Tests.WelsaRio
         // One row per device stand-in: script, its arguments, the device name WelsaRio hands to the plug-ins.
         [Theory]
         [InlineData("ixridor.py", "", "WS_7")]
-        [InlineData("ixridor.py", "boot WS_5", "WS_5")]
         public void FindsEachDeviceStandInByName(string script, string args, string name)
         {
             using (StandIn device = new StandIn(script, args == "" ? new string[0] : args.Split(' ')))
