@@ -28,6 +28,9 @@ namespace Tests.WelsaRio
         // One row per device stand-in: script, its arguments, the device name WelsaRio hands to the plug-ins.
         [Theory]
         [InlineData("ixridor.py", "", "WS_7")]
+        [InlineData("currentsensor.py", "current", "SNPS AV2.1")]
+        [InlineData("currentsensor.py", "cell", "SNCS AV2.1")]
+        [InlineData("speedsensor.py", "", "SNAS AV2.1")]
         public void FindsEachDeviceStandInByName(string script, string args, string name)
         {
             using (StandIn device = new StandIn(script, args == "" ? new string[0] : args.Split(' ')))
