@@ -1,3 +1,4 @@
+using MSBExpert.communication;
 using MSBExpert.component;
 using MSBExpert.util;
 using System;
@@ -39,6 +40,7 @@ namespace MSBExpert.pages.setup
         {
             double gearCalculation = ((double)gearCalculator.getZahnrad() / (double)gearCalculator.getRitzel()) * 100.0;
             rpmGear.setValue((int)gearCalculation);
+            Device.getInstance().setConfigValue(rpmGear.CommunicationName, rpmGear.getValue());
 
             if ((int)gearCalculation > 2500)
             {
