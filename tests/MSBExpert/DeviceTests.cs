@@ -128,6 +128,26 @@ namespace Tests.MSBExpert
         }
 
         [Fact]
+        public void MessageLayoutMatchesTheSettingsRecord()
+        {
+            // The inputs take their ranges from res/messages.xml by field name.
+            MessageFactory.getInstance().load(File.ReadAllText(Path.Combine(StandIn.RepoRoot, "012_MSBExpert", "res", "messages.xml")));
+            MessageFactory.Message message = MessageFactory.getInstance().getMessage("SetupMessage");
+            MessageFactory.dispose();
+
+            Assert.Equal(SetupMessage.getSize(), message.getFieldOffset(null));
+            var defaults = ConfigurationDefaultValues.getDefaults();
+            Assert.Equal(defaults.Count, message.fields.Count);
+            foreach (MessageFactory.Field field in message.fields)
+            {
+                var record = new SetupMessage();
+                Assert.True(global::MSBExpert.util.ReflectionHelper.setAttribute(field.name, 0xAB, record));
+                Assert.Equal(0xAB, record.getBuffer()[message.getFieldOffset(field.name)]);
+                Assert.InRange(defaults[field.name], field.getMinValue(), field.getMaxValue());
+            }
+        }
+
+        [Fact]
         public void SilentControllerClosesTheConnection()
         {
             // A pseudo-terminal nobody answers on: the controller has gone quiet.
