@@ -69,25 +69,8 @@ namespace Ixridor_Dispatcher
                             if (message.messageID == BootloaderVersionMessage.GETVERSION)
                             {
                                 BootloaderVersionMessage versionMessage = new BootloaderVersionMessage(message.data);
-                                String firmwareType = "ixridor";
-
-                                // Option byte 7 selects the firmware type directory. An unknown id
-                                // falls back to "ixridor".
-                                foreach (IxridorFirmwareTypes.Item item in IxridorFirmwareTypes.getList())
-                                {
-                                    if (versionMessage.options[7] == item.id)
-                                    {
-                                        firmwareType = item.path;
-                                        break;
-                                    }
-                                }
-
-                                // The handler assembly is looked up at
-                                // app_dir/type/major.minor.patch/type.dll, for example
-                                // app_dir/ixridor/1.2.0/ixridor.dll.
-                                String versionName = versionMessage.major + "." + versionMessage.minor + "." + versionMessage.patch;
-
-                                String assemblyFile = Path.Combine(Path.Combine(Path.Combine(settings["app_dir"], firmwareType), versionName), firmwareType + ".dll");
+                                String versionName;
+                                String assemblyFile = VersionHelper.getAssemblyFile(settings["app_dir"], versionMessage, out versionName);
                                 if (!File.Exists(assemblyFile))
                                 {
                                     //if the file does not exist make a window with expleining to update the firmware

@@ -12,7 +12,8 @@ in application mode. Everything else goes to the mode module that runs now:
   ixridor_136.py    application firmware 1.3.6
 Each module has a class Mode(device) with handle(msg_id, payload) returning a list of
 (id, payload) answers, one (id, payload) answer, or None for silence. A module switches modes
-with device.start_bootloader() or device.start_application(version).
+with device.start_bootloader() or device.start_application(version); a version without a module
+answers only GETDEVICEMODE and START_BOOTLOADER.
 """
 import importlib
 import os
@@ -47,12 +48,16 @@ class Ixridor(StandIn):
         self.buffer = b""
         self.modes = {}
         self.version = mode if mode != "boot" else "1.3.6"
+        self.firmware_type = 0  # options byte 7 of the version reply
         self.bootloader = mode == "boot"
 
     def mode(self):
         key = "boot" if self.bootloader else self.version.replace(".", "")
         if key not in self.modes:
-            self.modes[key] = importlib.import_module("ixridor_" + key).Mode(self)
+            try:
+                self.modes[key] = importlib.import_module("ixridor_" + key).Mode(self)
+            except ModuleNotFoundError:
+                self.modes[key] = None  # an application this stand-in has no module for is silent
         return self.modes[key]
 
     def start_bootloader(self):
@@ -94,7 +99,8 @@ class Ixridor(StandIn):
         if msg_id == START_BOOTLOADER and not self.bootloader:
             self.start_bootloader()
             return []
-        result = self.mode().handle(msg_id, payload)
+        mode = self.mode()
+        result = mode.handle(msg_id, payload) if mode else None
         if result is None:
             return []
         return result if isinstance(result, list) else [result]

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Ixridor_Dispatcher.Communication.messages;
 
 namespace Ixridor_Dispatcher.util
@@ -156,6 +158,33 @@ namespace Ixridor_Dispatcher.util
                 if (ev1 < ev2) return -1;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The plug-in for the version reply: app_dir/type/major.minor.patch/type.dll.
+        /// </summary>
+        internal static String getAssemblyFile(String appDir, BootloaderVersionMessage versionMessage, out String versionName)
+        {
+            String firmwareType = "ixridor";
+
+            // Option byte 7 selects the firmware type directory. An unknown id
+            // falls back to "ixridor".
+            foreach (IxridorFirmwareTypes.Item item in IxridorFirmwareTypes.getList())
+            {
+                if (versionMessage.options[7] == item.id)
+                {
+                    firmwareType = item.path;
+                    break;
+                }
+            }
+
+            // The handler assembly is looked up at
+            // app_dir/type/major.minor.patch/type.dll, for example
+            // app_dir/ixridor/1.2.0/ixridor.dll.
+            versionName = versionMessage.major + "." + versionMessage.minor + "." + versionMessage.patch;
+
+            String assemblyFile = Path.Combine(Path.Combine(Path.Combine(appDir, firmwareType), versionName), firmwareType + ".dll");
+            return assemblyFile;
         }
     }
 }
