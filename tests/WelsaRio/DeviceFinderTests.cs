@@ -31,6 +31,7 @@ namespace Tests.WelsaRio
         [InlineData("currentsensor.py", "current", "SNPS AV2.1")]
         [InlineData("currentsensor.py", "cell", "SNCS AV2.1")]
         [InlineData("speedsensor.py", "", "SNAS AV2.1")]
+        [InlineData("msbexpert.py", "", "ERSC")]
         public void FindsEachDeviceStandInByName(string script, string args, string name)
         {
             using (StandIn device = new StandIn(script, args == "" ? new string[0] : args.Split(' ')))
