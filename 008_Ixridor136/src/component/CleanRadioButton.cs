@@ -86,9 +86,15 @@ namespace Ixridor_1_3_6.component
             {
                 Checked(this, EventArgs.Empty);
             }
+            // Click is the user's press only; setting IsChecked in code calls this with no sender.
+            if (sender != null && Click != null)
+            {
+                Click(this, EventArgs.Empty);
+            }
         }
 
         public event EventHandler Checked;
+        public event EventHandler Click;
 
     }
 }

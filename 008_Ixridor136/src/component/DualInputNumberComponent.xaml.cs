@@ -10,6 +10,9 @@ namespace Ixridor_1_3_6.component
 {
     public partial class DualInputNumberComponent
     {
+        private string communicationName1;
+        private string communicationName2;
+
         public DualInputNumberComponent()
         {
             InitializeComponent();

@@ -75,7 +75,7 @@ namespace Ixridor_1_3_6.component
         {
             if ((this.communicationName != null) && (this.communicationName != ""))
             {
-                ConfigurationDefaultValues defaults = ConfigurationDefaultValues.getDefaults();
+                ConfigurationValues defaults = ConfigurationDefaultValues.getDefaults();
                 long defaultVal = defaults[this.communicationName];
                 // The default is reduced to the single bit this switch controls, giving 0 or 1,
                 // which also selects the "_0"/"_1" text resource.

@@ -107,7 +107,7 @@ namespace Ixridor_1_3_6.component
                 // before CommunicationName set it.
                 value.MinValue = (int)minValue;
                 value.MaxValue = (int)maxValue;
-                ConfigurationDefaultValues defaults = ConfigurationDefaultValues.getDefaults();
+                ConfigurationValues defaults = ConfigurationDefaultValues.getDefaults();
                 long defaultVal = defaults[this.communicationName];
 
                 // Servo values are stored at double resolution, so the tooltip halves them; for

@@ -78,7 +78,7 @@ namespace Ixridor_1_3_6.component
         {
             if ((this.communicationName != null) && (this.communicationName != ""))
             {
-                ConfigurationDefaultValues defaults = ConfigurationDefaultValues.getDefaults();
+                ConfigurationValues defaults = ConfigurationDefaultValues.getDefaults();
                 long defaultVal = defaults[this.communicationName];
 
                 string name = this.communicationName;

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Ixridor_1_3_6.communication.messages;
-using Ixridor_1_3_6.communication.serial;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
-using Ixridor_1_3_6.gui.util;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 

@@ -77,7 +77,7 @@ namespace Ixridor_1_3_6.util
             int startField = 100;
 
             //titleheader
-            XFont titleHeaderFont = new XFont("Verdana", 20, XFontStyle.BoldItalic);
+            XFont titleHeaderFont = new XFont("Verdana", 20, XFontStyleEx.BoldItalic);
             gfx.DrawString(dict["PDF_HEADER"] as string, titleHeaderFont, XBrushes.Black, new XRect(0, startField, page.Width, 30), XStringFormats.Center);
 
             //deviceinfo background
@@ -87,7 +87,7 @@ namespace Ixridor_1_3_6.util
             gfx.DrawRectangle(gray, 70, startField + 60, 480, 80);
 
             //deviceinfo header
-            XFont infoFont = new XFont("Verdana", 11, XFontStyle.Bold);
+            XFont infoFont = new XFont("Verdana", 11, XFontStyleEx.Bold);
             gfx.DrawString(dict["INFOEASY_DEVICE_INFO"] as string, infoFont, XBrushes.Black, new XRect(80, startField + 70, page.Width, 30), XStringFormats.TopLeft);
 
             Table table = new Table();
@@ -117,7 +117,7 @@ namespace Ixridor_1_3_6.util
             {
                 modeltype = "/res/modeltype/vtail.png";
             }
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource(modeltype));
+            XImage img = fromBitmapSource(ResourceManager.getBitmapResource(modeltype));
             // The image is drawn at a quarter of its pixel size. For example, a 400x200 bitmap
             // takes up 100x50 points.
             gfx.DrawImage(img, 170, startField + 165, img.PixelWidth / 4, img.PixelHeight / 4);
@@ -244,7 +244,7 @@ namespace Ixridor_1_3_6.util
             // the report is still produced.
             try
             {
-                Process.Start(filename);
+                Process.Start(new ProcessStartInfo(filename) { UseShellExecute = true });
             }
             catch
             {
@@ -257,11 +257,11 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["RECEIVER_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_receiver.png"));
+            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_receiver.png"));
 
             // The page icon is drawn at 1/2.5 of its pixel size, at the left of the title. The
             // title starts at x=90 to leave room for it.
@@ -347,11 +347,11 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_FLAPS_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -425,11 +425,11 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_FLAPS_EXTENDED_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -479,10 +479,10 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_FLAPS_PHASE_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -567,7 +567,7 @@ namespace Ixridor_1_3_6.util
 
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             // The dictionary value is concatenated as an object, so it is converted with ToString
             // rather than cast.
             gfx.DrawString((dict["PDF_MODESETUP"] as string)+" - "+dict["MODE_AILERON"], modeHeaderFont, XBrushes.Black, new XRect(70, startField, 500, 30), XStringFormats.TopLeft);
@@ -615,7 +615,7 @@ namespace Ixridor_1_3_6.util
 
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString((dict["PDF_MODESETUP"] as string) + " - " + dict["MODE_ELEVATOR"], modeHeaderFont, XBrushes.Black, new XRect(70, startField, 500, 30), XStringFormats.TopLeft);
 
             Table4 table = new Table4();
@@ -660,7 +660,7 @@ namespace Ixridor_1_3_6.util
 
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString((dict["PDF_MODESETUP"] as string) + " - " + dict["MODE_RUDDER"], modeHeaderFont, XBrushes.Black, new XRect(70, startField, 500, 30), XStringFormats.TopLeft);
 
             Table4 table = new Table4();
@@ -697,10 +697,10 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["SENSOR_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_sensor.png"));
+            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_sensor.png"));
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
             
@@ -732,10 +732,10 @@ namespace Ixridor_1_3_6.util
             // of eleven rows per servo more room.
             int startField = 90;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_SERVO"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_servo.png"));
+            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_servo.png"));
 
             gfx.DrawImage(img, 70, startField-1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -830,13 +830,26 @@ namespace Ixridor_1_3_6.util
         /// Draws a rule at y=60 with the report title on the left, the file name in the middle and
         /// today's date on the right.
         /// </summary>
+        /// <summary>
+        /// PDFsharp reads images from streams: the bitmap is encoded as PNG first.
+        /// </summary>
+        private static XImage fromBitmapSource(System.Windows.Media.Imaging.BitmapSource bitmap)
+        {
+            MemoryStream stream = new MemoryStream();
+            System.Windows.Media.Imaging.PngBitmapEncoder encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
+            encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
+            encoder.Save(stream);
+            stream.Position = 0;
+            return XImage.FromStream(stream);
+        }
+
         private void printHeader(XGraphics gfx)
         {
             int startField = 60;
             XPen slate = new XPen(XColor.FromArgb(0, 0, 0));
             gfx.DrawLine(slate, 70, startField, 550, startField);
 
-            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_HEADER"] as string, modeHeaderFont, XBrushes.Black, new XRect(70, startField - 10, 200, 30), XStringFormats.TopLeft);
 
             // Drops the last four characters as the extension, so "setup.pdf" becomes "setup". The
@@ -863,7 +876,7 @@ namespace Ixridor_1_3_6.util
             XPen slate = new XPen(XColor.FromArgb(0, 0, 0));
             gfx.DrawLine(slate, 70, startField, 550, startField);
 
-            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyleEx.Bold);
             // Prints, for example, "Page 3/8" when pageCountAll is 8.
             string text = dict["PDF_PAGE"] as string + " " + pageCount + "/" + pageCountAll;
             gfx.DrawString(text, modeHeaderFont, XBrushes.Black, new XRect(510, startField+3, 200, 30), XStringFormats.TopLeft);
@@ -877,8 +890,8 @@ namespace Ixridor_1_3_6.util
             int distance = 20;
             int yreserve = 5;
 
-            XFont tablenames = new XFont("Verdana", 9, XFontStyle.Bold);
-            XFont rows = new XFont("Verdana", 9, XFontStyle.Regular);
+            XFont tablenames = new XFont("Verdana", 9, XFontStyleEx.Bold);
+            XFont rows = new XFont("Verdana", 9, XFontStyleEx.Regular);
 
             int leftwith = 0;
             // Row height comes from text that has both capitals and descenders, plus a 5-point
@@ -915,8 +928,8 @@ namespace Ixridor_1_3_6.util
             int distance = 20;
             int yreserve = 5;
 
-            XFont tablenames = new XFont("Verdana", 9, XFontStyle.Bold);
-            XFont rows = new XFont("Verdana", 9, XFontStyle.Regular);
+            XFont tablenames = new XFont("Verdana", 9, XFontStyleEx.Bold);
+            XFont rows = new XFont("Verdana", 9, XFontStyleEx.Regular);
 
             int leftwith = 0;
             // Same row height rule as the two-column table.

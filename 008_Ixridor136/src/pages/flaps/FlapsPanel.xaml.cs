@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Media.Media3D;
 using Ixridor_1_3_6.communication;
 using Ixridor_1_3_6.component;
-using Ixridor_1_3_6.pages.system;
 using System.Windows.Threading;
 using Ixridor_1_3_6.communication.messages;
 

@@ -11,7 +11,6 @@ using Ixridor_1_3_6.component;
 using System.IO.Ports;
 using Ixridor_1_3_6.util;
 using Ixridor_1_3_6.component;
-using Ixridor_1_3_6.input;
 
 namespace Ixridor_1_3_6.pages.flaps
 {

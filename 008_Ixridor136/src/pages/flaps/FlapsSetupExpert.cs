@@ -11,8 +11,6 @@ using Ixridor_1_3_6.component;
 using System.IO.Ports;
 using Ixridor_1_3_6.util;
 using Ixridor_1_3_6.component;
-using Ixridor_1_3_6.input;
-using Ixridor_1_3_6.usersettings;
 
 namespace Ixridor_1_3_6.pages.flaps
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Ixridor_1_3_6.system;
 using Ixridor_1_3_6.communication.messages;
 using Ixridor_1_3_6.communication;
 

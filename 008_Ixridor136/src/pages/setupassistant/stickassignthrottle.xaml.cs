@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.IO.Ports;
-using Ixridor_1_3_6.io;
 using Ixridor_1_3_6.communication;
 using Ixridor_1_3_6.component;
 using Ixridor_1_3_6.util;
