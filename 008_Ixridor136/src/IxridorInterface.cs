@@ -49,31 +49,7 @@ namespace Ixridor_1_3_6{
 			if(device.name.StartsWith("WS")){
 				IxridorDevice.getInstance().open(device.port);
 				
-				try{
-					IxridorDevice.getInstance().sendMessage(BootloaderDeviceModeMessage.GETDEVICEMODE, null);
-					Message modeAnswer = IxridorDevice.getInstance().readMessage(true);
-					// A missing answer or one with another message ID is not treated as bootloader
-					// mode; only an explicit mode of 0 rejects the unit.
-					if(modeAnswer != null && modeAnswer.messageID == BootloaderDeviceModeMessage.GETDEVICEMODE){
-						BootloaderDeviceModeMessage m = new BootloaderDeviceModeMessage(modeAnswer.data);
-						if(m.mode == 0){
-							throw new Exception("ixridor is in bootloader mode");
-						}
-					}
-				}catch(Exception){
-					return null;
-				}
-				
-				try{
-					Message mV = IxridorDevice.getInstance().sendMessageAndReceive(VersionMessage.GETVERSION, null);
-					VersionMessage m = new VersionMessage(mV.data);
-					// Only an exact major, minor and patch match with the plug-in's own version is
-					// accepted; any other firmware, a failed exchange or an unparsable answer
-					// makes the handler decline the device by returning null.
-					if(m.major != Version.VERSION_INFO_SOFTWARE_MAJOR || m.minor != Version.VERSION_INFO_SOFTWARE_MINOR || m.patch != Version.VERSION_INFO_SOFTWARE_PATCH){
-						throw new Exception("invalid version - no match");
-					}
-				}catch(Exception){
+				if(!Version.acceptsDevice()){
 					return null;
 				}
 				

@@ -99,7 +99,9 @@ namespace Ixridor_1_3_6.communication
 
         private IxridorDevice()
         {
-            
+            // Created first when the plug-in takes a device. Servo names and .wcf files are code
+            // page 1252, which .NET only has from this provider.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]

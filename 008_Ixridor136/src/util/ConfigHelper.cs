@@ -166,10 +166,9 @@ namespace Ixridor_1_3_6.util
             this.servoNames.version = ServoNamesMessage.VERSION;
             if (servoNamesAsText != null)
             {
-                // Split() with no arguments splits on any whitespace, so a name containing a space
-                // shifts every later name, and "\r\n" endings add empty entries. Fewer than 16
-                // parts throws here.
-                string[] names = servoNamesAsText.Split();
+                // One name per line, as saveToFile writes them; a name may hold spaces. Fewer than
+                // 16 lines throws here.
+                string[] names = servoNamesAsText.Split('\n');
                 for (int i = 0; i < 16; i++)
                 {
                     ReflectionHelper.ReflectionField rf = ReflectionHelper.getField("servoname" + (i + 1), this.servoNames);
