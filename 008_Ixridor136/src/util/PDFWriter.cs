@@ -15,7 +15,7 @@ namespace Ixridor_1_3_6.util
     {
         private Configuration config;
         private VersionMessage info;
-        private System.Windows.ResourceDictionary dict;
+        private System.Collections.IDictionary dict;
         /// <summary>
         /// printFooter increments this on every page, so page numbers follow the order in which
         /// pages are drawn.
@@ -40,13 +40,22 @@ namespace Ixridor_1_3_6.util
         /// </summary>
         public void write(string filename)
         {
+            write(filename, IxridorInterface.dict);
+        }
+
+        /// <summary>
+        /// The report with the texts of the given dictionary (the plug-in's ResourceDictionary).
+        /// </summary>
+        public void write(string filename, System.Collections.IDictionary dict)
+        {
             //init vars            
             this.filename = filename;
             // The print methods all read these fields, so they must be set before any page is
             // drawn.
             this.config = IxridorDevice.getInstance().systemConfig;
             this.info = IxridorDevice.getInstance().versionInfo;
-            this.dict = IxridorInterface.dict;
+            this.dict = dict;
+            PDFFontResolver.register();
 
             //get the size of pages
             if (VersionHelper.getDeviceServoCount(info) > 8)
@@ -117,7 +126,7 @@ namespace Ixridor_1_3_6.util
             {
                 modeltype = "/res/modeltype/vtail.png";
             }
-            XImage img = fromBitmapSource(ResourceManager.getBitmapResource(modeltype));
+            XImage img = image(modeltype);
             // The image is drawn at a quarter of its pixel size. For example, a 400x200 bitmap
             // takes up 100x50 points.
             gfx.DrawImage(img, 170, startField + 165, img.PixelWidth / 4, img.PixelHeight / 4);
@@ -261,7 +270,7 @@ namespace Ixridor_1_3_6.util
             gfx.DrawString(dict["RECEIVER_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_receiver.png"));
+            XImage img = image("/res/menu_receiver.png");
 
             // The page icon is drawn at 1/2.5 of its pixel size, at the left of the title. The
             // title starts at x=90 to leave room for it.
@@ -351,7 +360,7 @@ namespace Ixridor_1_3_6.util
             gfx.DrawString(dict["PDF_FLAPS_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = image("/res/menu_flaps.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -429,7 +438,7 @@ namespace Ixridor_1_3_6.util
             gfx.DrawString(dict["PDF_FLAPS_EXTENDED_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = image("/res/menu_flaps.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -482,7 +491,7 @@ namespace Ixridor_1_3_6.util
             XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_FLAPS_PHASE_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = image("/res/menu_flaps.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -700,7 +709,7 @@ namespace Ixridor_1_3_6.util
             XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["SENSOR_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_sensor.png"));
+            XImage img = image("/res/menu_sensor.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
             
@@ -735,7 +744,7 @@ namespace Ixridor_1_3_6.util
             XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_SERVO"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = fromBitmapSource(ResourceManager.getBitmapResource("/res/menu_servo.png"));
+            XImage img = image("/res/menu_servo.png");
 
             gfx.DrawImage(img, 70, startField-1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -831,16 +840,14 @@ namespace Ixridor_1_3_6.util
         /// today's date on the right.
         /// </summary>
         /// <summary>
-        /// PDFsharp reads images from streams: the bitmap is encoded as PNG first.
+        /// PDFsharp reads images from streams: this one is the image's pack resource in this
+        /// assembly, under the path ResourceManager.getBitmapResource takes.
         /// </summary>
-        private static XImage fromBitmapSource(System.Windows.Media.Imaging.BitmapSource bitmap)
+        private static XImage image(string path)
         {
-            MemoryStream stream = new MemoryStream();
-            System.Windows.Media.Imaging.PngBitmapEncoder encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
-            encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
-            encoder.Save(stream);
-            stream.Position = 0;
-            return XImage.FromStream(stream);
+            System.Reflection.Assembly assembly = typeof(PDFWriter).Assembly;
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(assembly.GetName().Name + ".g", assembly);
+            return XImage.FromStream(resources.GetStream(path.TrimStart('/').ToLowerInvariant()));
         }
 
         private void printHeader(XGraphics gfx)
@@ -885,7 +892,7 @@ namespace Ixridor_1_3_6.util
         /// <summary>
         /// Draws the names in bold and the values in regular type, top to bottom from posy.
         /// </summary>
-        private Point printTable(Table tbl, XGraphics gfx, int posx, int posy)
+        private XPoint printTable(Table tbl, XGraphics gfx, int posx, int posy)
         {
             int distance = 20;
             int yreserve = 5;
@@ -916,14 +923,14 @@ namespace Ixridor_1_3_6.util
                 gfx.DrawString(tbl.values[i], rows, XBrushes.Black, new XRect(posx + leftwith + distance, posy, 500, singleheight), XStringFormats.TopLeft);
                 posy += singleheight;
             }
-            return new Point(10, 10);
+            return new XPoint(10, 10);
         }
 
         /// <summary>
         /// Same as the two-column version, but each of the four value columns is placed after the
         /// width of the one before it.
         /// </summary>
-        private Point printTable(Table4 tbl, XGraphics gfx, int posx, int posy)
+        private XPoint printTable(Table4 tbl, XGraphics gfx, int posx, int posy)
         {
             int distance = 20;
             int yreserve = 5;
@@ -1006,7 +1013,7 @@ namespace Ixridor_1_3_6.util
                 gfx.DrawString(tbl.values4[i], rows, XBrushes.Black, new XRect(posx + leftwith + column1with + column2with + column3with + 4*distance, posy, 500, singleheight), XStringFormats.TopLeft);
                 posy += singleheight;
             }
-            return new Point(10, 10);
+            return new XPoint(10, 10);
         }
 
         /// <summary>
