@@ -159,7 +159,7 @@ class Mode:
         elapsed = time.time() - self.started
         gyro = [int(200 * math.sin(elapsed + axis)) for axis in range(3)]
         errormode = ERRORMODE_UNCONFIGURED if self.config[3] == 1 else 0
-        rcin = [CENTRE, CENTRE, 0, CENTRE, 0, CENTRE, 0] + [CENTRE] * 15
+        rcin = [2000, CENTRE, 0, CENTRE, 0, CENTRE, 0] + [CENTRE] * 15  # throttle low, sticks centred
         return struct.pack("<HIhHH22h16HBB3h3h3ihBBBBBhhB4i",
                            STATUS_VERSION, int(elapsed * 30), 25, 100, 0, *rcin, *self.rc_out,
                            1, 1, *gyro, 0, 0, 0, 0, 0, 0, 500, errormode, self.servo_disable,
