@@ -20,9 +20,10 @@ Start it with `python3 stubs/devices/ixridor.py 1.3.6 [WS_7]` (WS_7, WS_9, WS_12
                               output state show in the status
   0x1D RECEIVERTUNNEL_START, 0x12 RESTART_APPLICATION: no answer (the link goes elsewhere)
 
-A set or save with another layout version than this firmware's, a mode outside 1..4 and an
-unknown id get ERROR 0x09 {message id, error id u16, data u16}. Everything set is kept for the
-life of the process and read back; nothing is written to disk.
+It starts in the factory state (the 1.3.6 defaults, is_default 1). A set or save with another
+layout version than this firmware's, a mode outside 1..4 and an unknown id get ERROR 0x09
+{message id, error id u16, data u16}. Everything set is kept for the life of the process and
+read back; nothing is written to disk.
 """
 import math
 import struct
@@ -54,6 +55,27 @@ SERVONAMES_VERSION, SERVONAMES_SIZE = 1, 322
 ERRORMODE_UNCONFIGURED = 0x40
 CENTRE = 3000  # servo and RC pulse centre, 0.5 us units
 DEVICE_CODES = {"7": 1, "9": 3, "12": 5, "16": 7}  # VersionHelper's device table
+# Factory state: the 1.3.6 defaults (the plug-in's ConfigurationDefaultValues) in the wire layout,
+# is_default set. System configuration v19 (403 bytes), then the settings of modes 1..4 (49 bytes).
+FACTORY_CONFIG = bytes.fromhex(
+    "13000301010105000000000000000000000000000000000000010003000102120405050512121212121212121212050f"
+    "b80bd80e98080110a465ff02b80bb80bd80e98080010a467ff02b80bb80bd80e98080010a468ff02b80bb80bd80e9808"
+    "0010a469ff01d007b80bd80e98080010a466ff02b80bb80bd80e98080010a4ffff02b80bb80bd80e98080010a4ffff02"
+    "b80bb80bd80e98080010a4ffff02b80bb80bd80e98080010a4ffff02b80bb80bd80e98080010a4ffff02b80bb80bd80e"
+    "98080010a4ffff02b80bb80bd80e98080010a4ffff02b80bb80bd80e98080010a4ffff02b80bb80bd80e98080010a4ff"
+    "ff02b80bb80bd80e98080010a4ffff02b80bb80bd80e98080010a4ffff02b80bd007d80e010000020000000000000000"
+    "003232320000000000010002ffffffffff000f00000f00000f0000000000000000000000000000000000000000000000"
+    "000000000001000001000001010101000001000001000001010101000001000001000001010101000001000001000001"
+    "010101d007a00f00ff96005a0064005a006400")
+FACTORY_MODES = [bytes.fromhex(h) for h in (
+    "00000000640000000000000000006400000a00640000000000000000006400000a00640000000000000000006400000a"
+    "00",
+    "00000000641e001e1e401f0000001e3c000a00641e001e1e401f0000001e3c000a00641e001414401f000000283c000a"
+    "00",
+    "00000000641e001e1e10270000001e00000a00641e001e1e10270000001e00000a00641e0014141027000000283c000a"
+    "00",
+    "000000006450001e1e204e0000001e00000a006450001e1e204e0000001e00000a006450001e1e204e0000001e00000a"
+    "00")]
 
 
 class Mode:
@@ -62,9 +84,8 @@ class Mode:
         digits = "".join(c for c in device.name if c.isdigit())
         self.code = DEVICE_CODES.get(digits, 1) + (1 if "MLINK" in device.name.upper() else 0)
         self.serial = 0x00A10000 + self.code
-        # As delivered: an unconfigured classic model (wingtype 3, is_default 1).
-        self.config = bytearray(struct.pack("<HBB", CONFIG_VERSION, 3, 1)) + bytearray(CONFIG_SIZE - 4)
-        self.modes = {m: bytearray(struct.pack("<HB", MODE_VERSION, m)) + bytearray(MODE_SIZE - 3)
+        self.config = bytearray(FACTORY_CONFIG)
+        self.modes = {m: bytearray(struct.pack("<HB", MODE_VERSION, m) + FACTORY_MODES[m - 1])
                       for m in range(1, 5)}
         self.servonames = bytearray(struct.pack("<H", SERVONAMES_VERSION)) + bytearray(SERVONAMES_SIZE - 2)
         self.errors = [0, 0, 1, 0]  # i2c, watchdog, brownout, rc input

@@ -33,6 +33,7 @@ namespace Tests.Ixridor136
         public void SavedValuesAreReadBack()
         {
             Assert.Equal(SystemConfiguration.VERSION, device.systemConfig.system.version);
+            long? mode2GainP = device.getConfigValue("mode2.aileron.gain_p");
             device.setConfigValue("system.wingtype", 4);
             device.setConfigValue("mode3.aileron.gain_p", 42);
             device.setConfigValue("system.rcout.11.middlepos", 3100);
@@ -45,7 +46,7 @@ namespace Tests.Ixridor136
 
             Assert.Equal(4, device.getConfigValue("system.wingtype"));
             Assert.Equal(42, device.getConfigValue("mode3.aileron.gain_p"));
-            Assert.Equal(0, device.getConfigValue("mode2.aileron.gain_p"));
+            Assert.Equal(mode2GainP, device.getConfigValue("mode2.aileron.gain_p"));
             Assert.Equal(3100, device.getConfigValue("system.rcout.11.middlepos"));
             Assert.Equal("Quer links", device.servoNames.servoname2);
         }

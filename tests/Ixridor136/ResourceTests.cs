@@ -40,6 +40,9 @@ namespace Tests.Ixridor136
             try
             {
                 Assert.True(device.open(standIn.PortName));
+                device.readConfiguration();
+                int mix = device.systemConfig.system.flaps_aileronmix_inner;
+                int differentiation = device.systemConfig.system.flaps_differentiation_inner;
                 var single = new SingleConfigValueMessage();
                 single.configpart = 0;
                 single.datasize = 2;
@@ -50,8 +53,8 @@ namespace Tests.Ixridor136
                 device.readConfiguration();
 
                 Assert.Equal(-321, device.systemConfig.system.flaps_offset_inner);
-                Assert.Equal(0, device.systemConfig.system.flaps_aileronmix_inner);
-                Assert.Equal(0, device.systemConfig.system.flaps_differentiation_inner);
+                Assert.Equal(mix, device.systemConfig.system.flaps_aileronmix_inner);
+                Assert.Equal(differentiation, device.systemConfig.system.flaps_differentiation_inner);
             }
             finally
             {
