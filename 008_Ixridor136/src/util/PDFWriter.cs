@@ -15,7 +15,7 @@ namespace Ixridor_1_3_6.util
     {
         private Configuration config;
         private VersionMessage info;
-        private System.Windows.ResourceDictionary dict;
+        private System.Collections.IDictionary dict;
         /// <summary>
         /// printFooter increments this on every page, so page numbers follow the order in which
         /// pages are drawn.
@@ -40,13 +40,22 @@ namespace Ixridor_1_3_6.util
         /// </summary>
         public void write(string filename)
         {
+            write(filename, IxridorInterface.dict);
+        }
+
+        /// <summary>
+        /// The report with the texts of the given dictionary (the plug-in's ResourceDictionary).
+        /// </summary>
+        public void write(string filename, System.Collections.IDictionary dict)
+        {
             //init vars            
             this.filename = filename;
             // The print methods all read these fields, so they must be set before any page is
             // drawn.
             this.config = IxridorDevice.getInstance().systemConfig;
             this.info = IxridorDevice.getInstance().versionInfo;
-            this.dict = IxridorInterface.dict;
+            this.dict = dict;
+            PDFFontResolver.register();
 
             //get the size of pages
             if (VersionHelper.getDeviceServoCount(info) > 8)
@@ -77,7 +86,7 @@ namespace Ixridor_1_3_6.util
             int startField = 100;
 
             //titleheader
-            XFont titleHeaderFont = new XFont("Verdana", 20, XFontStyle.BoldItalic);
+            XFont titleHeaderFont = new XFont("Verdana", 20, XFontStyleEx.BoldItalic);
             gfx.DrawString(dict["PDF_HEADER"] as string, titleHeaderFont, XBrushes.Black, new XRect(0, startField, page.Width, 30), XStringFormats.Center);
 
             //deviceinfo background
@@ -87,7 +96,7 @@ namespace Ixridor_1_3_6.util
             gfx.DrawRectangle(gray, 70, startField + 60, 480, 80);
 
             //deviceinfo header
-            XFont infoFont = new XFont("Verdana", 11, XFontStyle.Bold);
+            XFont infoFont = new XFont("Verdana", 11, XFontStyleEx.Bold);
             gfx.DrawString(dict["INFOEASY_DEVICE_INFO"] as string, infoFont, XBrushes.Black, new XRect(80, startField + 70, page.Width, 30), XStringFormats.TopLeft);
 
             Table table = new Table();
@@ -117,7 +126,7 @@ namespace Ixridor_1_3_6.util
             {
                 modeltype = "/res/modeltype/vtail.png";
             }
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource(modeltype));
+            XImage img = image(modeltype);
             // The image is drawn at a quarter of its pixel size. For example, a 400x200 bitmap
             // takes up 100x50 points.
             gfx.DrawImage(img, 170, startField + 165, img.PixelWidth / 4, img.PixelHeight / 4);
@@ -244,7 +253,7 @@ namespace Ixridor_1_3_6.util
             // the report is still produced.
             try
             {
-                Process.Start(filename);
+                Process.Start(new ProcessStartInfo(filename) { UseShellExecute = true });
             }
             catch
             {
@@ -257,11 +266,11 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["RECEIVER_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_receiver.png"));
+            XImage img = image("/res/menu_receiver.png");
 
             // The page icon is drawn at 1/2.5 of its pixel size, at the left of the title. The
             // title starts at x=90 to leave room for it.
@@ -347,11 +356,11 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_FLAPS_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = image("/res/menu_flaps.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -425,11 +434,11 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_FLAPS_EXTENDED_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
             //image
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = image("/res/menu_flaps.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -479,10 +488,10 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_FLAPS_PHASE_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_flaps.png"));
+            XImage img = image("/res/menu_flaps.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -567,7 +576,7 @@ namespace Ixridor_1_3_6.util
 
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             // The dictionary value is concatenated as an object, so it is converted with ToString
             // rather than cast.
             gfx.DrawString((dict["PDF_MODESETUP"] as string)+" - "+dict["MODE_AILERON"], modeHeaderFont, XBrushes.Black, new XRect(70, startField, 500, 30), XStringFormats.TopLeft);
@@ -615,7 +624,7 @@ namespace Ixridor_1_3_6.util
 
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString((dict["PDF_MODESETUP"] as string) + " - " + dict["MODE_ELEVATOR"], modeHeaderFont, XBrushes.Black, new XRect(70, startField, 500, 30), XStringFormats.TopLeft);
 
             Table4 table = new Table4();
@@ -660,7 +669,7 @@ namespace Ixridor_1_3_6.util
 
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString((dict["PDF_MODESETUP"] as string) + " - " + dict["MODE_RUDDER"], modeHeaderFont, XBrushes.Black, new XRect(70, startField, 500, 30), XStringFormats.TopLeft);
 
             Table4 table = new Table4();
@@ -697,10 +706,10 @@ namespace Ixridor_1_3_6.util
             printFooter(gfx);
             int startField = 100;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["SENSOR_LABEL"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_sensor.png"));
+            XImage img = image("/res/menu_sensor.png");
 
             gfx.DrawImage(img, 70, startField - 1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
             
@@ -732,10 +741,10 @@ namespace Ixridor_1_3_6.util
             // of eleven rows per servo more room.
             int startField = 90;
 
-            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_SERVO"] as string, modeHeaderFont, XBrushes.Black, new XRect(90, startField, 500, 30), XStringFormats.TopLeft);
 
-            XImage img = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_servo.png"));
+            XImage img = image("/res/menu_servo.png");
 
             gfx.DrawImage(img, 70, startField-1, img.PixelWidth / 2.5, img.PixelHeight / 2.5);
 
@@ -830,13 +839,24 @@ namespace Ixridor_1_3_6.util
         /// Draws a rule at y=60 with the report title on the left, the file name in the middle and
         /// today's date on the right.
         /// </summary>
+        /// <summary>
+        /// PDFsharp reads images from streams: this one is the image's pack resource in this
+        /// assembly, under the path ResourceManager.getBitmapResource takes.
+        /// </summary>
+        private static XImage image(string path)
+        {
+            System.Reflection.Assembly assembly = typeof(PDFWriter).Assembly;
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(assembly.GetName().Name + ".g", assembly);
+            return XImage.FromStream(resources.GetStream(path.TrimStart('/').ToLowerInvariant()));
+        }
+
         private void printHeader(XGraphics gfx)
         {
             int startField = 60;
             XPen slate = new XPen(XColor.FromArgb(0, 0, 0));
             gfx.DrawLine(slate, 70, startField, 550, startField);
 
-            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_HEADER"] as string, modeHeaderFont, XBrushes.Black, new XRect(70, startField - 10, 200, 30), XStringFormats.TopLeft);
 
             // Drops the last four characters as the extension, so "setup.pdf" becomes "setup". The
@@ -863,7 +883,7 @@ namespace Ixridor_1_3_6.util
             XPen slate = new XPen(XColor.FromArgb(0, 0, 0));
             gfx.DrawLine(slate, 70, startField, 550, startField);
 
-            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyle.Bold);
+            XFont modeHeaderFont = new XFont("Verdana", 7, XFontStyleEx.Bold);
             // Prints, for example, "Page 3/8" when pageCountAll is 8.
             string text = dict["PDF_PAGE"] as string + " " + pageCount + "/" + pageCountAll;
             gfx.DrawString(text, modeHeaderFont, XBrushes.Black, new XRect(510, startField+3, 200, 30), XStringFormats.TopLeft);
@@ -872,13 +892,13 @@ namespace Ixridor_1_3_6.util
         /// <summary>
         /// Draws the names in bold and the values in regular type, top to bottom from posy.
         /// </summary>
-        private Point printTable(Table tbl, XGraphics gfx, int posx, int posy)
+        private XPoint printTable(Table tbl, XGraphics gfx, int posx, int posy)
         {
             int distance = 20;
             int yreserve = 5;
 
-            XFont tablenames = new XFont("Verdana", 9, XFontStyle.Bold);
-            XFont rows = new XFont("Verdana", 9, XFontStyle.Regular);
+            XFont tablenames = new XFont("Verdana", 9, XFontStyleEx.Bold);
+            XFont rows = new XFont("Verdana", 9, XFontStyleEx.Regular);
 
             int leftwith = 0;
             // Row height comes from text that has both capitals and descenders, plus a 5-point
@@ -903,20 +923,20 @@ namespace Ixridor_1_3_6.util
                 gfx.DrawString(tbl.values[i], rows, XBrushes.Black, new XRect(posx + leftwith + distance, posy, 500, singleheight), XStringFormats.TopLeft);
                 posy += singleheight;
             }
-            return new Point(10, 10);
+            return new XPoint(10, 10);
         }
 
         /// <summary>
         /// Same as the two-column version, but each of the four value columns is placed after the
         /// width of the one before it.
         /// </summary>
-        private Point printTable(Table4 tbl, XGraphics gfx, int posx, int posy)
+        private XPoint printTable(Table4 tbl, XGraphics gfx, int posx, int posy)
         {
             int distance = 20;
             int yreserve = 5;
 
-            XFont tablenames = new XFont("Verdana", 9, XFontStyle.Bold);
-            XFont rows = new XFont("Verdana", 9, XFontStyle.Regular);
+            XFont tablenames = new XFont("Verdana", 9, XFontStyleEx.Bold);
+            XFont rows = new XFont("Verdana", 9, XFontStyleEx.Regular);
 
             int leftwith = 0;
             // Same row height rule as the two-column table.
@@ -993,7 +1013,7 @@ namespace Ixridor_1_3_6.util
                 gfx.DrawString(tbl.values4[i], rows, XBrushes.Black, new XRect(posx + leftwith + column1with + column2with + column3with + 4*distance, posy, 500, singleheight), XStringFormats.TopLeft);
                 posy += singleheight;
             }
-            return new Point(10, 10);
+            return new XPoint(10, 10);
         }
 
         /// <summary>
