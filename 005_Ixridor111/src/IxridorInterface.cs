@@ -22,6 +22,7 @@ namespace Ixridor_1_1_1
         public static String userDataPath = "";
         public static ResourceDictionary dict = null;
         public static double scale = 1;
+        public static bool touchInput = false;
 
         public IxridorInterface() 
         {
@@ -58,13 +59,13 @@ namespace Ixridor_1_1_1
 
                 try
                 {
-                    IxridorDevice.getInstance().sendMessage(BootloaderDeviceModeMessage.GETDEVICEMODE);
+                    IxridorDevice.getInstance().sendMessage(DeviceModeMessage.GETDEVICEMODE);
                     Message msg = IxridorDevice.getInstance().readMessage();
                     // A missing or different reply does not reject the device; only a reported
                     // mode of 0 does.
-                    if (msg != null && msg.messageID == BootloaderDeviceModeMessage.GETDEVICEMODE)
+                    if (msg != null && msg.messageID == DeviceModeMessage.GETDEVICEMODE)
                     {
-                        BootloaderDeviceModeMessage bootloaderMessage = new BootloaderDeviceModeMessage(msg.data);
+                        DeviceModeMessage bootloaderMessage = new DeviceModeMessage(msg.data);
                         if (bootloaderMessage.mode == 0)
                             throw new Exception("ixridor is in bootloader mode");
                     }
@@ -98,6 +99,11 @@ namespace Ixridor_1_1_1
                 StringResource.load(launcher.getData()["locale"]);
                 dict = new ResourceDictionary();
                 dict.Source = UITool.getResourceURI("res\\lang\\" + launcher.getData()["locale"] + ".xaml");
+
+                if (launcher.getData().ContainsKey("touch_input") && launcher.getData()["touch_input"] == "true")
+                {
+                    touchInput = true;
+                }
 
                 // Message definitions are loaded only after both checks pass, so a refused device
                 // leaves no shared state set.

@@ -18,6 +18,24 @@ namespace Ixridor_1_1_1.communication
     {
         private static IxridorDevice instance;
 
+        /// <summary>
+        /// Values of system.wingtype: 1 and 2 show the delta layout, 3 the classic tail with
+        /// four ailerons, 4 the V-tail (ModelSetupEasy, ModelSetupExpert, ModelType).
+        /// </summary>
+        public enum WingType { wtDeltaWing = 1, wtExtendedDeltaWing = 2, wtFourAileron = 3, wtVTail = 4 }
+
+        /// <summary>
+        /// Values of system.telemetry_type (ReceiverTelemetry: 1 shows the flight mode address, 2
+        /// the state address).
+        /// </summary>
+        public enum TelemetryTypeSetting { ttNone = 0, ttSpotmodule = 1, ttFrsky = 2 }
+
+        /// <summary>
+        /// Values of system.rcout.N.function used apart from the plain ones: 255 is an unused output;
+        /// 105 is the function that the servo page shows without end points.
+        /// </summary>
+        public enum RCOutFunction { roGainChannel = 105, roNotUsed = 255 }
+
         SerialPort port;
 
         public event EventHandler ConnectionStateChanged;

@@ -1,4 +1,5 @@
 using PdfSharp.Drawing;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using System;
 using System.Collections.Generic;
@@ -32,7 +33,7 @@ namespace Ixridor_1_1_1.util
 
         private Configuration config;
         private VersionMessage info;
-        private System.Windows.ResourceDictionary dict;
+        private System.Collections.IDictionary dict;
         /// <summary>
         /// There are seven pages in the base report: model setup, receiver, one servo page, sensor,
         /// and aileron, elevator and rudder flight modes. write adds one page when the device has
@@ -44,11 +45,23 @@ namespace Ixridor_1_1_1.util
 
         public void write(string filename)
         {
-            this.filename = filename;
+            write(filename, IxridorDevice.getInstance().systemConfig, IxridorDevice.getInstance().versionInfo, IxridorInterface.dict);
+        }
 
-            config = IxridorDevice.getInstance().systemConfig;
-            info = IxridorDevice.getInstance().versionInfo;
-            dict = IxridorInterface.dict;
+        /// <summary>
+        /// Writes the report of config and info, with the texts of dict, and opens it.
+        /// </summary>
+        internal void write(string filename, Configuration config, VersionMessage info, System.Collections.IDictionary dict)
+        {
+            this.filename = filename;
+            this.config = config;
+            this.info = info;
+            this.dict = dict;
+            // Windows has Verdana; elsewhere a system font file stands in for it.
+            if (OperatingSystem.IsWindows())
+                GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            else if (GlobalFontSettings.FontResolver == null)
+                GlobalFontSettings.FontResolver = new FileFontResolver();
 
             // This must use the same servo-count test as the second servo page further down, or
             // the footer total will disagree with the real page count.
@@ -74,7 +87,7 @@ namespace Ixridor_1_1_1.util
             // of the A4 page.
             int y = 100;
 
-            var font = new XFont("Verdana", 20, XFontStyle.BoldItalic);
+            var font = new XFont("Verdana", 20, XFontStyleEx.BoldItalic);
             gfx.DrawString(dict["PDF_HEADER"] as string, font, XBrushes.Black,
                 new XRect(0, y, page.Width, 30),
                 XStringFormats.Center);
@@ -82,7 +95,7 @@ namespace Ixridor_1_1_1.util
             XSolidBrush b = new XSolidBrush(XColor.FromArgb(240, 240, 240));
             gfx.DrawRectangle(b, 70, y + 60, 480, 80);
 
-            var font2 = new XFont("Verdana", 11, XFontStyle.Bold);
+            var font2 = new XFont("Verdana", 11, XFontStyleEx.Bold);
             gfx.DrawString(dict["INFOEASY_DEVICE_INFO"] as string, font2, XBrushes.Black,
                 new XRect(80, y + 10 + 60, page.Width, 30),
                 XStringFormats.TopLeft);
@@ -111,7 +124,7 @@ namespace Ixridor_1_1_1.util
                 plane_pic = config.system.rcout_dflaps_mode != 0 ? "/res/modeltype/delta_flaps.png" : "/res/modeltype/delta.png";
             if (config.system.wingtype == (int)IxridorDevice.WingType.wtVTail)
                 plane_pic = config.system.rcout_dflaps_mode != 0 ? "/res/modeltype/vtail_flaps.png" : "/res/modeltype/vtail.png";
-            XImage image2 = XImage.FromBitmapSource(ResourceManager.getBitmapResource(plane_pic));
+            XImage image2 = loadImage(plane_pic);
             // The picture is drawn at a quarter of its pixel size.
             gfx.DrawImage(image2, 170, y + 65 + 100, image2.PixelWidth / 4, image2.PixelHeight / 4);
 
@@ -194,7 +207,7 @@ namespace Ixridor_1_1_1.util
             {
                 // If no viewer can be started, the error is ignored. The PDF has already been
                 // saved at this point.
-                System.Diagnostics.Process.Start(filename);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filename) { UseShellExecute = true });
             }
             catch
             {
@@ -210,13 +223,13 @@ namespace Ixridor_1_1_1.util
             printFooter(gfx);
             int y = 100;
 
-            var font = new XFont("Verdana", 13, XFontStyle.Bold);
+            var font = new XFont("Verdana", 13, XFontStyleEx.Bold);
 
             gfx.DrawString(dict["RECEIVER_LABEL"] as string, font, XBrushes.Black,
                new XRect(90, y, 500, 30),
                XStringFormats.TopLeft);
 
-            XImage image = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_receiver.png"));
+            XImage image = loadImage("/res/menu_receiver.png");
             gfx.DrawImage(image, 70, y - 1, image.PixelWidth / 2.5, image.PixelHeight / 2.5);
 
 
@@ -283,7 +296,7 @@ namespace Ixridor_1_1_1.util
             printFooter(gfx);
             int y = 100;
 
-            var font = new XFont("Verdana", 13, XFontStyle.Bold);
+            var font = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_MODESETUP"] as string + " - " + dict["MODE_AILERON"], font, XBrushes.Black,
                new XRect(70, y, 500, 30),
                XStringFormats.TopLeft);
@@ -331,7 +344,7 @@ namespace Ixridor_1_1_1.util
             printFooter(gfx);
             int y = 100;
 
-            var font = new XFont("Verdana", 13, XFontStyle.Bold);
+            var font = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_MODESETUP"] as string + " - " + dict["MODE_ELEVATOR"] as string, font, XBrushes.Black,
                new XRect(70, y, 500, 30),
                XStringFormats.TopLeft);
@@ -367,7 +380,7 @@ namespace Ixridor_1_1_1.util
             printFooter(gfx);
             int y = 100;
 
-            var font = new XFont("Verdana", 13, XFontStyle.Bold);
+            var font = new XFont("Verdana", 13, XFontStyleEx.Bold);
             gfx.DrawString(dict["PDF_MODESETUP"] as string + " - " + dict["MODE_RUDDER"], font, XBrushes.Black,
                new XRect(70, y, 500, 30),
                XStringFormats.TopLeft);
@@ -402,13 +415,13 @@ namespace Ixridor_1_1_1.util
             int y = 100;
 
 
-            var font = new XFont("Verdana", 13, XFontStyle.Bold);
+            var font = new XFont("Verdana", 13, XFontStyleEx.Bold);
 
             gfx.DrawString(dict["SENSOR_LABEL"] as string, font, XBrushes.Black,
                new XRect(90, y, 500, 30),
                XStringFormats.TopLeft);
 
-            XImage image = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_sensor.png"));
+            XImage image = loadImage("/res/menu_sensor.png");
             gfx.DrawImage(image, 70, y - 1, image.PixelWidth / 2.5, image.PixelHeight / 2.5);
 
 
@@ -439,13 +452,13 @@ namespace Ixridor_1_1_1.util
             int y = 90;
 
 
-            var font = new XFont("Verdana", 13, XFontStyle.Bold);
+            var font = new XFont("Verdana", 13, XFontStyleEx.Bold);
 
             gfx.DrawString(dict["PDF_SERVO"] as string, font, XBrushes.Black,
                new XRect(90, y, 500, 30),
                XStringFormats.TopLeft);
 
-            XImage image = XImage.FromBitmapSource(ResourceManager.getBitmapResource("/res/menu_servo.png"));
+            XImage image = loadImage("/res/menu_servo.png");
             gfx.DrawImage(image, 70, y - 1, image.PixelWidth / 2.5, image.PixelHeight / 2.5);
 
             Table tbl = new Table();
@@ -520,7 +533,7 @@ namespace Ixridor_1_1_1.util
             XPen pen = new XPen(XColor.FromArgb(0, 0, 0));
             gfx.DrawLine(pen, 70, y, 550, y);
 
-            var font = new XFont("Verdana", 7, XFontStyle.Bold);
+            var font = new XFont("Verdana", 7, XFontStyleEx.Bold);
 
             gfx.DrawString(dict["PDF_HEADER"] as string, font, XBrushes.Black,
                 new XRect(70, y - 10, 200, 30),
@@ -549,7 +562,7 @@ namespace Ixridor_1_1_1.util
             XPen pen = new XPen(XColor.FromArgb(0, 0, 0));
             gfx.DrawLine(pen, 70, y, 550, y);
 
-            var font = new XFont("Verdana", 7, XFontStyle.Bold);
+            var font = new XFont("Verdana", 7, XFontStyleEx.Bold);
 
             string text = dict["PDF_PAGE"] as string + " " + pageCount + "/" + pageCountAll;
 
@@ -563,10 +576,10 @@ namespace Ixridor_1_1_1.util
         /// points past the widest label, so with a widest label of 120 the values are drawn at posx
         /// + 140.
         /// </summary>
-        private Point printTable(Table tbl, XGraphics gfx, int posx, int posy)
+        private void printTable(Table tbl, XGraphics gfx, int posx, int posy)
         {
             int size1 = 20, spc = 5;
-            XFont font = new XFont("Verdana", 9, XFontStyle.Bold), font2 = new XFont("Verdana", 9, XFontStyle.Regular);
+            XFont font = new XFont("Verdana", 9, XFontStyleEx.Bold), font2 = new XFont("Verdana", 9, XFontStyleEx.Regular);
             int w = 0, line_hgt;
 
             // The line height is the height of a sample string containing both ascenders and
@@ -590,18 +603,16 @@ namespace Ixridor_1_1_1.util
                     XStringFormats.TopLeft);
                 posy += line_hgt;
             }
-
-            return new Point(10, 10);
         }
         /// <summary>
         /// Each value column is placed after the width of the widest entry in the column before it,
         /// plus 20 points per gap. For example, with label width 100 and a widest phase-1 value of
         /// 30, phase 2 starts at posx + 100 + 30 + 40.
         /// </summary>
-        private Point printTable(Table4 tbl, XGraphics gfx, int posx, int posy)
+        private void printTable(Table4 tbl, XGraphics gfx, int posx, int posy)
         {
             int size1 = 20, spc = 5;
-            XFont font = new XFont("Verdana", 9, XFontStyle.Bold), font2 = new XFont("Verdana", 9, XFontStyle.Regular);
+            XFont font = new XFont("Verdana", 9, XFontStyleEx.Bold), font2 = new XFont("Verdana", 9, XFontStyleEx.Regular);
             int w = 0, line_hgt;
 
             XSize sxt = gfx.MeasureString("AJYy", font);
@@ -659,8 +670,42 @@ namespace Ixridor_1_1_1.util
                     XStringFormats.TopLeft);
                 posy += line_hgt;
             }
-
-            return new Point(10, 10);
         }
-    }
+    
+        /// <summary>
+        /// Reads a PNG that the assembly holds as a WPF resource ("/res/menu_servo.png").
+        /// </summary>
+        private static XImage loadImage(string name)
+        {
+            System.Reflection.Assembly assembly = typeof(PDFWriter).Assembly;
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(assembly.GetName().Name + ".g", assembly);
+            return XImage.FromStream(resources.GetStream(name.TrimStart('/').ToLowerInvariant()));
+        }
+
+        /// <summary>
+        /// Serves every family from a font file of the system (bold faces from a bold file), where
+        /// no Windows fonts are available.
+        /// </summary>
+        private class FileFontResolver : IFontResolver
+        {
+            private static readonly string[] folders = { "/usr/share/fonts", "/usr/local/share/fonts", "/Library/Fonts" };
+
+            public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
+            {
+                return new FontResolverInfo(isBold ? "Bold" : "Regular");
+            }
+
+            public byte[] GetFont(string faceName)
+            {
+                foreach (string folder in folders)
+                {
+                    if (!System.IO.Directory.Exists(folder))
+                        continue;
+                    foreach (string file in System.IO.Directory.GetFiles(folder, "*Sans" + (faceName == "Bold" ? "-Bold" : "") + ".ttf", System.IO.SearchOption.AllDirectories))
+                        return System.IO.File.ReadAllBytes(file);
+                }
+                return null;
+            }
+        }
+}
 }

@@ -6,9 +6,7 @@ using System.Windows.Media;
 using Ixridor_1_1_1.communication;
 using Ixridor_1_1_1.communication.messages;
 using Ixridor_1_1_1.component;
-using Ixridor_1_1_1.res;
 using Ixridor_1_1_1.util;
-using Ixridor_1_1_1.ui;
 using System.Windows.Threading;
 
 namespace Ixridor_1_1_1.pages.setupassistant
@@ -254,7 +252,7 @@ namespace Ixridor_1_1_1.pages.setupassistant
 
         private void saveReceiverTypeThread()
         {
-            Boolean result = IxridorDevice.getInstance().sendConfiguration(true);
+            IxridorDevice.getInstance().sendConfiguration(true);
         }
 
 

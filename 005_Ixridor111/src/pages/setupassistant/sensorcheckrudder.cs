@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Ixridor_1_1_1.communication;
 using Ixridor_1_1_1.communication.messages;
 using Ixridor_1_1_1.util;
-using Ixridor_1_1_1.ui;
 
 namespace Ixridor_1_1_1.pages.setupassistant
 {

@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Ixridor_1_1_1.communication;
 using Ixridor_1_1_1.component;
-using Ixridor_1_1_1.res;
 using Ixridor_1_1_1.util;
-using Ixridor_1_1_1.ui;
 using Ixridor_1_1_1.communication.messages;
 using Ixridor_1_1_1.pages.receiver;
 

@@ -9,19 +9,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using Ixridor_1_1_1.component;
 using Ixridor_1_1_1.pages.setupassistant.model;
-using Ixridor_1_1_1.model;
 using System.IO;
 using Microsoft.Win32;
-using Ixridor_1_1_1.pages.help;
 using Ixridor_1_1_1.pages.setupassistant.servo;
 using Ixridor_1_1_1.pages.setupassistant.sensor;
-using Ixridor_1_1_1.pages.setupassistant.device;
-using Ixridor_1_1_1.pages.setupassistant.device.finish;
-using Ixridor_1_1_1.pages.manual;
 using Ixridor_1_1_1.pages.setupassistant.model;
-using Ixridor_1_1_1.pages.manual.tab;
-using Ixridor_1_1_1.component.animation;
-using Ixridor_1_1_1.pages.manual.animation;
 
 namespace Ixridor_1_1_1.pages.setupassistant
 {

@@ -1,0 +1,56 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Ixridor_1_1_1.pages.information
+{
+    /// <summary>
+    /// Interaktionslogik für ErrorlogComponent.xaml
+    /// </summary>
+    public partial class ErrorlogComponent : UserControl
+    {
+        public ErrorlogComponent()
+        {
+            InitializeComponent();
+        }
+
+        #region dependency properties
+        /// <summary>
+        /// Registered under "ErrorName" although the field is named IntegratorNameProperty; lookups
+        /// by name must use "ErrorName".
+        /// </summary>
+        public static readonly DependencyProperty IntegratorNameProperty =
+            DependencyProperty.RegisterAttached("ErrorName",
+                typeof(string), typeof(ErrorlogComponent),
+                new FrameworkPropertyMetadata("def",
+                    new PropertyChangedCallback(OnErrorNameChanged)));
+
+        public string ErrorName
+        {
+            get { return this.name.Content.ToString(); }
+            set { this.name.Content = value; }
+        }
+        /// <summary>
+        /// Mirrors the property onto the label; without a binding the label keeps the default
+        /// "def".
+        /// </summary>
+        private static void OnErrorNameChanged(DependencyObject source,
+            DependencyPropertyChangedEventArgs e)
+        {
+            ErrorlogComponent c = source as ErrorlogComponent;
+            c.ErrorName = (string)e.NewValue;
+        }
+        #endregion
+
+        private int gain;
+        public int Value
+        {
+            get { return gain; }
+            set
+            {
+                // No bar here, only the count as text.
+                gain = value;
+                this.value.Content = value.ToString();
+            }
+        }
+    }
+}
