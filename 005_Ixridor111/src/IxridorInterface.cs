@@ -55,43 +55,8 @@ namespace Ixridor_1_1_1
             // device back to the launcher.
             if (device.name.StartsWith("WS"))
             {
-                IxridorDevice.getInstance().open(device.port);
-
-                try
-                {
-                    IxridorDevice.getInstance().sendMessage(DeviceModeMessage.GETDEVICEMODE);
-                    Message msg = IxridorDevice.getInstance().readMessage();
-                    // A missing or different reply does not reject the device; only a reported
-                    // mode of 0 does.
-                    if (msg != null && msg.messageID == DeviceModeMessage.GETDEVICEMODE)
-                    {
-                        DeviceModeMessage bootloaderMessage = new DeviceModeMessage(msg.data);
-                        if (bootloaderMessage.mode == 0)
-                            throw new Exception("ixridor is in bootloader mode");
-                    }
-                }
-                catch
-                {
-                    // Null also covers open or read failures, so a device that does not answer is
-                    // turned away.
+                if (!IxridorDevice.accepts(device))
                     return null;
-                }
-
-                try
-                {
-                    IxridorDevice.getInstance().sendMessage(VersionMessage.GETVERSION);
-                    VersionMessage versionMessage;
-                    // A null reply throws here and is caught below as a refusal.
-                    versionMessage = new VersionMessage(IxridorDevice.getInstance().readMessage().data);
-                    if (versionMessage.major != Version.VERSION_INFO_SOFTWARE_MAJOR ||
-                        versionMessage.minor != Version.VERSION_INFO_SOFTWARE_MINOR ||
-                        versionMessage.patch != Version.VERSION_INFO_SOFTWARE_PATCH)
-                        throw new Exception("invalid version - no match");
-                }
-                catch (Exception)
-                {
-                    return null;
-                }
 
                 // Must run before getResourceURI builds the language dictionary URI.
                 UITool.setAssemblyName();

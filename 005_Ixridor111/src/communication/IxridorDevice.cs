@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using Ixridor_1_1_1.communication.messages;
 using Ixridor_1_1_1.util;
 using System.Collections.Generic;
-using System.Windows;
+using Launcher.Device;
 
 namespace Ixridor_1_1_1.communication
 {
@@ -89,6 +89,52 @@ namespace Ixridor_1_1_1.communication
             return instance;
 
         }
+        /// <summary>
+        /// Adopts the device's port and asks the device: one in bootloader mode, one that does not
+        /// answer, or one whose firmware is not exactly this version is refused.
+        /// </summary>
+        internal static bool accepts(DeviceInterface device)
+        {
+            getInstance().open(device.port);
+
+            try
+            {
+                getInstance().sendMessage(DeviceModeMessage.GETDEVICEMODE);
+                Message msg = getInstance().readMessage();
+                // A missing or different reply does not reject the device; only a reported
+                // mode of 0 does.
+                if (msg != null && msg.messageID == DeviceModeMessage.GETDEVICEMODE)
+                {
+                    DeviceModeMessage bootloaderMessage = new DeviceModeMessage(msg.data);
+                    if (bootloaderMessage.mode == 0)
+                        throw new Exception("ixridor is in bootloader mode");
+                }
+            }
+            catch
+            {
+                // Null also covers open or read failures, so a device that does not answer is
+                // turned away.
+                return false;
+            }
+
+            try
+            {
+                getInstance().sendMessage(VersionMessage.GETVERSION);
+                VersionMessage versionMessage;
+                // A null reply throws here and is caught below as a refusal.
+                versionMessage = new VersionMessage(getInstance().readMessage().data);
+                if (versionMessage.major != Ixridor_1_1_1.Version.VERSION_INFO_SOFTWARE_MAJOR ||
+                    versionMessage.minor != Ixridor_1_1_1.Version.VERSION_INFO_SOFTWARE_MINOR ||
+                    versionMessage.patch != Ixridor_1_1_1.Version.VERSION_INFO_SOFTWARE_PATCH)
+                    throw new Exception("invalid version - no match");
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
         /// <summary>
         /// Closes the port and drops the instance, so the next getInstance starts with fresh state
         /// and no event subscribers.

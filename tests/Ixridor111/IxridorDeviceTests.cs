@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using Ixridor_1_1_1.communication;
+using Ixridor_1_1_1.communication.messages;
+using Launcher.Device;
+using Tests.Common;
+using Xunit;
+
+namespace Tests.Ixridor111
+{
+    /// <summary>005's own IxridorDevice against the 1.1.1 mode of the Ixridor stand-in.</summary>
+    [Collection("Ixridor111")]
+    public class IxridorDeviceTests
+    {
+        private sealed class Device : DeviceInterface
+        {
+            public string name { get; set; }
+            public int comport => 0;
+            public SerialPort port { get; set; }
+            public string language => "english";
+        }
+
+        private static IxridorDevice Connect(StandIn standIn)
+        {
+            IxridorDevice.dispose();
+            Assert.True(IxridorDevice.getInstance().open(standIn.PortName));
+            return IxridorDevice.getInstance();
+        }
+
+        [Fact]
+        public void ConfigurationAndFlightModesAreReadChangedSavedAndReadBack()
+        {
+            using var standIn = new StandIn("ixridor.py", "1.1.1");
+            IxridorDevice device = Connect(standIn);
+            device.readConfiguration();
+            Assert.Equal(9, device.systemConfig.system.version);
+            Assert.Equal(1, device.systemConfig.system.is_default);
+            Assert.Equal(101, device.systemConfig.system.rcout[0].function);
+            Assert.Equal(100L, device.getConfigValue("mode4.rudder.gain_direct"));
+
+            device.setConfigValue("mode3.aileron.gain", 42);
+            device.setConfigValue("system.rcout.2.endpos_a", 3700);
+            Assert.True(device.isSystemConfigChanged());
+            device.sendConfiguration();
+            Assert.False(device.isSystemConfigChanged());
+
+            device = Connect(standIn);
+            device.readConfiguration();
+            Assert.Equal(42L, device.getConfigValue("mode3.aileron.gain"));
+            Assert.Equal(0L, device.getConfigValue("mode2.aileron.gain"));
+            Assert.Equal(3700L, device.getConfigValue("system.rcout.2.endpos_a"));
+            IxridorDevice.dispose();
+        }
+
+        [Fact]
+        public void ASaveTheDeviceRefusesRaisesVersionMismatch()
+        {
+            using var standIn = new StandIn("ixridor.py", "1.1.1");
+            IxridorDevice device = Connect(standIn);
+            device.readConfiguration();
+            device.systemConfig.system.version = 19;
+            Exception error = Assert.Throws<Exception>(() => device.sendConfiguration());
+            Assert.Equal("DEVICE_VERSION_MISMATCH", error.Message);
+            IxridorDevice.dispose();
+        }
+
+        [Fact]
+        public void TheErrorLogIsReadAndReset()
+        {
+            using var standIn = new StandIn("ixridor.py", "1.1.1");
+            IxridorDevice device = Connect(standIn);
+            device.readErrorLog();
+            Assert.Equal(1, device.errorLog.errorcount_brownout);
+            device.sendMessage(ErrorLog.RESETERRORLOG);
+            device.readMessage();
+            device.readErrorLog();
+            Assert.Equal(0, device.errorLog.errorcount_brownout);
+            Assert.True(device.connected());
+            IxridorDevice.dispose();
+        }
+
+        [Fact]
+        public void StatusAndRcInputOfTheOneOneOneLayoutAreAccepted()
+        {
+            using var standIn = new StandIn("ixridor.py", "1.1.1");
+            IxridorDevice device = Connect(standIn);
+            device.readStatusData();
+            device.readRCInput();
+            Assert.True(device.connected());
+            Assert.Equal(3000, device.statusData.rc_out[0]);
+            Assert.Equal(3000, device.rcInput.channels[0]);
+            IxridorDevice.dispose();
+        }
+
+        [Fact]
+        public void AConfigurationExportedToWcfIsImportedAsNotDefault()
+        {
+            using var standIn = new StandIn("ixridor.py", "1.1.1");
+            IxridorDevice device = Connect(standIn);
+            device.readVersion();
+            device.readConfiguration();
+            device.setConfigValue("system.sensor_orientation", 4);
+            string file = Path.Combine(Path.GetTempPath(), "ixridor111-" + Guid.NewGuid() + ".wcf");
+            try
+            {
+                device.saveSystemConfigToFile(file);
+                device.resetConfiguration(false);
+                Assert.Equal(1L, device.getConfigValue("system.sensor_orientation"));
+                device.loadSystemConfigFromFile(file);
+                Assert.Equal(4L, device.getConfigValue("system.sensor_orientation"));
+                Assert.Equal(0L, device.getConfigValue("system.is_default"));
+            }
+            finally
+            {
+                File.Delete(file);
+                IxridorDevice.dispose();
+            }
+        }
+
+        /// <summary>Firmware 1.3.6 is asked only where its stand-in mode (ixridor_136.py) is present.</summary>
+        public static TheoryData<string, bool> Firmwares()
+        {
+            var data = new TheoryData<string, bool> { { "1.1.1", true }, { "boot", false } };
+            if (File.Exists(Path.Combine(StandIn.RepoRoot, "stubs", "devices", "ixridor_136.py")))
+                data.Add("1.3.6", false);
+            return data;
+        }
+
+        [Theory]
+        [MemberData(nameof(Firmwares))]
+        public void OnlyFirmwareOneOneOneInApplicationModeIsAccepted(string mode, bool accepted)
+        {
+            using var standIn = new StandIn("ixridor.py", mode);
+            IxridorDevice.dispose();
+            using var port = new SerialPort(standIn.PortName, 115200);
+            port.Open();
+            Assert.Equal(accepted, IxridorDevice.accepts(new Device { name = "WS_7", port = port }));
+            IxridorDevice.dispose();
+        }
+    }
+}
