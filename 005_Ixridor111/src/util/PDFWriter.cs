@@ -57,10 +57,7 @@ namespace Ixridor_1_1_1.util
             this.config = config;
             this.info = info;
             this.dict = dict;
-            // Windows has Verdana; elsewhere a system font file stands in for it.
-            if (OperatingSystem.IsWindows())
-                GlobalFontSettings.UseWindowsFontsUnderWindows = true;
-            else if (GlobalFontSettings.FontResolver == null)
+            if (GlobalFontSettings.FontResolver == null)
                 GlobalFontSettings.FontResolver = new FileFontResolver();
 
             // This must use the same servo-count test as the second servo page further down, or
@@ -683,13 +680,12 @@ namespace Ixridor_1_1_1.util
         }
 
         /// <summary>
-        /// Serves every family from a font file of the system (bold faces from a bold file), where
-        /// no Windows fonts are available.
+        /// Serves the report's font, Verdana, from the Windows fonts folder; where Windows has none
+        /// (the tests on Linux), a DejaVu Sans file of the system stands in. Bold faces come from
+        /// the bold file.
         /// </summary>
         private class FileFontResolver : IFontResolver
         {
-            private static readonly string[] folders = { "/usr/share/fonts", "/usr/local/share/fonts", "/Library/Fonts" };
-
             public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
             {
                 return new FontResolverInfo(isBold ? "Bold" : "Regular");
@@ -697,15 +693,17 @@ namespace Ixridor_1_1_1.util
 
             public byte[] GetFont(string faceName)
             {
-                foreach (string folder in folders)
+                bool bold = faceName == "Bold";
+                string[] files = {
+                    System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), bold ? "verdanab.ttf" : "verdana.ttf"),
+                    "/usr/share/fonts/truetype/dejavu/" + (bold ? "DejaVuSans-Bold.ttf" : "DejaVuSans.ttf") };
+                foreach (string file in files)
                 {
-                    if (!System.IO.Directory.Exists(folder))
-                        continue;
-                    foreach (string file in System.IO.Directory.GetFiles(folder, "*Sans" + (faceName == "Bold" ? "-Bold" : "") + ".ttf", System.IO.SearchOption.AllDirectories))
+                    if (System.IO.File.Exists(file))
                         return System.IO.File.ReadAllBytes(file);
                 }
                 return null;
             }
         }
-}
+    }
 }
