@@ -20,6 +20,7 @@ using Ixridor_1_1_1.pages.sensor;
 using Ixridor_1_1_1.pages.tools;
 using Ixridor_1_1_1.pages.setupassistant;
 using Ixridor_1_1_1.pages.information;
+using ContextMenu = Ixridor_1_1_1.component.ContextMenu;
 
 namespace Ixridor_1_1_1
 {
@@ -80,6 +81,7 @@ namespace Ixridor_1_1_1
         private void init()
         {
             toolbar.SelectionChanged += onToolbarSelectionChanged;
+            toolbar.SpecialSelectionChanged += onToolbarSpecialSelectionChanged;
             toolbar.SelectionHighlighted += onToolbarHighlightChanged;
 
             // collapse sidebar
@@ -517,6 +519,104 @@ namespace Ixridor_1_1_1
         {
             startupAssistant = null;
             onToolbarSelectionChanged(null, null);
+        }
+
+        /// <summary>
+        /// A right click on a mode image (IDs 5 to 8, modes 1 to 4) offers the mode presets.
+        /// </summary>
+        private void onToolbarSpecialSelectionChanged(object sender, Toolbar.SpecialEventArgs e)
+        {
+            if (e.selectedID > 4 && e.selectedID < 9)
+            {
+                int mode = e.selectedID - 4;
+                ContextMenu apMenu = new ContextMenu();
+                apMenu.Tag = mode;
+                apMenu.Clicked += OnModeMenuSelection;
+                apMenu.addSeparator((String)FindResource("PAGE_MODESETTINGS") + " " + mode);
+                // The preset matching this mode is listed first; the other presets follow under
+                // the alternate heading.
+                if (mode == 1)
+                {
+                    apMenu.addItem("MODE_INIT_OFFMODE", (String)FindResource("MODE_INIT_OFFMODE"));
+                }
+                if (mode == 2)
+                {
+                    apMenu.addItem("MODE_INIT_HALFMODE", (String)FindResource("MODE_INIT_HALFMODE"));
+                }
+                if (mode == 3)
+                {
+                    apMenu.addItem("MODE_INIT_FULLMODE", (String)FindResource("MODE_INIT_FULLMODE"));
+                }
+                if (mode == 4)
+                {
+                    apMenu.addItem("MODE_INIT_TORQUEMODE", (String)FindResource("MODE_INIT_TORQUEMODE"));
+                }
+                apMenu.addSeparator((String)FindResource("MODE_INIT_ALTERNATE"));
+                if (mode != 1)
+                {
+                    apMenu.addItem("MODE_INIT_OFFMODE", (String)FindResource("MODE_INIT_OFFMODE"));
+                }
+                if (mode != 2)
+                {
+                    apMenu.addItem("MODE_INIT_HALFMODE", (String)FindResource("MODE_INIT_HALFMODE"));
+                }
+                apMenu.addItem("MODE_INIT_HALFMODE_NO_INTEGRAL", (String)FindResource("MODE_INIT_HALFMODE_NO_INTEGRAL"));
+                if (mode != 3)
+                {
+                    apMenu.addItem("MODE_INIT_FULLMODE", (String)FindResource("MODE_INIT_FULLMODE"));
+                }
+                if (mode != 4)
+                {
+                    apMenu.addItem("MODE_INIT_TORQUEMODE", (String)FindResource("MODE_INIT_TORQUEMODE"));
+                }
+
+                Point p = new Point(10, 10);
+                Point result = e.selectedImage.PointToScreen(p);
+
+                apMenu.Left = result.X;
+                apMenu.Top = result.Y;
+                apMenu.Show();
+            }
+        }
+
+        private void OnModeMenuSelection(object sender, ContextMenu.MainMenuEventArgs e)
+        {
+            // The mode number was stored in Tag when the menu was built.
+            int mode = (int)((ContextMenu)sender).Tag;
+
+            QuestionWindow win = new QuestionWindow();
+            Point wndPos = Window.GetWindow(this).PointToScreen(new Point(0, 0));
+            win.Left = wndPos.X + 160;
+            win.Top = wndPos.Y + 160;
+            win.Header = (String)FindResource("MODE_INIT_TITLE");
+            // The confirmation text is the resource named by the menu key plus "_QUERY", with
+            // $PHASE$ replaced by the mode number.
+            win.Content = ((String)FindResource(e.menuitem + "_QUERY")).Replace("$PHASE$", "" + mode);
+            win.Owner = Window.GetWindow(this);
+            win.ShowDialog();
+            if (win.WasOK)
+            {
+                Dictionary<String, long> vals = null;
+                switch(e.menuitem)
+                {
+                    case "MODE_INIT_OFFMODE": vals = ConfigurationDefaultValues.init_mode_safemode(); break;
+                    case "MODE_INIT_HALFMODE_NO_INTEGRAL": vals = ConfigurationDefaultValues.init_mode_halfmode_no_integral(); break;
+                    case "MODE_INIT_HALFMODE": vals = ConfigurationDefaultValues.init_mode_halfmode(); break;
+                    case "MODE_INIT_FULLMODE": vals = ConfigurationDefaultValues.init_mode_fullmode(); break;
+                    case "MODE_INIT_TORQUEMODE": vals = ConfigurationDefaultValues.init_mode_torquemode(); break;
+                }
+                if (vals != null)
+                {
+                    foreach (KeyValuePair<String, long> pair in vals)
+                    {
+                        // Each preset key is given a prefix such as "mode2." so it only changes
+                        // that mode's values. Raising the available event makes the pages show the
+                        // new values.
+                        IxridorDevice.getInstance().setConfigValue("mode" + mode + "." + pair.Key, pair.Value);
+                    }
+                    IxridorDevice.getInstance().fireSystemConfigAvailable();
+                }
+            }
         }
 
         private void onToolbarSelectionChanged(object sender, EventArgs e)
