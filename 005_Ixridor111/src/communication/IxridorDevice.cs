@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using Ixridor_1_1_1.communication.messages;
 using Ixridor_1_1_1.util;
 using System.Collections.Generic;
-using System.Windows;
+using Launcher.Device;
 
 namespace Ixridor_1_1_1.communication
 {
@@ -17,6 +17,24 @@ namespace Ixridor_1_1_1.communication
     public class IxridorDevice
     {
         private static IxridorDevice instance;
+
+        /// <summary>
+        /// Values of system.wingtype: 1 and 2 show the delta layout, 3 the classic tail with
+        /// four ailerons, 4 the V-tail (ModelSetupEasy, ModelSetupExpert, ModelType).
+        /// </summary>
+        public enum WingType { wtDeltaWing = 1, wtExtendedDeltaWing = 2, wtFourAileron = 3, wtVTail = 4 }
+
+        /// <summary>
+        /// Values of system.telemetry_type (ReceiverTelemetry: 1 shows the flight mode address, 2
+        /// the state address).
+        /// </summary>
+        public enum TelemetryTypeSetting { ttNone = 0, ttSpotmodule = 1, ttFrsky = 2 }
+
+        /// <summary>
+        /// Values of system.rcout.N.function used apart from the plain ones: 255 is an unused output;
+        /// 105 is the function that the servo page shows without end points.
+        /// </summary>
+        public enum RCOutFunction { roGainChannel = 105, roNotUsed = 255 }
 
         SerialPort port;
 
@@ -71,6 +89,52 @@ namespace Ixridor_1_1_1.communication
             return instance;
 
         }
+        /// <summary>
+        /// Adopts the device's port and asks the device: one in bootloader mode, one that does not
+        /// answer, or one whose firmware is not exactly this version is refused.
+        /// </summary>
+        internal static bool accepts(DeviceInterface device)
+        {
+            getInstance().open(device.port);
+
+            try
+            {
+                getInstance().sendMessage(DeviceModeMessage.GETDEVICEMODE);
+                Message msg = getInstance().readMessage();
+                // A missing or different reply does not reject the device; only a reported
+                // mode of 0 does.
+                if (msg != null && msg.messageID == DeviceModeMessage.GETDEVICEMODE)
+                {
+                    DeviceModeMessage bootloaderMessage = new DeviceModeMessage(msg.data);
+                    if (bootloaderMessage.mode == 0)
+                        throw new Exception("ixridor is in bootloader mode");
+                }
+            }
+            catch
+            {
+                // Null also covers open or read failures, so a device that does not answer is
+                // turned away.
+                return false;
+            }
+
+            try
+            {
+                getInstance().sendMessage(VersionMessage.GETVERSION);
+                VersionMessage versionMessage;
+                // A null reply throws here and is caught below as a refusal.
+                versionMessage = new VersionMessage(getInstance().readMessage().data);
+                if (versionMessage.major != Ixridor_1_1_1.Version.VERSION_INFO_SOFTWARE_MAJOR ||
+                    versionMessage.minor != Ixridor_1_1_1.Version.VERSION_INFO_SOFTWARE_MINOR ||
+                    versionMessage.patch != Ixridor_1_1_1.Version.VERSION_INFO_SOFTWARE_PATCH)
+                    throw new Exception("invalid version - no match");
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
         /// <summary>
         /// Closes the port and drops the instance, so the next getInstance starts with fresh state
         /// and no event subscribers.
