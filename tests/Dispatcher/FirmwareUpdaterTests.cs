@@ -10,7 +10,8 @@ using Xunit;
 
 namespace Tests.Dispatcher
 {
-    /// <summary>The dispatcher against the Ixridor bootloader stand-in (one device singleton, so one class).</summary>
+    /// <summary>The dispatcher against the Ixridor bootloader stand-in (one device singleton, so one collection).</summary>
+    [Collection("Dispatcher")]
     public sealed class FirmwareUpdaterTests : IDisposable
     {
         private readonly StandIn standIn = new StandIn("ixridor.py", "boot", "WS_7");

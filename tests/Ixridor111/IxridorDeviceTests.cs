@@ -118,17 +118,10 @@ namespace Tests.Ixridor111
             }
         }
 
-        /// <summary>Firmware 1.3.6 is asked only where its stand-in mode (ixridor_136.py) is present.</summary>
-        public static TheoryData<string, bool> Firmwares()
-        {
-            var data = new TheoryData<string, bool> { { "1.1.1", true }, { "boot", false } };
-            if (File.Exists(Path.Combine(StandIn.RepoRoot, "stubs", "devices", "ixridor_136.py")))
-                data.Add("1.3.6", false);
-            return data;
-        }
-
         [Theory]
-        [MemberData(nameof(Firmwares))]
+        [InlineData("1.1.1", true)]
+        [InlineData("boot", false)]
+        [InlineData("1.3.6", false)]
         public void OnlyFirmwareOneOneOneInApplicationModeIsAccepted(string mode, bool accepted)
         {
             using var standIn = new StandIn("ixridor.py", mode);

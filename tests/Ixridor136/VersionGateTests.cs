@@ -36,9 +36,10 @@ namespace Tests.Ixridor136
         }
 
         [Fact]
-        public void DeclinesBootloaderMode()
+        public void DeclinesBootloaderModeAndOtherFirmware()
         {
             Assert.False(Accepts("boot", "WS_7"));
+            Assert.False(Accepts("1.1.1", "WS_7"));
         }
     }
 }
