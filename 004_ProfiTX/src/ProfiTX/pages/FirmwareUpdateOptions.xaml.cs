@@ -150,6 +150,11 @@ namespace ProfiTX.pages
 
             try
             {
+                // Closing the window is blocked from here on. Every exit after this point must
+                // call allowClose, which the success path and the catch block both do.
+                ProfiTXInterface.launcher.preventClose((string)this.FindResource("FIRMWAREUPDATE_RUNNING_NOCLOSE"));
+                ProfiTXInterface.noclose = (string)this.FindResource("FIRMWAREUPDATE_RUNNING_NOCLOSE");
+
                 // backup all files from the profi tx root dir
                 if (makeBackup == true)
                 {
@@ -177,11 +182,6 @@ namespace ProfiTX.pages
                     DeviceUnlock.unlockDir(ProfiTXInterface.rootDrive);
                 }
                 catch { }
-
-                // Closing the window is blocked from here on. Every exit after this point must
-                // call allowClose, which the success path and the catch block both do.
-                ProfiTXInterface.launcher.preventClose((string)this.FindResource("FIRMWAREUPDATE_RUNNING_NOCLOSE"));
-                ProfiTXInterface.noclose = (string)this.FindResource("FIRMWAREUPDATE_RUNNING_NOCLOSE");
 
                 firmware.install();
 
