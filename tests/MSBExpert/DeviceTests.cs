@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.IO.Ports;
-using System.Runtime.InteropServices;
 using System.Text;
 using MSBExpert.communication;
 using MSBExpert.util;
@@ -150,11 +149,9 @@ namespace Tests.MSBExpert
         [Fact]
         public void SilentControllerClosesTheConnection()
         {
-            // A pseudo-terminal nobody answers on: the controller has gone quiet.
-            int master = posix_openpt(0x102); // O_RDWR | O_NOCTTY
-            grantpt(master);
-            unlockpt(master);
-            using (var silent = new SerialPort(Marshal.PtrToStringAnsi(ptsname(master))))
+            // A port nobody answers on: the controller has gone quiet.
+            using (var nothing = new StandIn("nodevice.py"))
+            using (var silent = new SerialPort(nothing.PortName))
             {
                 silent.Open();
                 Device.dispose();
@@ -168,13 +165,6 @@ namespace Tests.MSBExpert
                 Assert.False(device.connected());
                 Assert.Equal(1, changes);
             }
-            close(master);
         }
-
-        [DllImport("libc", SetLastError = true)] private static extern int posix_openpt(int flags);
-        [DllImport("libc")] private static extern int grantpt(int fd);
-        [DllImport("libc")] private static extern int unlockpt(int fd);
-        [DllImport("libc")] private static extern IntPtr ptsname(int fd);
-        [DllImport("libc")] private static extern int close(int fd);
     }
 }
