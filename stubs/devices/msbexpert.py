@@ -41,12 +41,6 @@ class MSBExpert(StandIn):
         self.settings[32] = 100
         self.frame = None  # bytes of a save frame being received
         self.last = 0.0
-        self.echo = b""
-
-    def send(self, data):
-        # The echo waits for the answer so that both leave in one write: 012 reads the 'v' answer
-        # with a single Read 10 ms after sending, which must not see the echo alone.
-        self.echo += data
 
     def handle(self, chunk):
         now = time.monotonic()
@@ -70,9 +64,7 @@ class MSBExpert(StandIn):
                 answer += bytes(self.settings) + bytes([sum(self.settings) % 256])
             elif byte == SETUP_SAVE:
                 self.frame = bytearray()
-        os.write(self.master, self.echo + answer)
-        self.echo = b""
-        return None
+        return answer
 
 
 if __name__ == "__main__":

@@ -5,7 +5,8 @@ A device stand-in subclasses StandIn, sets `name` (the id it reports to the "v" 
 overrides `handle(chunk)`. The base opens a pseudo-terminal, prints its path on the first line of
 standard output (the plug-ins and tests open that path as a serial port), echoes every byte it
 receives (the wire is shared, the code skips its own echo) and hands on what arrived as one chunk:
-the bytes up to a pause of `gap` seconds. `handle` returns the answer bytes, or None for silence.
+the bytes up to a pause of `gap` seconds. `handle` returns the answer bytes, or None for silence;
+the chunk's echo goes out with its answer.
 """
 import os
 import re
@@ -52,14 +53,13 @@ class StandIn:
                 except OSError:
                     data = b""
                 if data:
-                    self.send(data)  # single-wire echo
                     buffer += data
                     continue
             if buffer:
                 chunk, buffer = buffer, b""
-                answer = self.handle(chunk)
-                if answer:
-                    self.send(answer)
+                # The single-wire echo leaves with the answer in one write: a plug-in that reads
+                # once, shortly after sending, must not see the echo alone.
+                self.send(chunk + (self.handle(chunk) or b""))
 
 
 def hex_record(line, memory):
