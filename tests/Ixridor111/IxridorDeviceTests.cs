@@ -54,6 +54,20 @@ namespace Tests.Ixridor111
         }
 
         [Fact]
+        public void AFlightModeCopiedOntoAnotherIsAnIndependentCopy()
+        {
+            using var standIn = new StandIn("ixridor.py", "1.1.1");
+            IxridorDevice device = Connect(standIn);
+            device.readConfiguration();
+            device.setConfigValue("mode2.elevator.gain_p", 33);
+            device.copyFlightMode(2, 4);
+            device.setConfigValue("mode2.elevator.gain_p", 44);
+            Assert.Equal(33L, device.getConfigValue("mode4.elevator.gain_p"));
+            Assert.Equal(0L, device.getConfigValue("mode1.elevator.gain_p"));
+            IxridorDevice.dispose();
+        }
+
+        [Fact]
         public void ASaveTheDeviceRefusesRaisesVersionMismatch()
         {
             using var standIn = new StandIn("ixridor.py", "1.1.1");

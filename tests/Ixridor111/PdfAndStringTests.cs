@@ -68,6 +68,20 @@ namespace Tests.Ixridor111
             }
         }
 
+        [Fact]
+        public void TheFieldTableGivesARangeForEveryConfigurationValue()
+        {
+            MessageFactory.dispose();
+            MessageFactory.getInstance().load(File.ReadAllText(Res("ixridormessages.xml")));
+            MessageFactory.Message message = MessageFactory.getInstance().getMessage("Configuration");
+            foreach (string key in ReflectionHelper.analyse("", new Ixridor_1_1_1.communication.messages.Configuration()).Keys.Where(k => k != "version"))
+            {
+                Assert.True(message.getField(key) != null, key);
+            }
+            Assert.Equal(50000, message.getField("mode3.rudder.max_i").getMaxValue());
+            MessageFactory.dispose();
+        }
+
         [Theory]
         [InlineData("english")]
         [InlineData("deutsch")]
