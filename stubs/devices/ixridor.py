@@ -25,6 +25,7 @@ from standin import StandIn, main  # noqa: E402
 SYNC = 0xCB
 GETDEVICEMODE = 0x00
 START_BOOTLOADER = 0x02
+DEVICE_CODES = {"7": 1, "9": 3, "12": 5, "16": 7}  # VersionHelper's device table; M-LINK one higher
 
 
 def crc8(data, crc=0):
@@ -45,6 +46,10 @@ class Ixridor(StandIn):
     def __init__(self, mode="1.3.6", name="WS_7"):
         super().__init__()
         self.name = name
+        # The unit's identity, the same in the bootloader and the application.
+        digits = "".join(c for c in name if c.isdigit())
+        self.code = DEVICE_CODES.get(digits, 1) + (1 if "MLINK" in name.upper() else 0)
+        self.serial = 0x00A10000 + self.code
         self.buffer = b""
         self.modes = {}
         self.version = mode if mode != "boot" else "1.3.6"

@@ -54,7 +54,6 @@ RAWRC_VERSION = 1
 SERVONAMES_VERSION, SERVONAMES_SIZE = 1, 322
 ERRORMODE_UNCONFIGURED = 0x40
 CENTRE = 3000  # servo and RC pulse centre, 0.5 us units
-DEVICE_CODES = {"7": 1, "9": 3, "12": 5, "16": 7}  # VersionHelper's device table
 # Factory state: the 1.3.6 defaults (the plug-in's ConfigurationDefaultValues) in the wire layout,
 # is_default set. System configuration v19 (403 bytes), then the settings of modes 1..4 (49 bytes).
 FACTORY_CONFIG = bytes.fromhex(
@@ -81,9 +80,6 @@ FACTORY_MODES = [bytes.fromhex(h) for h in (
 class Mode:
     def __init__(self, device):
         self.device = device
-        digits = "".join(c for c in device.name if c.isdigit())
-        self.code = DEVICE_CODES.get(digits, 1) + (1 if "MLINK" in device.name.upper() else 0)
-        self.serial = 0x00A10000 + self.code
         self.config = bytearray(FACTORY_CONFIG)
         self.modes = {m: bytearray(struct.pack("<HB", MODE_VERSION, m) + FACTORY_MODES[m - 1])
                       for m in range(1, 5)}
@@ -173,8 +169,8 @@ class Mode:
     def version(self):
         major, minor, patch = (int(p) for p in self.device.version.split("."))
         options = bytes(7) + bytes([getattr(self.device, "firmware_type", 0)])
-        return struct.pack("<IBBBBI8s3HHBBBB", self.code, 1, 0, 1, 1, self.serial, options,
-                           major, minor, patch, 2017, 7, 25, 17, 42)
+        return struct.pack("<IBBBBI8s3HHBBBB", self.device.code, 1, 0, 1, 1, self.device.serial,
+                           options, major, minor, patch, 2017, 7, 25, 17, 42)
 
     def status(self):
         elapsed = time.time() - self.started

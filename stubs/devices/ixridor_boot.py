@@ -16,6 +16,7 @@ Messages (payloads little-endian, framing in ixridor.py):
                        that is not one page of this hardware (256 bytes) gets no answer
   0x04 ERASEFLASH      {page u16} -> {page u16, result u8}
   0x06 SETFLASHSIGN    {sign u8}: 0xA5 marks the flash valid; writing a page clears the mark
+                       and the application's settings (it starts in its factory state)
   0x12 START_APPLICATION: starts the application when the mark is set and the image is tagged,
                        else the bootloader stays
 """
@@ -29,15 +30,11 @@ START_APPLICATION = 0x12
 
 PAGESIZE = 256  # hardware 1.0
 TAG = b"WSFW"
-DEVICE_CODES = {"7": 1, "9": 3, "12": 5, "16": 7}  # VersionHelper's device table, plain variants
 
 
 class Mode:
     def __init__(self, device):
         self.device = device
-        digits = "".join(c for c in device.name if c.isdigit())
-        self.code = DEVICE_CODES.get(digits, 1)
-        self.serial = 0x00A10000 + self.code
         self.pages = {}
         self.sign = 0xA5
         # What ships in the flash: the application ixridor.py was started with.
@@ -55,8 +52,8 @@ class Mode:
         image = self.image()
         firmware_type, major, minor, patch = image if image else (0, 0xFFFF, 0xFFFF, 0xFFFF)
         options = bytes(7) + bytes([firmware_type])
-        return struct.pack("<IBBBBI8s3HHBBBB", self.code, 1, 0, 1, 1, self.serial, options,
-                           major, minor, patch, 2026, 1, 15, 12, 0)
+        return struct.pack("<IBBBBI8s3HHBBBB", self.device.code, 1, 0, 1, 1, self.device.serial,
+                           options, major, minor, patch, 2026, 1, 15, 12, 0)
 
     def handle(self, msg_id, payload):
         if msg_id == GETVERSION:
@@ -67,6 +64,7 @@ class Mode:
             page = payload[0] | payload[1] << 8
             self.pages[page] = payload[3:]
             self.sign = 0xFF
+            self.device.modes = {"boot": self}  # a new application starts in its factory state
             return WRITEFLASH, payload[:2] + b"\0"
         if msg_id == ERASEFLASH and len(payload) == 2:
             self.pages.pop(payload[0] | payload[1] << 8, None)
