@@ -836,10 +836,6 @@ namespace Ixridor_1_3_6.util
         }
         
         /// <summary>
-        /// Draws a rule at y=60 with the report title on the left, the file name in the middle and
-        /// today's date on the right.
-        /// </summary>
-        /// <summary>
         /// PDFsharp reads images from streams: this one is the image's pack resource in this
         /// assembly, under the path ResourceManager.getBitmapResource takes.
         /// </summary>
@@ -850,6 +846,10 @@ namespace Ixridor_1_3_6.util
             return XImage.FromStream(resources.GetStream(path.TrimStart('/').ToLowerInvariant()));
         }
 
+        /// <summary>
+        /// Draws a rule at y=60 with the report title on the left, the file name in the middle and
+        /// today's date on the right.
+        /// </summary>
         private void printHeader(XGraphics gfx)
         {
             int startField = 60;
