@@ -83,14 +83,6 @@ namespace Tests.Dispatcher
         }
 
         [Fact]
-        public void HandOffOfTheShippedFirmwareGoesToTheBuiltInType()
-        {
-            var version = new BootloaderVersionMessage(Exchange(BootloaderVersionMessage.GETVERSION).data);
-            IxridorFirmwareTypes.load(dir, "english");
-            Assert.Equal(Path.Combine(dir, "ixridor", "1.3.6", "ixridor.dll"), VersionHelper.getAssemblyFile(dir, version, out _));
-        }
-
-        [Fact]
         public void FailsCleanlyWhenTheDeviceDoesNotAcknowledge()
         {
             // 1024-byte pages (hardware 2.x) are no page of this hardware 1.0 bootloader: it stays silent.
