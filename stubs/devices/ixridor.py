@@ -13,10 +13,11 @@ in application mode. Everything else goes to the mode module that runs now:
 Each module has a class Mode(device) with handle(msg_id, payload) returning a list of
 (id, payload) answers, one (id, payload) answer, or None for silence. A module switches modes
 with device.start_bootloader() or device.start_application(version); a version without a module
-answers only GETDEVICEMODE and START_BOOTLOADER.
+answers only GETDEVICEMODE, GETVERSION and START_BOOTLOADER.
 """
 import importlib
 import os
+import struct
 import sys
 
 sys.path.insert(0, os.path.dirname(os.path.abspath(__file__)))
@@ -24,6 +25,7 @@ from standin import StandIn, main  # noqa: E402
 
 SYNC = 0xCB
 GETDEVICEMODE = 0x00
+GETVERSION = 0x01
 START_BOOTLOADER = 0x02
 DEVICE_CODES = {"7": 1, "9": 3, "12": 5, "16": 7}  # VersionHelper's device table; M-LINK one higher
 
@@ -62,8 +64,16 @@ class Ixridor(StandIn):
             try:
                 self.modes[key] = importlib.import_module("ixridor_" + key).Mode(self)
             except ModuleNotFoundError:
-                self.modes[key] = None  # an application this stand-in has no module for is silent
+                self.modes[key] = None  # an application without a module: version only
         return self.modes[key]
+
+    def version_reply(self, firmware_type, major, minor, patch, built):
+        """GETVERSION, 32 bytes: device u32, hardware 1.0, bootloader 1.1, serial u32, options[8]
+        (byte 7 the firmware type), major/minor/patch u16, build year u16, month, day, hour,
+        minute."""
+        options = bytes(7) + bytes([firmware_type])
+        return struct.pack("<IBBBBI8s3HHBBBB", self.code, 1, 0, 1, 1, self.serial, options,
+                           major, minor, patch, *built)
 
     def start_bootloader(self):
         self.bootloader = True
@@ -105,6 +115,10 @@ class Ixridor(StandIn):
             self.start_bootloader()
             return []
         mode = self.mode()
+        if mode is None and msg_id == GETVERSION:  # any application tells its version
+            version = (int(p) for p in self.version.split("."))
+            built = (2026, 1, 15, 12, 0)
+            return [(GETVERSION, self.version_reply(self.firmware_type, *version, built))]
         result = mode.handle(msg_id, payload) if mode else None
         if result is None:
             return []

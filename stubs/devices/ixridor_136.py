@@ -168,9 +168,8 @@ class Mode:
 
     def version(self):
         major, minor, patch = (int(p) for p in self.device.version.split("."))
-        options = bytes(7) + bytes([getattr(self.device, "firmware_type", 0)])
-        return struct.pack("<IBBBBI8s3HHBBBB", self.device.code, 1, 0, 1, 1, self.device.serial,
-                           options, major, minor, patch, 2017, 7, 25, 17, 42)
+        return self.device.version_reply(self.device.firmware_type, major, minor, patch,
+                                         (2017, 7, 25, 17, 42))
 
     def status(self):
         elapsed = time.time() - self.started

@@ -50,10 +50,8 @@ class Mode:
 
     def version_reply(self):
         image = self.image()
-        firmware_type, major, minor, patch = image if image else (0, 0xFFFF, 0xFFFF, 0xFFFF)
-        options = bytes(7) + bytes([firmware_type])
-        return struct.pack("<IBBBBI8s3HHBBBB", self.device.code, 1, 0, 1, 1, self.device.serial,
-                           options, major, minor, patch, 2026, 1, 15, 12, 0)
+        built = (2026, 1, 15, 12, 0)
+        return self.device.version_reply(*(image or (0, 0xFFFF, 0xFFFF, 0xFFFF)), built)
 
     def handle(self, msg_id, payload):
         if msg_id == GETVERSION:
