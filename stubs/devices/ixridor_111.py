@@ -69,9 +69,6 @@ for i, function in enumerate([101, 103, 104, 105, 102] + [255] * 11):
 FACTORY_MODE = {"%s.%s" % (axis, n): 100 for axis in ("aileron", "elevator", "rudder")
                 for n in ("rc_dual_rate", "gain_direct")}
 # the device numbers of VersionHelper (7, 9, 12, 16 servos; M-LINK variants are one higher)
-DEVICES = {"7": 1, "9": 3, "12": 5, "16": 7}
-
-
 def pack(fields, packer, values):
     return packer.pack(*(values.get(name, 0) for name, _ in fields))
 
@@ -86,11 +83,7 @@ class Mode:
         self.uptime = 0
 
     def version(self):
-        name = self.device.name.upper()
-        number = "".join(c for c in name.split("_")[1] if c.isdigit()) if "_" in name else "7"
-        device = DEVICES.get(number, 1) + (1 if "MLINK" in name else 0)
-        return struct.pack("<IBBBBI8BHHHHBBBB", device, 1, 0, 1, 0, 11100 + device,
-                           0, 0, 0, 0, 0, 0, 0, 0, 1, 1, 1, 2017, 4, 6, 17, 33)
+        return self.device.version_reply(self.device.firmware_type, 1, 1, 1, (2017, 4, 6, 17, 33))
 
     def status(self):
         self.uptime += 1
