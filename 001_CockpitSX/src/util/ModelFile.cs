@@ -40,7 +40,10 @@ namespace CockpitSX.util
                     if (name.IndexOf("_") != -1 && name.EndsWith(".XML")) {
                         ModelFile model = fromName(name);
                         model.Filename = file;
-                        model.read(File.ReadAllText(file));
+                        // An unreadable file is still listed, its type unknown.
+                        string text = "";
+                        try { text = File.ReadAllText(file); } catch { }
+                        model.read(text);
                         models.Add(model);
                     }
                 }
