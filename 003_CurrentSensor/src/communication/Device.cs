@@ -521,7 +521,7 @@ namespace CurrentSensor.communication
         public void loadSystemConfigFromFile(string filename)
         {
             ConfigHelper ch = new ConfigHelper();
-            // The file is always loaded as SetupMessage, whatever the device type is.
+            // The file is read as the current sensor's SetupMessage and converted below for the cell sensor.
             SetupMessage s = ch.loadFromFile(filename);
             if(ch.errorKeysSetMissingDefault.Count != 0){
                 showMissingDefaults();

@@ -112,7 +112,7 @@ namespace Ixridor_1_1_1.communication
             }
             catch
             {
-                // Null also covers open or read failures, so a device that does not answer is
+                // Open or read failures land here too, so a device that does not answer is
                 // turned away.
                 return false;
             }
