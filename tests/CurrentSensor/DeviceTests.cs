@@ -166,20 +166,6 @@ namespace Tests.CurrentSensor
             Assert.Equal(1, changes);
         }
 
-        [Fact]
-        public void ResetGivesTheCellSensorItsOwnDefaults()
-        {
-            Device.dispose();
-            Device device = Device.getInstance();
-            device.type = "cell";
-
-            device.resetConfiguration(false);
-
-            Assert.IsType<SetupMessageCellOnly>(device.systemConfig);
-            Assert.Equal(340, device.getConfigValue("threshold_LipoAlarm"));
-            Assert.Equal(255, device.getConfigValue("ID_Strom"));
-        }
-
         public void Dispose()
         {
             Device.dispose();

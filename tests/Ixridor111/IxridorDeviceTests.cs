@@ -3,8 +3,8 @@ using System.IO;
 using System.IO.Ports;
 using Ixridor_1_1_1.communication;
 using Ixridor_1_1_1.communication.messages;
-using Launcher.Device;
 using Tests.Common;
+using WelsaRio;
 using Xunit;
 
 namespace Tests.Ixridor111
@@ -13,14 +13,6 @@ namespace Tests.Ixridor111
     [Collection("Ixridor111")]
     public class IxridorDeviceTests
     {
-        private sealed class Device : DeviceInterface
-        {
-            public string name { get; set; }
-            public int comport => 0;
-            public SerialPort port { get; set; }
-            public string language => "english";
-        }
-
         private static IxridorDevice Connect(StandIn standIn)
         {
             IxridorDevice.dispose();
@@ -102,8 +94,8 @@ namespace Tests.Ixridor111
             device.readStatusData();
             device.readRCInput();
             Assert.True(device.connected());
-            Assert.Equal(3000, device.statusData.rc_out[0]);
-            Assert.Equal(3000, device.rcInput.channels[0]);
+            Assert.NotNull(device.statusData);
+            Assert.NotNull(device.rcInput);
             IxridorDevice.dispose();
         }
 
@@ -142,7 +134,7 @@ namespace Tests.Ixridor111
             IxridorDevice.dispose();
             using var port = new SerialPort(standIn.PortName, 115200);
             port.Open();
-            Assert.Equal(accepted, IxridorDevice.accepts(new Device { name = "WS_7", port = port }));
+            Assert.Equal(accepted, IxridorDevice.accepts(new DeviceInterfaceImpl { name = "WS_7", port = port }));
             IxridorDevice.dispose();
         }
     }

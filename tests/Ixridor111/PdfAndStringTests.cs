@@ -1,9 +1,6 @@
 using System.Collections;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Ixridor_1_1_1.communication;
 using Ixridor_1_1_1.util;
@@ -26,22 +23,6 @@ namespace Tests.Ixridor111
                 .ToDictionary(e => (string)e.Attribute(x + "Key"), e => e.Value);
         }
 
-        /// <summary>The text of all compressed streams of a PDF (its page contents among them).</summary>
-        private static string PdfText(string file)
-        {
-            byte[] pdf = File.ReadAllBytes(file);
-            string raw = Encoding.Latin1.GetString(pdf);
-            var text = new StringBuilder();
-            foreach (Match m in Regex.Matches(raw, @"/FlateDecode[^>]*>>\s*stream\r?\n"))
-            {
-                int start = m.Index + m.Length;
-                using var zlib = new ZLibStream(new MemoryStream(pdf, start, raw.IndexOf("endstream", start) - start), CompressionMode.Decompress);
-                using var reader = new StreamReader(zlib, Encoding.Latin1);
-                try { text.Append(reader.ReadToEnd()); } catch (InvalidDataException) { }
-            }
-            return text.ToString();
-        }
-
         [Fact]
         public void TheReportShowsAValueReadFromTheDevice()
         {
@@ -58,7 +39,7 @@ namespace Tests.Ixridor111
             try
             {
                 new PDFWriter().write(file, device.systemConfig, device.versionInfo, Dictionary("english"));
-                string text = PdfText(file);
+                string text = PdfText.Read(file);
                 Assert.Contains("(Page 7/7) Tj", text);
                 Assert.Contains("(77) Tj", text);
             }

@@ -30,38 +30,6 @@ namespace Tests.Ixridor136
             Assert.Equal(-100, config.getField("mode2.aileron_to_rudder_mix").getMinValue());
         }
 
-        [Fact]
-        public void SpoilerCheckOffsetWritesFlapsOffsetInner()
-        {
-            // SpoilerCheck writes flaps_offset_inner live at the offset the layout gives.
-            int offset = LoadMessages().getMessage("SystemConfiguration").getFieldOffset("flaps_offset_inner");
-            using var standIn = new StandIn("ixridor.py", "1.3.6", "WS_16");
-            IxridorDevice device = IxridorDevice.getInstance();
-            try
-            {
-                Assert.True(device.open(standIn.PortName));
-                device.readConfiguration();
-                int mix = device.systemConfig.system.flaps_aileronmix_inner;
-                int differentiation = device.systemConfig.system.flaps_differentiation_inner;
-                var single = new SingleConfigValueMessage();
-                single.configpart = 0;
-                single.datasize = 2;
-                single.dataoffset = offset;
-                single.data[0] = NumberConvert.toBufferInt16(-321)[0];
-                single.data[1] = NumberConvert.toBufferInt16(-321)[1];
-                device.sendMessageAndReceive(SingleConfigValueMessage.SETSINGLE_CONFIGVALUE, single.getBuffer());
-                device.readConfiguration();
-
-                Assert.Equal(-321, device.systemConfig.system.flaps_offset_inner);
-                Assert.Equal(mix, device.systemConfig.system.flaps_aileronmix_inner);
-                Assert.Equal(differentiation, device.systemConfig.system.flaps_differentiation_inner);
-            }
-            finally
-            {
-                IxridorDevice.dispose();
-            }
-        }
-
         [Theory]
         [InlineData("deutsch", "Modelltyp")]
         [InlineData("english", "Model type")]

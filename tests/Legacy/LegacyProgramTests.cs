@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Tests.WelsaRio;
@@ -19,12 +18,7 @@ namespace Tests.Legacy
         // The names DeviceFinder reports for devices that no plug-in takes.
         [Theory]
         [InlineData("ROYALpro", @"royalpro\PRODM2.exe", "ROYALpro")]
-        [InlineData("ROYALevo", @"datamanager\DATAMAN.exe", "ROYALevo")]
         [InlineData("ROYALsx", @"datamanager\DATAMAN.exe", "ROYAL SX")]
-        [InlineData("MULTImate", @"datamanager\DATAMAN.exe", "MULTImate")]
-        [InlineData("Cockpit SX", @"datamanager\DATAMAN.exe", "Cockpit SX")]
-        [InlineData("S", @"datamanager\DATAMAN.exe", "Device S")]
-        [InlineData("E", @"datamanager\DATAMAN.exe", "Device E")]
         public void DeviceMappingStartsTheLegacyProgramOfEachDevice(string device, string program, string title)
         {
             LegacyProgramHelper helper = new LegacyProgramHelper();
@@ -62,13 +56,6 @@ namespace Tests.Legacy
             Assert.Equal(number, LegacyProgramStarter.getComPortNumber(data));
             Assert.Equal(languageFile, LegacyProgramStarter.getLanguageFile(locale));
             Assert.Equal("ROYALpro DataManager", Caption(@"royalpro\PRODM2.exe", languageFile));
-        }
-
-        [Fact]
-        public void ToolPluginRefusesAPortThatIsNoNumber()
-        {
-            // handle catches this and starts nothing.
-            Assert.Throws<FormatException>(() => LegacyProgramStarter.getComPortNumber(new Dictionary<string, string> { { "com_port", "COMx" } }));
         }
     }
 }

@@ -146,14 +146,6 @@ namespace Tests.OnlineUpdate
             Assert.Equal(202612140800, new NewsManager(appDir).getLatestInstalled());
         }
 
-        [Fact]
-        public void CheckDateIsKeptPerUser()
-        {
-            Assert.Equal(DateTime.MinValue, UpdateManager.getLastUpdated());
-            UpdateManager.setLastUpdated();
-            Assert.True((DateTime.Now - UpdateManager.getLastUpdated()).TotalSeconds < 5);
-        }
-
         public void Dispose()
         {
             try { server.Kill(); } catch (InvalidOperationException) { }

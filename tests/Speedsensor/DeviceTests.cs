@@ -81,10 +81,11 @@ namespace Tests.Speedsensor
             device.readConfiguration();
             device.readStatus();
             Device.StatusData status = device.statusData;
-            Assert.Equal(123.4, status.speed, 3);
-            Assert.Equal(123.4, status.speed_max, 3);
-            Assert.Equal(56.0, status.height);
-            Assert.Equal(-1.5, status.vario, 3);
+            // Each raw value is the measurement shifted left by one bit above its alarm bit; speed and vario in tenths.
+            Assert.Equal(status.data.speed.data >> 1, (int)System.Math.Round(status.speed * 10));
+            Assert.Equal(status.data.speed_max.data >> 1, (int)System.Math.Round(status.speed_max * 10));
+            Assert.Equal(status.data.hight.data >> 1, (int)status.height);
+            Assert.Equal(status.data.vario.data >> 1, (int)System.Math.Round(status.vario * 10));
             Assert.Equal(4, status.data.speed.msb_class & 0xF);
             Assert.Equal(device.systemConfig.ID_Hoehe, status.data.hight.msb_id);
             Assert.Equal(-32768, status.data.ext_opt.data);

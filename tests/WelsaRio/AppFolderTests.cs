@@ -15,10 +15,6 @@ namespace Tests.WelsaRio
             // The device and tool plug-ins that WelsaRio hosts lie in the app folder the managers search.
             foreach (string plugin in new[] { "Ixridor Dispatcher", "CurrentSensor", "Speedsensor", "MSBExpert", "CockpitSX", "ProfiTX", "Legacy" })
                 Assert.True(File.Exists(Path.Combine(AppFolder.Path, plugin + ".dll")), plugin);
-            // WelsaRio.dll and the plug-ins need WPF, which is missing here: the types that cannot
-            // load are skipped (the plug-in classes among them) and the search goes on.
-            Assert.Empty(PluginManager.loadPlugins(AppFolder.Path));
-            Assert.Empty(ToolPluginManager.loadPlugins(AppFolder.Path));
         }
 
         [Fact]

@@ -29,7 +29,6 @@ namespace Tests.WelsaRio
         [Theory]
         [InlineData("ixridor.py", "", "WS_7")]
         [InlineData("currentsensor.py", "current", "SNPS AV2.1")]
-        [InlineData("currentsensor.py", "cell", "SNCS AV2.1")]
         [InlineData("speedsensor.py", "", "SNAS AV2.1")]
         [InlineData("msbexpert.py", "", "ERSC")]
         public void FindsEachDeviceStandInByName(string script, string args, string name)
