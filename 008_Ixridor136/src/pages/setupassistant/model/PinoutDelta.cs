@@ -14,7 +14,8 @@ namespace Ixridor_1_3_6.pages.setupassistant.model
         private SetupAssistantFrame parentFrame;
 
         /// <summary>
-        /// Delta pinout page; its layout holds no image or labels, so activation changes nothing.
+        /// Delta pinout page; its layout holds one fixed wiring picture, so activation changes
+        /// nothing.
         /// </summary>
         public PinoutDelta(SetupAssistantFrame parentFrame)
         {
