@@ -20,6 +20,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
             Resources.MergedDictionaries.Add(IxridorInterface.dict);
             // 18 means unassigned; unlike the surface pages, Next is not gated here.
             channelSelector.SelectedIndex = 18;
+            channelSelector.ChannelName = (string)FindResource("RECEIVER_FLIGHTMODE_234");
         }
 
         public string getName()

@@ -21,6 +21,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
             // 18 is the index this wizard treats as "no channel assigned"; the other pages check
             // against the same value.
             channelSelector.SelectedIndex = 18;
+            channelSelector.ChannelName = (string)FindResource("RECEIVER_FLIGHTMODE_1_234");
         }
 
         public string getName()

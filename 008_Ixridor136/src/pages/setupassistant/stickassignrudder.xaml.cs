@@ -21,6 +21,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
             Resources.MergedDictionaries.Add(IxridorInterface.dict);
             // 18 means unassigned; Next stays off until another channel is chosen.
             channelSelector.SelectedIndex = 18;
+            channelSelector.ChannelName = (string)FindResource("RECEIVER_RUDDER");
             channelSelector.SelectionChanged += OnChannelSelectionChanged;
         }
 

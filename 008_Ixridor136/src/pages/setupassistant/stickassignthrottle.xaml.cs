@@ -20,6 +20,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
             Resources.MergedDictionaries.Add(IxridorInterface.dict);
             // 18 means unassigned; Next is not gated, so this may be stored as is.
             channelSelector.SelectedIndex = 18;
+            channelSelector.ChannelName = (string)FindResource("RECEIVER_THROTTLE");
         }
 
         public string getName()

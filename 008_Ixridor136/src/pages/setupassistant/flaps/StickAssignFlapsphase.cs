@@ -23,6 +23,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
 
             // Set the channel to none, so we catch the first movement
             channelSelector.SelectedIndex = 18;
+            channelSelector.ChannelName = (string)FindResource("RECEIVER_FLAPS_PHASESWICH");
         }
 
         // Get the name of the step

@@ -24,6 +24,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
 
             // Set the channel to none, so we catch the first movement
             channelSelector.SelectedIndex = 18;
+            channelSelector.ChannelName = (string)FindResource("RECEIVER_SPOILER");
 
             // Add the callback
             channelSelector.SelectionChanged += OnChannelSelectionChanged;
