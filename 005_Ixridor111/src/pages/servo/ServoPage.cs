@@ -32,7 +32,9 @@ namespace Ixridor_1_1_1.pages.servo
                 int count = VersionHelper.getDeviceServoCount(IxridorDevice.getInstance().versionInfo);
                 for (int i = 0; i < count; i++)
                 {
-                    panel.Children.Add(new Servo(i));
+                    Servo servo = new Servo(i);
+                    servo.updateValues();
+                    panel.Children.Add(servo);
                 }
                 easy = new UserControl();
                 easy.Content = panel;
