@@ -170,7 +170,9 @@ namespace MSBExpert.pages
                         // After a reset the defaults are sent at once, so the device matches the
                         // reset values.
                         Device.getInstance().resetConfiguration(true);
+                        noConnectionCheck = true; //disable connection check so a serial lock is not overwritten by the send
                         Device.getInstance().sendConfiguration();
+                        noConnectionCheck = false;
                     }
                 
                 }
