@@ -23,6 +23,7 @@ namespace Ixridor_1_1_1.pages.setupassistant
             this.InitializeComponent();
 
             this.Resources.MergedDictionaries.Add(IxridorInterface.dict);
+            this.channelSelector.ChannelName = (string)this.FindResource("RECEIVER_AILERON");
 
             // Set before the handler is attached, so the initial selection does not call back into
             // the frame.

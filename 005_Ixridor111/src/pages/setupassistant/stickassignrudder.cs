@@ -22,6 +22,7 @@ namespace Ixridor_1_1_1.pages.setupassistant
             this.InitializeComponent();
 
             this.Resources.MergedDictionaries.Add(IxridorInterface.dict);
+            this.channelSelector.ChannelName = (string)this.FindResource("RECEIVER_RUDDER");
 
             // Set before the SelectionChanged handler is attached, so this initial selection does
             // not touch the parent frame.
