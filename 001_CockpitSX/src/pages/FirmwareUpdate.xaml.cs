@@ -47,21 +47,24 @@ namespace CockpitSX.pages
             // Check if firmwares exist
             if (!File.Exists(Path.Combine(diskPath, "C3_7K.zip")))
             {
+                if (this.radioCockpit7.IsChecked == true)
+                    this.btnInstall.IsEnabled = false;
                 this.radioCockpit7.IsChecked = false;
                 this.radioCockpit7.IsEnabled = false;
-                this.btnInstall.IsEnabled = false;
             }
             if (!File.Exists(Path.Combine(diskPath, "C3_9K.zip")))
             {
+                if (this.radioCockpit9.IsChecked == true)
+                    this.btnInstall.IsEnabled = false;
                 this.radioCockpit9.IsChecked = false;
                 this.radioCockpit9.IsEnabled = false;
-                this.btnInstall.IsEnabled = false;
             }
             if (!File.Exists(Path.Combine(diskPath, "C3_12K.zip")))
             {
+                if (this.radioCockpit12.IsChecked == true)
+                    this.btnInstall.IsEnabled = false;
                 this.radioCockpit12.IsChecked = false;
                 this.radioCockpit12.IsEnabled = false;
-                this.btnInstall.IsEnabled = false;
             }
 
             this.lblTargetFirmware.Content = version;
