@@ -31,8 +31,8 @@ namespace CockpitSX.pages
             try
             {
                 List<String> list = new List<String>(Directory.EnumerateDirectories(Path.Combine(data["app_dir"], "cockpit_sx")));
-                list.Sort();
-                // The sort is ordinal string order, not numeric, so "10" sorts before "9". After
+                list.Sort(CompareVersions);
+                // The sort compares dot-separated numeric parts as numbers, so "9" sorts before "10". After
                 // reversing, the first item is treated as the newest.
                 list.Reverse(); // Latest first
 
@@ -59,6 +59,19 @@ namespace CockpitSX.pages
             catch (Exception e)
             {
             }
+        }
+
+        private static int CompareVersions(String a, String b)
+        {
+            String[] pa = Path.GetFileName(a).Split('.');
+            String[] pb = Path.GetFileName(b).Split('.');
+            for (int i = 0; i < Math.Min(pa.Length, pb.Length); i++)
+            {
+                int na, nb;
+                int c = (int.TryParse(pa[i], out na) && int.TryParse(pb[i], out nb)) ? na.CompareTo(nb) : String.Compare(pa[i], pb[i]);
+                if (c != 0) return c;
+            }
+            return pa.Length.CompareTo(pb.Length);
         }
 
         private void OnFirmwareUpdateClicked(Object sender, EventArgs e)
