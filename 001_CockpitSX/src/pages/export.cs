@@ -70,10 +70,13 @@ namespace CockpitSX.pages
         /// </summary>
         private void backupPROFITX()
         {
-            CockpitSXInterface.launcher.removeMainMenuItem("EXPORT");
-            CockpitSXInterface.launcher.removeMainMenuItem("IMPORT");
-            CockpitSXInterface.launcher.preventClose((string)FindResource("EXPORT_RUNNING_NOCLOSE"));
-            CockpitSXInterface.noclose = (string)FindResource("EXPORT_RUNNING_NOCLOSE");
+            this.Dispatcher.Invoke(new System.Action(() =>
+            {
+                CockpitSXInterface.launcher.removeMainMenuItem("EXPORT");
+                CockpitSXInterface.launcher.removeMainMenuItem("IMPORT");
+                CockpitSXInterface.launcher.preventClose((string)FindResource("EXPORT_RUNNING_NOCLOSE"));
+                CockpitSXInterface.noclose = (string)FindResource("EXPORT_RUNNING_NOCLOSE");
+            }));
 
             if (backup.start())
             {
