@@ -83,7 +83,7 @@ namespace Ixridor_Dispatcher
 
                                     // Only when the user accepts does the device get put into
                                     // bootloader mode and this object stay the handler. Cancel
-                                    // returns null with the port still open.
+                                    // closes the device and returns null.
                                     if (questionWindow.WasOK == true)
                                     {
                                         IxridorDevice.getInstance().sendMessage(BootloaderDeviceModeMessage.START_BOOTLOADER);
@@ -92,6 +92,7 @@ namespace Ixridor_Dispatcher
                                         IxridorDispatcher.device = device;
                                         return this;
                                     }
+                                    IxridorDevice.dispose(true);
                                     return null;
                                 }
 
