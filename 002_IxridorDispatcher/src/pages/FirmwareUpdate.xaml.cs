@@ -139,6 +139,11 @@ namespace Ixridor_Dispatcher.pages
                 }
                 catch { }
             }
+            if (IxridorDispatcher.launcher != null)
+            {
+                IxridorDispatcher.launcher.MainMenuSelection -= OnMainMenuSelection;
+            }
+            IxridorDevice.getInstance().ConnectionStateChanged -= new EventHandler(OnConnectionStateChange);
             // The device is released last, after the page has been detached.
             IxridorDevice.dispose(true);
         }
