@@ -317,9 +317,15 @@ namespace Ixridor_Dispatcher.pages
 
                 for (int i = 0; i < xp.Count(); i++)
                 {
-                    // A part that is not a number throws a FormatException here and stops the
-                    // sort.
-                    int res = Convert.ToInt32(yp[i]).CompareTo(Convert.ToInt32(xp[i]));
+                    // Numeric parts compare as numbers and rank before non-numeric parts, which
+                    // compare as ordinal text.
+                    int xn, yn;
+                    bool xNum = int.TryParse(xp[i], out xn);
+                    bool yNum = int.TryParse(yp[i], out yn);
+                    int res;
+                    if (xNum && yNum) res = yn.CompareTo(xn);
+                    else if (xNum != yNum) res = xNum ? -1 : 1;
+                    else res = string.CompareOrdinal(yp[i], xp[i]);
                     
                     if(res != 0){
                         return res;
