@@ -23,7 +23,7 @@ namespace Ixridor_Dispatcher.util
                     if (pos > 0)
                     {
                         String key = line.Substring(0, pos);
-                        String value = line.Substring(pos + 2);
+                        String value = line.Substring(Math.Min(pos + 2, line.Length));
                         // A repeated key throws ArgumentException from Dictionary.Add.
                         this.data.Add(key, value);
                     }
