@@ -147,9 +147,10 @@ namespace Ixridor_Dispatcher.util
             }
             //check 
             progress.setFirmwareUpdateAction("FIRMWAREUPDATE_ACTION_CHECK_FIRMWARE");
-            // Erases the four pages after the last written page, page+1 through page+4. The error
+            // Erases the four pages after the last written page. The error
             // message reports page+1 and not the failing page.
-            for (int i = page +1  ; i < page+5; i++)
+            int first = buffer.Count > 0 ? page + 1 : page;
+            for (int i = first; i < first + 4; i++)
             {
                 progress.setFirmwareUpdateAction("FIRMWAREUPDATE_ACTION_CHECK_FIRMWARE", i.ToString());
                 BootloaderEraseFlashMessage eMessage = new BootloaderEraseFlashMessage();
