@@ -68,10 +68,10 @@ namespace CurrentSensor.communication
                                 string maxAttribute = reader.GetAttribute("max");
                                 if(minAttribute != null && minAttribute != ""){
                                 
-                                    current.minValue = Convert.ToInt32(minAttribute);
+                                    current.minValue = Convert.ToInt64(minAttribute);
                                 }
                                 if(maxAttribute != null && maxAttribute != ""){
-                                    current.maxValue = Convert.ToInt32(maxAttribute);
+                                    current.maxValue = Convert.ToInt64(maxAttribute);
 
                                 }
                                 // The field is added on the start tag and current is cleared. The
