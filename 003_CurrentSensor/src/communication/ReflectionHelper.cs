@@ -185,9 +185,10 @@ namespace CurrentSensor.communication
                 }
                 else if (propType.IsClass)
                 {
-                    // Strings are classes too, so they recurse as well. A null class field throws
-                    // in the recursive GetType.
-                    result = result.Concat(analyse(prefix + "." + prop.Name, prop.GetValue(ana))).ToDictionary(k => k.Key, v => v.Value);
+                    // Strings are classes too, but they are skipped, as are null class fields.
+                    object value = prop.GetValue(ana);
+                    if (propType != typeof(string) && value != null)
+                        result = result.Concat(analyse(prefix + "." + prop.Name, value)).ToDictionary(k => k.Key, v => v.Value);
                 }
                 else if( prop.IsStatic != true )
                 {
@@ -195,8 +196,10 @@ namespace CurrentSensor.communication
                     // Trimming removes the leading "." produced when the top-level prefix is
                     // empty.
                     tmpPrefix = tmpPrefix.Trim('.');
-                    // Non-numeric values such as bool or enum text make Convert.ToInt64 throw.
-                    result.Add( tmpPrefix, Convert.ToInt64( prop.GetValue(ana).ToString() ));
+                    // Non-numeric values such as bool or enum text are skipped.
+                    long tmpVal;
+                    if (long.TryParse(prop.GetValue(ana).ToString(), out tmpVal))
+                        result.Add( tmpPrefix, tmpVal );
                 }
             }
             return result;
