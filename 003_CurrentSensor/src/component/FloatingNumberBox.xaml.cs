@@ -228,6 +228,12 @@ namespace CurrentSensor.component
                 tmpVal = this.maxValue;
             }
 
+            double maxDisplay = convertToDisplay(int.MaxValue, this.InputType);
+            if (tmpVal > maxDisplay)
+            {
+                tmpVal = maxDisplay;
+            }
+
             tmpVal = convertToValue(tmpVal, this.InputType);
             setValue((int)tmpVal);
             return (int)tmpVal;
