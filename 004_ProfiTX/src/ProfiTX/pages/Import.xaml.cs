@@ -182,6 +182,11 @@ namespace ProfiTX.pages
             if (!Directory.Exists(ProfiTXInterface.rootDrive))
             {
                 setAction((string)this.FindResource("EXPORT_ERROR_DRIVE_NOT_FOUND"));
+                this.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    btnInstall.IsEnabled = true;
+                    btnSelectFile.IsEnabled = true;
+                }));
                 return;
             }
 
