@@ -47,10 +47,15 @@ namespace ProfiTX.pages
 							// Strips the three-letter prefix and the four-character extension:
 							// "PTX012.MDL" is 10 chars, 10 - 7 = 3, giving "012".
 							string numberStr = basename.Substring("PTX".Length, basename.Length - "PTX.MDL".Length);
-							ModelItem nameItem = new ModelItem();
-							// Throws if the part between prefix and extension is not a number or
+							short number;
+							// Skipped if the part between prefix and extension is not a number or
 							// lies outside the Int16 range.
-							nameItem.Number = Convert.ToInt16(numberStr);
+							if (!Int16.TryParse(numberStr, out number))
+							{
+								continue;
+							}
+							ModelItem nameItem = new ModelItem();
+							nameItem.Number = number;
 							nameItem.NumberTooltip = (string)FindResource("MODELEDITOR_TOOLTIP_NUMBER");
 							nameItem.Name = mod.modelName;
 							nameItem.NameTooltip = (string)FindResource("MODELEDITOR_TOOLTIP_NAME");
