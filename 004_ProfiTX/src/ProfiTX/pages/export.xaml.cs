@@ -81,10 +81,13 @@ namespace ProfiTX.pages
         /// </summary>
         private void backupPROFITX()
         {
-            ProfiTXInterface.launcher.removeMainMenuItem("EXPORT");
-            ProfiTXInterface.launcher.removeMainMenuItem("IMPORT");
-            ProfiTXInterface.launcher.preventClose((String)this.FindResource("EXPORT_RUNNING_NOCLOSE"));
-            ProfiTXInterface.noclose = (String)this.FindResource("EXPORT_RUNNING_NOCLOSE");
+            this.Dispatcher.Invoke((Action)(() =>
+            {
+                ProfiTXInterface.launcher.removeMainMenuItem("EXPORT");
+                ProfiTXInterface.launcher.removeMainMenuItem("IMPORT");
+                ProfiTXInterface.launcher.preventClose((String)this.FindResource("EXPORT_RUNNING_NOCLOSE"));
+                ProfiTXInterface.noclose = (String)this.FindResource("EXPORT_RUNNING_NOCLOSE");
+            }));
 
             if (backup.start())
             {
