@@ -347,7 +347,7 @@ namespace Ixridor_1_1_1.communication
 
                 if (crc1.getCRC() != crc)
                 {
-                    crc1.getCRC();
+                    throw new Exception();
                 }
             }
             catch (Exception)
@@ -362,6 +362,7 @@ namespace Ixridor_1_1_1.communication
                 else
                 {
                     close();
+                    message = null;
                 }
             }
 
