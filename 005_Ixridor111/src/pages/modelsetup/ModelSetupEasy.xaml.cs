@@ -86,6 +86,11 @@ namespace Ixridor_1_1_1.pages.modelsetup
 
         public void onFlapsChange(object sender, EventArgs args)
         {
+            // Delta has no flaps fields; selectType has collapsed them, whatever the flaps mode.
+            if (selected == 1 || selected == 2)
+            {
+                return;
+            }
             flapsTravel.Visibility = flapsFunction.getValue() == 2? Visibility.Visible : Visibility.Collapsed;
             flapsSpeed.Visibility = flapsFunction.getValue() != 0? Visibility.Visible : Visibility.Collapsed;
             dedicatedSpoilerAileronMix.Visibility = flapsFunction.getValue() != 0? Visibility.Visible : Visibility.Collapsed;
