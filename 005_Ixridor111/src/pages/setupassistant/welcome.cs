@@ -272,9 +272,9 @@ namespace Ixridor_1_1_1.pages.setupassistant
 						MessageToast toast = new MessageToast((String)this.FindResource("IMPORT_CONFIG_FAILED"), Window.GetWindow(this), true);
 						toast.Show();
 
-						// The failure toast is shown before rethrowing, so the error is still
-						// passed up and setup mode is not left.
-						throw ex;
+						// The failure toast is shown and the handler returns, so setup mode is
+						// not left.
+						return;
 					}
 
 					// Setup mode is left only after a successful import, and the assistant closes.
