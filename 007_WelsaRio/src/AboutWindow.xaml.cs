@@ -48,6 +48,7 @@ namespace WelsaRio
         private void OnMouseDown(object sender, MouseButtonEventArgs e)
         {
             currentCursor = Cursors.Arrow;
+            Mouse.Capture(sender as IInputElement);
             pos = this.PointToScreen(Mouse.GetPosition(this));
             orgLeft = this.Left;
             orgTop = this.Top;
