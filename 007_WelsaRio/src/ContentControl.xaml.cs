@@ -39,6 +39,7 @@ namespace WelsaRio
 		
 		private RegistryKey regkey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pribevo\\Launcher");
 		private int noDeviceFound=3;
+		private bool restartSearch=false;
 		
 		private string noCloseHint;
 		private string noCloseQuestion;
@@ -459,6 +460,9 @@ namespace WelsaRio
 												else
 												{
 													noDeviceFound=0;
+													// The stopped search thread restarts the search
+													// with its TASK_END, once it has ended.
+													restartSearch=(deviceHandler==null);
 												}
 												break;
 												
@@ -497,6 +501,11 @@ namespace WelsaRio
 				                        		break;
 												
 											case DeviceFinder.EventType.TASK_END:
+												if(restartSearch && sender==finder)
+												{
+													finder.startSearch();
+												}
+												restartSearch=false;
 												break;
 												
 				                        	default:
