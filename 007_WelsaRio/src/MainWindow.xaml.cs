@@ -142,7 +142,7 @@ namespace WelsaRio
                         var workingArea = screen.WorkingArea;
                         // Keeps at least 10 units of the window inside the working area of the
                         // current screen so it can still be grabbed.
-                        Point maxScreenPoint = UITool.realPixelsToWpf(this, new Point(workingArea.Width, workingArea.Height));
+                        Point maxScreenPoint = UITool.realPixelsToWpf(this, new Point(workingArea.Right, workingArea.Bottom));
                         if (this.Top > maxScreenPoint.Y - 10)
                         {
                             this.Top = maxScreenPoint.Y - 10;
