@@ -50,6 +50,12 @@ namespace WelsaRio.component
 
         public void onTimerClose(object sender, EventArgs args)
         {
+            DispatcherTimer timer = sender as DispatcherTimer;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Tick -= onTimerClose;
+            }
             this.Close();
         }
 
