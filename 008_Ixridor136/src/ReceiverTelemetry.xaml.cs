@@ -48,6 +48,8 @@ namespace Ixridor_1_3_6 {
             alarmVoltage2on.updateValue();
             alarmVoltage2off.Visibility = addressVoltage2.Visibility;
             alarmVoltage2off.updateValue();
+
+            OnMSBValueChanged(this, System.EventArgs.Empty);
         }
 
         public void OnProtocolChange(object sender, System.EventArgs args) {
@@ -62,6 +64,9 @@ namespace Ixridor_1_3_6 {
             addressState.Visibility = protocol.getValue() == 2 ? (protocol.getValue() != 0 ? Visibility.Visible : Visibility.Collapsed) : Visibility.Collapsed;
             addressVoltage1.Visibility = protocol.getValue() != 0 ? Visibility.Visible : Visibility.Collapsed;
             addressVoltage2.Visibility = protocol.getValue() == 0 ? Visibility.Collapsed : (VersionHelper.getDeviceServoCount(IxridorDevice.getInstance().versionInfo) >= 12 ? Visibility.Visible : Visibility.Collapsed);
+            alarmVoltage2on.Visibility = addressVoltage2.Visibility;
+            alarmVoltage2off.Visibility = addressVoltage2.Visibility;
+            OnMSBValueChanged(this, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -71,6 +76,12 @@ namespace Ixridor_1_3_6 {
         /// </summary>
         private void OnMSBDropDownOpened(object sender, System.EventArgs e) {
             var inputSelectionComponent = (InputSelectionComponent) sender;
+
+            for (int i = 0; i < 16; i++) {
+                var plain = inputSelectionComponent.getItemByID(i);
+                plain.Foreground = Brushes.Black;
+                plain.FontWeight = FontWeights.Normal;
+            }
 
             foreach (var other in this.msbSelectors) {
                 // Hidden selectors hold values that are not in use for the current protocol, so
@@ -131,8 +142,8 @@ namespace Ixridor_1_3_6 {
 
             // 255 is added after addresses 0 to 15; it is the one value the clash checks ignore.
             cmp.addItem(255, StringResource.getString("system.telemetry_addr_255"));
-            // Values are loaded before the change handlers are attached, so the initial load does
-            // not run the clash check.
+            // Values are loaded before the change handlers are attached; the constructor runs the
+            // clash check once all selectors are loaded.
             cmp.updateValue();
 
             msbSelectors.Add(cmp);
