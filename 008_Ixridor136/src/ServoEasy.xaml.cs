@@ -95,21 +95,25 @@ namespace Ixridor_1_3_6
             private int servo;
             private bool forced;
             private int lastTransmitted;
+            private readonly object sync = new object();
 
             public void transmit(int servo, int value, bool forced = false)
             {
-                // forced is needed because the release command (servo 255, value 0) may carry the
-                // same value that was last sent and would otherwise be skipped.
-                if((value != lastTransmitted) || forced)
+                lock (sync)
                 {
-                    this.value = value;
-                    this.servo = servo;
-                    this.forced = forced;
-
-                    if(thread == null)
+                    // forced is needed because the release command (servo 255, value 0) may carry the
+                    // same value that was last sent and would otherwise be skipped.
+                    if((value != lastTransmitted) || forced)
                     {
-                        thread = new Thread(worker);
-                        thread.Start();
+                        this.value = value;
+                        this.servo = servo;
+                        this.forced = forced;
+
+                        if(thread == null)
+                        {
+                            thread = new Thread(worker);
+                            thread.Start();
+                        }
                     }
                 }
             }
@@ -131,8 +135,18 @@ namespace Ixridor_1_3_6
                     Thread.Sleep(20);
                 }
 
-                thread = null;
-                servo = 0;
+                lock (sync)
+                {
+                    if((value != lastTransmitted) || forced)
+                    {
+                        thread = new Thread(worker);
+                        thread.Start();
+                        return;
+                    }
+
+                    thread = null;
+                    servo = 0;
+                }
             }
         }
 
