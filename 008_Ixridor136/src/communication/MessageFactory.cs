@@ -153,7 +153,8 @@ namespace Ixridor_1_3_6.communication
         }
 
         /// <summary>
-        /// Streaming parse: a "message" element opens a new layout and its end tag registers it.
+        /// Streaming parse: a "message" element opens a new layout and its end tag (or its start tag
+        /// when self-closing) registers it.
         /// Each "variable" element is added to the current message as soon as its start tag is
         /// read.
         /// </summary>
@@ -178,6 +179,11 @@ namespace Ixridor_1_3_6.communication
                                 // empty attribute means no version.
                                 if (version != null && version != "")
                                     message.version = Convert.ToInt32(version);
+                                if (reader.IsEmptyElement)
+                                {
+                                    this.messages.Add(message.name, message);
+                                    message = null;
+                                }
                             }
                             if (reader.Name == "variable")
                             {
@@ -186,12 +192,12 @@ namespace Ixridor_1_3_6.communication
                                 field.type = reader.GetAttribute("type");
                                 string minValue = reader.GetAttribute("min");
                                 string maxValue = reader.GetAttribute("max");
-                                // Limits are parsed as int32, so a bound above 2147483647, such as
-                                // a uint32 max, throws OverflowException.
+                                // Limits are parsed as int64, so a uint32 bound above 2147483647
+                                // fits.
                                 if (minValue != null && minValue != "")
-                                    field.minValue = Convert.ToInt32(minValue);
+                                    field.minValue = Convert.ToInt64(minValue);
                                 if (maxValue != null && maxValue != "")
-                                    field.maxValue = Convert.ToInt32(maxValue);
+                                    field.maxValue = Convert.ToInt64(maxValue);
                                 // Added immediately and field cleared, so the EndElement branch
                                 // below finds null and does not add the field twice.
                                 message.fields.Add(field);
