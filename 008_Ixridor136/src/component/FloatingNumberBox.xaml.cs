@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -139,8 +140,9 @@ namespace Ixridor_1_3_6.component {
 				}));
 			}
 
-			// A comma counts as a digit here so decimal text passes the digits-only check.
+			// A comma or the culture's decimal separator counts as a digit here so decimal text passes the digits-only check.
 			newText = newText.Replace(',', '0');
+			newText = newText.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "0");
 			Regex regex = new Regex("[^0-9]+");
 			// Setting Handled rejects the keystroke when any non-digit is left.
 			e.Handled = regex.IsMatch(newText);
