@@ -116,6 +116,10 @@ namespace Ixridor_1_3_6.component
             {
                 OnToolTipOpening(null, null);
             }
+            if (!(value.ToolTip is System.Windows.Controls.ToolTip))
+            {
+                return;
+            }
             ((System.Windows.Controls.ToolTip)value.ToolTip).IsOpen = true;
             info.Focusable = true;
             info.Focus();
