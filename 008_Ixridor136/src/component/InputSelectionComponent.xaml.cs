@@ -210,7 +210,9 @@ namespace Ixridor_1_3_6.component
 
         public void removeAllItems()
         {
+            noevent = true;
             selector.Items.Clear();
+            noevent = false;
         }
         public void addItem(Int32 key, String text)
         {
