@@ -109,7 +109,12 @@ namespace Ixridor_1_3_6.component
             {
                 OnToolTipOpening(null, null);
             }
-            ((System.Windows.Controls.ToolTip)value.ToolTip).IsOpen = true;
+            System.Windows.Controls.ToolTip tip = value.ToolTip as System.Windows.Controls.ToolTip;
+            if (tip == null)
+            {
+                return;
+            }
+            tip.IsOpen = true;
             info.Focusable = true;
             info.Focus();
             info.LostFocus += OnInfoFocusLost;
