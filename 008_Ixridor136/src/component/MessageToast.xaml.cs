@@ -26,8 +26,7 @@ namespace Ixridor_1_3_6.component
 
             System.Windows.Threading.DispatcherTimer closeTimer = new System.Windows.Threading.DispatcherTimer();
             closeTimer.Tick += onTimerClose;
-            // Closes itself after three seconds; the timer is not stopped, so it keeps ticking on
-            // the closed window.
+            // Closes itself after three seconds; the timer is stopped when it fires.
             closeTimer.Interval = new TimeSpan(0, 0, 3);
             closeTimer.Start();
             this.Owner = owner;
@@ -39,6 +38,11 @@ namespace Ixridor_1_3_6.component
 
         public void onTimerClose(Object sender, EventArgs args)
         {
+            System.Windows.Threading.DispatcherTimer timer = sender as System.Windows.Threading.DispatcherTimer;
+            if (timer != null)
+            {
+                timer.Stop();
+            }
             this.Close();
         }
         private void OnActivated(object sender, EventArgs e)
