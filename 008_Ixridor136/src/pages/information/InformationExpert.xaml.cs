@@ -126,7 +126,7 @@ namespace Ixridor_1_3_6.pages.information
         private void OnStatusDataAvailable(Object sender, EventArgs e)
         {
             // The arrays are filled only by OnVersionInfoAvailable; status data that arrives
-            // before that finds null entries and throws inside the dispatched action.
+            // before that skips the entries that are still null.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 StatusMessage status = IxridorDevice.getInstance().statusData;
@@ -134,12 +134,18 @@ namespace Ixridor_1_3_6.pages.information
                 {
                     for (int i = 0; i < 16; i++)
                     {
-                        servoOut[i].Value = status.rc_out[i];
+                        if (servoOut[i] != null)
+                        {
+                            servoOut[i].Value = status.rc_out[i];
+                        }
                     }
 
-                    integrator[0].Value = (int)status.iterator_aileron;
-                    integrator[1].Value = (int)status.iterator_elevator;
-                    integrator[2].Value = (int)status.iterator_rudder;
+                    if (integrator[0] != null && integrator[1] != null && integrator[2] != null)
+                    {
+                        integrator[0].Value = (int)status.iterator_aileron;
+                        integrator[1].Value = (int)status.iterator_elevator;
+                        integrator[2].Value = (int)status.iterator_rudder;
+                    }
 
                     this.rcinThrottle.setValue(status.rcin_throttle, status.rcin_throttle);
                     this.rcinAileron.setValue(status.rcin_aileron_processed, status.rcin_aileron);
