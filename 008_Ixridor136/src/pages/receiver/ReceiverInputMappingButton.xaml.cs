@@ -78,7 +78,7 @@ namespace Ixridor_1_3_6.pages.receiver
 
 									for (int j = 0; j < 18; j++)
 									{
-										channelDiffs[i] = 0;
+										channelDiffs[j] = 0;
 									}
 								}
 							}
