@@ -45,6 +45,11 @@ namespace Ixridor_1_3_6.pages.sensor
 
         public void OnOrientationChanged(object sender, EventArgs args)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(new Action(() => OnOrientationChanged(sender, args)));
+                return;
+            }
             String file = "res/sensor/sensor_";
             // Devices with 12 or more servo outputs use the pro image set. With no version info
             // yet, the standard set is used.
