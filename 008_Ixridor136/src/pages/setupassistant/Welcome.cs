@@ -320,9 +320,9 @@ namespace Ixridor_1_3_6.pages.setupassistant
                 {
                     MessageToast toast = new MessageToast((string)FindResource("IMPORT_CONFIG_FAILED"), Window.GetWindow(this), true);
                     toast.Show();
-                    // After the failure toast the exception is rethrown, so the steps below that
+                    // After the failure toast the handler returns, so the steps below that
                     // exit setup mode and close the frame do not run.
-                    throw ex;
+                    return;
                 }
 
                 IxridorDevice.getInstance().sendMessageAndReceive(communication.messages.SetupModeMessage.EXITSETUPMODE, null);
