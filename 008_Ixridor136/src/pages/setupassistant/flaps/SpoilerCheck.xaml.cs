@@ -130,12 +130,13 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
                     // taken from the SystemConfiguration layout.
                     configMessage.datasize = 0x02;
                     configMessage.dataoffset = dataCfg.getFieldOffset("flaps_offset_inner");
-                    configMessage.data[0] = NumberConvert.toBufferInt16(value)[0];
-                    configMessage.data[1] = NumberConvert.toBufferInt16(value)[1];
+                    int sending = value;
+                    configMessage.data[0] = NumberConvert.toBufferInt16(sending)[0];
+                    configMessage.data[1] = NumberConvert.toBufferInt16(sending)[1];
 
                     IxridorDevice.getInstance().sendMessageAndReceive(SingleConfigValueMessage.SETSINGLE_CONFIGVALUE, configMessage.getBuffer());
 
-                    lastTransmitted = value;
+                    lastTransmitted = sending;
                     forced = false;
 
                     // The pause limits sending to roughly fifty messages a second while the value
