@@ -79,6 +79,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
 
         public void activated()
         {
+            highlight(selected);
         }
 
         /// <summary>
