@@ -104,6 +104,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
             if(noReverse == false)
             {
                 Configuration config = IxridorDevice.getInstance().systemConfig;
+                if (config == null) return;
                 // Negating the stored value toggles direction while keeping its magnitude, e.g. 80
                 // becomes -80 and back.
                 IxridorDevice.getInstance().setConfigValue("system.rcout_mix_rudder", -config.system.rcout_mix_rudder);
