@@ -93,6 +93,10 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
             if (!noReverse)
             {
                 Configuration config = IxridorDevice.getInstance().systemConfig;
+                if (config == null)
+                {
+                    return;
+                }
                 // Negating the mix value reverses both V-tail elevator outputs together, so every
                 // toggle flips the direction back and forth.
                 IxridorDevice.getInstance().setConfigValue("system.rcout_mix_elevator", -config.system.rcout_mix_elevator);
