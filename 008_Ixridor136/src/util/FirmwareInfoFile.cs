@@ -26,8 +26,8 @@ namespace Ixridor_1_3_6.util
                     {
                         string key = line.Substring(0, pos);
                         // Two characters after the colon are skipped, assuming a single space;
-                        // "key:" at the end of a line throws.
-                        string value = line.Substring(pos + 2);
+                        // "key:" at the end of a line yields an empty value.
+                        string value = line.Length >= pos + 2 ? line.Substring(pos + 2) : "";
                         this.data.Add(key, value);
                     }
                 }
