@@ -148,10 +148,21 @@ namespace Speedsensor.communication
                 // Sent unframed and without adding to singleline_count. The reply is expected to
                 // echo the "v", then the version text, then "\rok".
                 port.Write(Encoding.ASCII.GetBytes("v"), 0, 1);
-                // Lets the reply arrive before the single Read, because that Read returns whatever
-                // bytes are already buffered.
+                // Lets the reply arrive before the first Read. Reading continues until "\rok" ends
+                // the reply, the buffer is full or no more bytes arrive.
                 Thread.Sleep(10);
                 int len = port.Read(data, 0, data.Length);
+                while (len > 0 && len < data.Length && !Encoding.ASCII.GetString(data, 0, len).EndsWith("\rok"))
+                {
+                    try
+                    {
+                        len += port.Read(data, len, data.Length - len);
+                    }
+                    catch (TimeoutException)
+                    {
+                        break;
+                    }
+                }
                 if (len > 0)
                 {
                     result = Encoding.ASCII.GetString(data, 0, len);
@@ -244,7 +255,10 @@ namespace Speedsensor.communication
                 sendData(list.ToArray());
                 // Waits for the sensor's acknowledgement. A missing or bad reply throws before the
                 // original is replaced.
-                readData();                
+                if (readData() == null)
+                {
+                    throw new Exception("Invalid reply from sensor");
+                }
                 // The saved state becomes the new baseline for isSystemConfigChanged.
                 systemConfigOrginal = new SetupMessage(systemConfig);
                 if (this.SystemConfigChanged != null)
