@@ -171,7 +171,7 @@ namespace Speedsensor.communication
                         erg = erg.Concat(analyse(prefix + "." + field.Name + "." + i, temp_ana)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 }
-                else if (type.IsClass)
+                else if (type.IsClass && !field.IsStatic)
                 {
                     erg = erg.Concat(analyse(prefix + "." + field.Name, field.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value);
                 }
@@ -183,9 +183,10 @@ namespace Speedsensor.communication
                         // The top-level call usually passes an empty prefix, which leaves a
                         // leading dot; Trim removes it.
                         name = name.Trim('.');
-                        // Goes through ToString so any numeric or enum field converts; non-numeric
-                        // values such as bool throw FormatException.
-                        erg.Add(name, Convert.ToInt64(field.GetValue(ana).ToString()));
+                        // Enums convert by their underlying value; other fields go through ToString
+                        // so any numeric field converts; non-numeric values such as bool throw
+                        // FormatException.
+                        erg.Add(name, type.IsEnum ? Convert.ToInt64(field.GetValue(ana)) : Convert.ToInt64(field.GetValue(ana).ToString()));
                     }
                 }
             }
