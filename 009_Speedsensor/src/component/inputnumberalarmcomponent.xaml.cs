@@ -127,9 +127,9 @@ namespace Speedsensor.component
 				value.MinValue = (int)minValue;
 				value.MaxValue = (int)maxValue;
 
-                // The indexer is used without a key check, so a name missing from the defaults
-                // table throws here.
-                var dv = ConfigurationDefaultValues.getDefaults()[communicationName];
+                // A name missing from the defaults table falls back to 0 here.
+                var defaults = ConfigurationDefaultValues.getDefaults();
+                var dv = defaults.ContainsKey(communicationName) ? defaults[communicationName] : 0;
 
 				// In servo mode the range and default are halved before display, e.g. a field
 				// range of 0..200 is shown as 0..100.
