@@ -148,8 +148,7 @@ namespace Speedsensor.pages
 
         /// <summary>
         /// Runs on a background thread and polls status about every 300 ms plus the read time,
-        /// until Close clears statusUpdateRunning. An exception from readStatus ends the thread
-        /// without setting statusUpdateEnded.
+        /// until Close clears statusUpdateRunning. An exception from readStatus ends the thread.
         /// </summary>
         private void statusThread()
         {
@@ -158,7 +157,14 @@ namespace Speedsensor.pages
             while (SpeedsensorInterface.statusUpdateRunning)
             {
                 Stopwatch timer = Stopwatch.StartNew();
-                Device.getInstance().readStatus();
+                try
+                {
+                    Device.getInstance().readStatus();
+                }
+                catch (Exception)
+                {
+                    break;
+                }
                 timer.Stop();
                 Console.WriteLine("Status read in: " + timer.ElapsedMilliseconds);
                 Thread.Sleep(300);
@@ -276,13 +282,21 @@ namespace Speedsensor.pages
                     window.ShowDialog();
                     if (window.WasOK)
                     {
-                        // reset all configuration values on microcontroller except
-                        // address and id in this round
-                        Device.getInstance().resetConfiguration(true);
-                        // reset all alarms in ui
-                        ((SetupEasy)pages[1].getEasyPage()).resetAlarmSettings();
-                        // save pointers
-                        Device.getInstance().sendConfiguration();
+                        try
+                        {
+                            // reset all configuration values on microcontroller except
+                            // address and id in this round
+                            Device.getInstance().resetConfiguration(true);
+                            // reset all alarms in ui
+                            ((SetupEasy)pages[1].getEasyPage()).resetAlarmSettings();
+                            // save pointers
+                            Device.getInstance().sendConfiguration();
+                        }
+                        catch
+                        {
+                            MessageToast m = new MessageToast((string)FindResource("SEND_CONFIG_FAILED"), Window.GetWindow(this), true);
+                            m.Show();
+                        }
                     }
                 }
                 else
