@@ -68,6 +68,12 @@ namespace Speedsensor.pages.setup
         private void OnMSBDropDownOpened(Object sender, EventArgs e)
         {
             InputSelectionComponent current = (InputSelectionComponent)sender;
+            for (int i = 0; i < 16; i++)
+            {
+                ComboBoxItem plain = current.getItemByID(i);
+                plain.ClearValue(Control.ForegroundProperty);
+                plain.ClearValue(Control.FontWeightProperty);
+            }
             foreach (InputSelectionComponent msb in msbSelectors)
             {
                 if (msb != current)
