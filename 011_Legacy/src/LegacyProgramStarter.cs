@@ -123,7 +123,15 @@ namespace Legacy
 
         public void worker()
         {
-            processInfo.Start();
+            try
+            {
+                processInfo.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                fireEvent(new LegacyProgramStarterEventArgs());
+                return;
+            }
 
             if (windowName != null && windowName != "")
             {
