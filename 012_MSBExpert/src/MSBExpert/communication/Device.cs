@@ -190,6 +190,7 @@ namespace MSBExpert.communication {
             }
             catch (Exception) {
                 close();
+                return false;
             }
             return true;
         }
