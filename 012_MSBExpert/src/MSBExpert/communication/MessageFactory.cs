@@ -53,9 +53,9 @@ namespace MSBExpert.communication {
                                 string _min = reader.GetAttribute("min");
                                 string _max = reader.GetAttribute("max");
                                 if (_min != null && _min != "")
-                                    field.minValue = Convert.ToInt32(_min);
+                                    field.minValue = Convert.ToInt64(_min);
                                 if (_max != null && _max != "")
-                                    field.maxValue = Convert.ToInt32(_max);
+                                    field.maxValue = Convert.ToInt64(_max);
                                 // The field is added on the opening tag and then cleared, so the
                                 // closing tag never adds it a second time.
                                 msg.fields.Add(field);
