@@ -215,7 +215,7 @@ namespace MSBExpert.component
         }
 
         /// <summary>
-        /// "gear" is shown with two decimals and every other type with one, after clamping to the
+        /// "gear" and "autoresetvoltage" are shown with two decimals and every other type with one, after clamping to the
         /// display limits.
         /// </summary>
         public void setValue(int value)
@@ -226,7 +226,7 @@ namespace MSBExpert.component
             if (val > maxValue)
                 val = maxValue;
 
-            if (InputType == "gear")
+            if (InputType == "gear" || InputType == "autoresetvoltage")
             {
                 this.value.Text = string.Format("{0:0.00}", val);
             }
