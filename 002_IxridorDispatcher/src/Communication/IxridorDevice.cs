@@ -213,6 +213,7 @@ namespace Ixridor_Dispatcher.Communication
                 else
                 {
                     this.close();
+                    message = null;
                 }
             }
 

@@ -331,6 +331,7 @@ namespace Ixridor_1_3_6.communication
                 else
                 {
                     this.close();
+                    message = null;
                 }
             }
 
