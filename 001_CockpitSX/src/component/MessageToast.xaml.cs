@@ -44,6 +44,7 @@ namespace CockpitSX.component
 
         public void onTimerClose(object sender, EventArgs args)
         {
+            if (sender is DispatcherTimer) ((DispatcherTimer)sender).Stop();
             this.Close();
         }
 

@@ -35,6 +35,7 @@ namespace Ixridor_Dispatcher.component
 
         public void onTimerClose(object sender, EventArgs args)
         {
+            if (sender is DispatcherTimer) ((DispatcherTimer)sender).Stop();
             Close();            
         }
 

@@ -26,8 +26,7 @@ namespace Ixridor_1_1_1.component
 
             System.Windows.Threading.DispatcherTimer closeTimer = new System.Windows.Threading.DispatcherTimer();
             closeTimer.Tick += onTimerClose;
-            // Closes itself after three seconds; the timer is not stopped, so it keeps ticking on
-            // the closed window.
+            // Closes itself after three seconds; the timer is stopped when it fires.
             closeTimer.Interval = new TimeSpan(0, 0, 3);
             closeTimer.Start();
             this.Owner = owner;
@@ -39,6 +38,7 @@ namespace Ixridor_1_1_1.component
 
         public void onTimerClose(Object sender, EventArgs args)
         {
+            if (sender is System.Windows.Threading.DispatcherTimer) ((System.Windows.Threading.DispatcherTimer)sender).Stop();
             this.Close();
         }
         private void OnActivated(object sender, EventArgs e)

@@ -34,6 +34,7 @@ namespace Speedsensor.component
         }
 
         public void onTimerClose(object sender, EventArgs args) {
+            if (sender is DispatcherTimer) ((DispatcherTimer)sender).Stop();
             this.Close();
         }
         private void OnActivated(object sender, EventArgs e)

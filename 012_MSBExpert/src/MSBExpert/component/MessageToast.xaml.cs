@@ -38,6 +38,7 @@ namespace MSBExpert.component
 
 		// Event implementation for closing the window.
         public void onTimerClose(object sender, EventArgs args) {
+            if (sender is DispatcherTimer) ((DispatcherTimer)sender).Stop();
             this.Close();
         }
 
