@@ -58,6 +58,11 @@ namespace CurrentSensor.communication
                                 
                                     m.version = Convert.ToInt32(v);
                                 }
+                                if (reader.IsEmptyElement)
+                                {
+                                    messages.Add(m.name, m);
+                                    m = null;
+                                }
                             }
                             if (reader.Name == "variable")
                             {                                

@@ -61,6 +61,11 @@ namespace Ixridor_1_1_1.communication
                             {
                                 message = new Message();
                                 message.name = reader.GetAttribute("name");
+                                if (reader.IsEmptyElement)
+                                {
+                                    messages.Add(message.name, message);
+                                    message = null;
+                                }
                             }
                             if (reader.Name == "variable")
                             {
@@ -72,11 +77,11 @@ namespace Ixridor_1_1_1.communication
                                 String maxValue = reader.GetAttribute("max");
                                 if ((minValue != null) && (minValue != ""))
                                 {
-                                    variable.minValue = Convert.ToInt32(minValue);
+                                    variable.minValue = Convert.ToInt64(minValue);
                                 }
                                 if ((maxValue != null) && (maxValue != ""))
                                 {
-                                    variable.maxValue = Convert.ToInt32(maxValue);
+                                    variable.maxValue = Convert.ToInt64(maxValue);
                                 }
 
                                 message.fields.Add(variable);

@@ -56,6 +56,11 @@ namespace Speedsensor.communication
                                     // Throws FormatException if the attribute is not an integer.
                                     message.version = Convert.ToInt32(version);
                                 }
+                                if (reader.IsEmptyElement)
+                                {
+                                    messages.Add(message.name, message);
+                                    message = null;
+                                }
                             }
                             if (reader.Name == "variable")
                             {
@@ -65,11 +70,11 @@ namespace Speedsensor.communication
                                 String min = reader.GetAttribute("min");
                                 String max = reader.GetAttribute("max");
                                 if (min != null && min != "") {
-                                    field.minValue = Convert.ToInt32(min);
+                                    field.minValue = Convert.ToInt64(min);
                                 }
                                 if (max != null && max != "")
                                 {
-                                    field.maxValue = Convert.ToInt32(max);
+                                    field.maxValue = Convert.ToInt64(max);
                                 }
 
                                 // The field is added at the start tag and field is reset to null,

@@ -44,6 +44,10 @@ namespace MSBExpert.communication {
                                 // prefix is added to offsets.
                                 if (_version != null && _version != "")
                                     msg.version = Convert.ToInt32(_version);
+                                if (reader.IsEmptyElement) {
+                                    messages.Add(msg.name, msg);
+                                    msg = null;
+                                }
                             }
 
                             if (reader.Name == "variable") {
