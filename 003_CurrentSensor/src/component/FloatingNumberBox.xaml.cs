@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -169,6 +170,7 @@ namespace CurrentSensor.component
             }
             //Remove after dotter in value due to overload of value to display.
             txtBoxContent = txtBoxContent.Replace(',', '0');
+            txtBoxContent = txtBoxContent.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "0");
             Regex regex = new Regex("[^0-9]+");
             e.Handled = regex.IsMatch(txtBoxContent);
         }

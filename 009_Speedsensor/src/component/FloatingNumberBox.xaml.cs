@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Speedsensor.util;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Speedsensor.component
@@ -176,8 +177,9 @@ namespace Speedsensor.component
                     }));
             }
 
-            // Komma als Dezimaltrenner zulassen
+            // Komma und den Dezimaltrenner der Kultur zulassen
             str = str.Replace(',', '0');
+            str = str.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "0");
 
             // Falls Sonderzeichen drin sind, eingabe unterbinden
             Regex regex = new Regex("[^0-9]+");

@@ -1,5 +1,6 @@
 using MSBExpert.util;
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -158,8 +159,10 @@ namespace MSBExpert.component
                 }));
             }
 
-            // Treats a comma like a digit so that it passes the check, allowing a decimal comma.
+            // Treats a comma or the culture's decimal separator like a digit so that it passes the
+            // check, allowing a decimal comma or point.
             newText = newText.Replace(',', '0');
+            newText = newText.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "0");
             Regex regex = new Regex("[^0-9]+");
             e.Handled = regex.IsMatch(newText);
         }
