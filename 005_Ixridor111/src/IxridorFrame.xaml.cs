@@ -315,14 +315,10 @@ namespace Ixridor_1_1_1
                             MessageToast toast = new MessageToast((String)FindResource("IMPORT_CONFIG_SUCCESSFUL"),Window.GetWindow(this),false);
                             toast.Show();
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             MessageToast toast = new MessageToast((String)FindResource("IMPORT_CONFIG_FAILED"), Window.GetWindow(this), true);
                             toast.Show();
-
-                            // The failure toast is shown first and the exception is then passed on
-                            // to the caller. Rethrowing with "throw ex" resets the stack trace.
-                            throw ex;
                         }
                     }
                 }

@@ -196,13 +196,10 @@ namespace CurrentSensor.pages
                             MessageToast toast = new MessageToast((string)FindResource("IMPORT_CONFIG_SUCCESSFUL"), Window.GetWindow(this));
                             toast.Show();
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             MessageToast toast = new MessageToast((string)FindResource("IMPORT_CONFIG_FAILED"), Window.GetWindow(this), true);
                             toast.Show();
-                            // The error toast is shown first, then the exception is rethrown to
-                            // the menu handler's caller.
-                            throw ex;
                         }
                     }
                 }

@@ -195,13 +195,10 @@ namespace MSBExpert.pages
                             Device.getInstance().loadSystemConfigFromFile(filePath);
                             MessageToast toast = new MessageToast(FindResource("IMPORT_CONFIG_SUCCESSFUL") as string, Window.GetWindow(this));
                             toast.Show();
-                        }catch(Exception ex)
+                        }catch(Exception)
                         {
                             MessageToast toast = new MessageToast(FindResource("IMPORT_CONFIG_FAILED") as string, Window.GetWindow(this),true);
                             toast.Show();
-                            // The failure toast is shown and the exception is then rethrown to the
-                            // caller. "throw ex" resets the stack trace to this line.
-                            throw ex;
                         }
 
                     }
@@ -230,8 +227,7 @@ namespace MSBExpert.pages
                         {
                             MessageToast toast = new MessageToast(FindResource("EXPORT_CONFIG_FAILED") as string, Window.GetWindow(this), true);
                             toast.Show();
-                            // As with import, the failure toast is shown and the exception is then
-                            // rethrown.
+                            // The failure toast is shown and the exception is then rethrown.
                             throw ex;
                         }
 
