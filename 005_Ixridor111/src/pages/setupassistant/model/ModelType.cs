@@ -130,7 +130,7 @@ namespace Ixridor_1_1_1.pages.setupassistant.model
 
             switch (type)
             {
-                // Type 1 is shown as delta, but only type 2 gets the delta output mapping below.
+                // Type 1 is shown as delta and gets the delta output mapping below, like type 2.
                 case 1:
                 case 2:
                     this.gridDeltaType.Background = this.highlighted;
@@ -165,7 +165,7 @@ namespace Ixridor_1_1_1.pages.setupassistant.model
 
             // Delta leaves output 4 unassigned (function 255) and sets its frequency to a fixed
             // 42000.
-            if (selectedType == 2)
+            if (selectedType == 1 || selectedType == 2)
             {
                 Ixridor_1_1_1.communication.IxridorDevice.getInstance().setConfigValue("system.rcout.0.function", 101);
                 Ixridor_1_1_1.communication.IxridorDevice.getInstance().setConfigValue("system.rcout.1.function", 102);
