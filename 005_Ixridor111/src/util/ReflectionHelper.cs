@@ -174,7 +174,7 @@ namespace Ixridor_1_1_1.util
                         result = result.Concat(analyse(prefix + "." + fieldInfo.Name + "." + i, testvar)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 }
-                else if (type.IsClass) // Class
+                else if (type.IsClass && type != typeof(string)) // Class
                 {
                     // A null class field makes the recursive call throw on GetType.
                     result = result.Concat(analyse(prefix + "." + fieldInfo.Name, fieldInfo.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value);
@@ -183,7 +183,7 @@ namespace Ixridor_1_1_1.util
                 {
                     // Static fields are skipped, but a static array or class field is still
                     // walked.
-                    if (!fieldInfo.IsStatic)
+                    if (!fieldInfo.IsStatic && type != typeof(string))
                     {
                         string key = prefix + "." + fieldInfo.Name;
                         // Removes the leading dot left over from an empty prefix, so "" plus "x"

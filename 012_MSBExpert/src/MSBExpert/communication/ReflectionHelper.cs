@@ -130,10 +130,10 @@ namespace MSBExpert.communication {
                         values = values = values.Concat(analyse(prefix + "." + field.Name + "." + i, o)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 }
-                else if (t.IsClass == true) {
+                else if (t.IsClass == true && t != typeof(String)) {
                     values = values.Concat(analyse(prefix + "." + field.Name, field.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value);
                 }
-                else if (field.IsStatic == false) {
+                else if (field.IsStatic == false && t != typeof(String)) {
                     String name = prefix + "." + field.Name;
                     // With an empty prefix, the name starts with a dot, which is trimmed here.
                     name = name.Trim(new char[] { '.' });

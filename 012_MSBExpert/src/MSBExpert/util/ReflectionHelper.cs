@@ -163,7 +163,7 @@ namespace MSBExpert.util
                         Object arri = arr.GetValue(i);
                         paths = paths = paths.Concat(analyse(prefix + "." + fi.Name + "."+i, arri)).ToDictionary(e => e.Key, e => e.Value);
                     }
-                } else if (ft.IsClass) 
+                } else if (ft.IsClass && ft != typeof(String)) 
                 {
                     paths = paths.Concat(analyse(prefix + "." + fi.Name, fi.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value);
                 }
@@ -172,7 +172,7 @@ namespace MSBExpert.util
                     // Static fields are skipped so that constants do not become config keys. Enums
                     // and other value types are converted through ToString, so only numeric text
                     // survives Convert.ToInt64.
-                    if (!fi.IsStatic) 
+                    if (!fi.IsStatic && ft != typeof(String)) 
                     {
                         String name = prefix + "." + fi.Name;
                         name = name.Trim('.');
