@@ -70,7 +70,7 @@ namespace Speedsensor.component
             if (!autoIncrementDone)
             {
                 Int32 i = getValue();
-                setValue(i + SingleStepIncrement);
+                setValue(i + Math.Max(SingleStepIncrement, (Int32)convertToValue(1, InputType)));
                 if (ValueChange != null)
                 {
                     ValueChange(this, new EventArgs());
@@ -101,7 +101,7 @@ namespace Speedsensor.component
             if (!autoIncrementDone)
             {
                 Int32 i = getValue();
-                setValue(i - SingleStepIncrement);
+                setValue(i - Math.Max(SingleStepIncrement, (Int32)convertToValue(1, InputType)));
                 if (ValueChange != null)
                 {
                     ValueChange(this, new EventArgs());

@@ -69,7 +69,8 @@ namespace MSBExpert.component
 			// A press that already auto-repeated adds no extra single step on release.
 			if (!this.autoIncrementDone) {
 				int value = this.getValue();
-				this.setValue(value + this.SingleStepIncrement);
+				this.setValue(value + Math.Max(this.SingleStepIncrement,
+					(int) convertToValue(1, InputType)));
 
 				// Call delegate.
 				if (this.ValueChangeDelegate != null)
@@ -108,7 +109,8 @@ namespace MSBExpert.component
 
 			if (!this.autoIncrementDone) {
 				int value = this.getValue();
-				this.setValue(value - this.SingleStepIncrement);
+				this.setValue(value - Math.Max(this.SingleStepIncrement,
+					(int) convertToValue(1, InputType)));
 
 				// Call delegate.
 				if (this.ValueChangeDelegate != null)
