@@ -14,7 +14,7 @@ namespace ProfiTX.pages
     {
         /// <summary>
         /// Lists each subfolder of app_dir\profi_tx as one firmware entry. Names are sorted
-        /// descending as strings, so "10" comes before "9".
+        /// descending by their dot-separated numeric parts, so "10" comes before "9".
         /// </summary>
         public FirmwareUpdate()
         {
@@ -26,7 +26,7 @@ namespace ProfiTX.pages
             try
             {
                 List<string> versions = new List<string>(Directory.EnumerateDirectories(Path.Combine(launcherData["app_dir"], "profi_tx")));
-                versions.Sort();
+                versions.Sort(CompareVersions);
                 versions.Reverse();
 
                 foreach (string version in versions)
@@ -47,6 +47,19 @@ namespace ProfiTX.pages
                 }
             }
             catch { }
+        }
+
+        private static int CompareVersions(string a, string b)
+        {
+            string[] pa = Path.GetFileName(a).Split('.');
+            string[] pb = Path.GetFileName(b).Split('.');
+            for (int i = 0; i < Math.Min(pa.Length, pb.Length); i++)
+            {
+                int na, nb;
+                int c = (int.TryParse(pa[i], out na) && int.TryParse(pb[i], out nb)) ? na.CompareTo(nb) : string.Compare(pa[i], pb[i]);
+                if (c != 0) return c;
+            }
+            return pa.Length.CompareTo(pb.Length);
         }
 
         private void OnFirmwareUpdateClicked(object sender, EventArgs e)
