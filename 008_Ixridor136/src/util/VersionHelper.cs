@@ -199,9 +199,15 @@ namespace Ixridor_1_3_6.util
                 }
                 for (int i = 0; i < partsX.Count(); i++)
                 {
-                    // Any non-numeric part, such as a name without version digits, throws a
-                    // FormatException.
-                    int intResult = Convert.ToInt32(partsY[i]).CompareTo(Convert.ToInt32(partsX[i]));
+                    // Numeric parts compare as numbers and rank before non-numeric parts, which
+                    // compare as ordinal text.
+                    int xn, yn;
+                    bool xNum = int.TryParse(partsX[i], out xn);
+                    bool yNum = int.TryParse(partsY[i], out yn);
+                    int intResult;
+                    if (xNum && yNum) intResult = yn.CompareTo(xn);
+                    else if (xNum != yNum) intResult = xNum ? -1 : 1;
+                    else intResult = string.CompareOrdinal(partsY[i], partsX[i]);
                     if (intResult != 0)
                     {
                         return intResult;
