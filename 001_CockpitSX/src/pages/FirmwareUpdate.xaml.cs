@@ -112,6 +112,7 @@ namespace CockpitSX.pages
             if (!Directory.Exists(this.profiPath))
             {
                 setAction((String)this.FindResource("FIRMWAREUPDATE_ERROR_DRIVE_NOT_FOUND"));
+                this.Dispatcher.BeginInvoke((Action)(() => { btnInstall.IsEnabled = true; }));
                 return;
             }
 

@@ -195,6 +195,11 @@ namespace CockpitSX.pages
             if (!Directory.Exists(CockpitSXInterface.rootDrive))
             {
                 setAction((string)FindResource("EXPORT_ERROR_DRIVE_NOT_FOUND"));
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    btnInstall.IsEnabled = true;
+                    btnSelectFile.IsEnabled = true;
+                }));
                 return;
             }
 

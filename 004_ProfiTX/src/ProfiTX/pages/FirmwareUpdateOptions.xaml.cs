@@ -140,11 +140,10 @@ namespace ProfiTX.pages
 
         private void firmwareUpdate()
         {
-            // Returns without re-enabling btnInstall, so the page stays locked until it is
-            // reloaded.
             if (!Directory.Exists(profiPath))
             {
                 setAction((string)this.FindResource("FIRMWAREUPDATE_ERROR_DRIVE_NOT_FOUND"));
+                this.Dispatcher.BeginInvoke((Action)(() => { btnInstall.IsEnabled = true; }));
                 return;
             }
 
