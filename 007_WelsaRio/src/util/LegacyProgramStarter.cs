@@ -87,7 +87,15 @@ namespace WelsaRio.util
 
         public void worker()
         {
-            processInfo.Start();
+            try
+            {
+                processInfo.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                fireEvent(new LegacyProgramStarterEventArgs());
+                return;
+            }
 
             //move app
             if (windowName != null && windowName != "")
