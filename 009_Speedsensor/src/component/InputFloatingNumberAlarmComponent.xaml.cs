@@ -104,9 +104,9 @@ namespace Speedsensor.component
 
                 value.MinValue = (int)min;
                 value.MaxValue = (int)max;
-                // The indexer is called before the name is used, so a name with no default entry
-                // fails here even though the alarm text below does not show the default.
-                long defaultValue = ConfigurationDefaultValues.getDefaults()[communicationName];
+                // A name missing from the defaults table falls back to 0 here.
+                var defaults = ConfigurationDefaultValues.getDefaults();
+                long defaultValue = defaults.ContainsKey(communicationName) ? defaults[communicationName] : 0;
                 string resourceID = communicationName;
                 if (AlternameResourceName != "") resourceID = AlternameResourceName;
 

@@ -97,7 +97,9 @@ namespace Speedsensor.component
 
                 value.MinValue = (int)min;
                 value.MaxValue = (int)max;
-                long defaultValue = ConfigurationDefaultValues.getDefaults()[communicationName];
+                // A name missing from the defaults table falls back to 0 here.
+                var defaults = ConfigurationDefaultValues.getDefaults();
+                long defaultValue = defaults.ContainsKey(communicationName) ? defaults[communicationName] : 0;
                 // For "servo" the raw limits and default are halved before display. For example, a
                 // raw range of 0..200 becomes 0..100, and integer division drops odd halves.
                 if (InputType == "servo")
