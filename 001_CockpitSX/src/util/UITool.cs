@@ -101,7 +101,7 @@ namespace CockpitSX.util
         /// <summary>
         /// wCmd takes a GETWINDOW_CMD value cast to uint.
         /// </summary>
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport("user32.dll", EntryPoint = "GetWindow", SetLastError = true)]
         public static extern IntPtr GetNextWindow(IntPtr hWnd, uint wCmd);
 
         public static void setAssemblyName()

@@ -78,7 +78,7 @@ namespace CurrentSensor.util {
         [DllImport("user32.dll", SetLastError = true)]
         public static extern bool BringWindowToTop(IntPtr hWnd);
 
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport("user32.dll", EntryPoint = "GetWindow", SetLastError = true)]
         public static extern IntPtr GetNextWindow(IntPtr hWnd, UInt32 wCmd);
 
         public enum GETWINDOW_CMD : uint

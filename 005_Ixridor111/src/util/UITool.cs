@@ -77,7 +77,7 @@ namespace Ixridor_1_1_1.util
         [DllImport("user32.dll", EntryPoint = "BringWindowToTop", SetLastError = true)]
         public static extern bool BringWindowToTop(IntPtr hWnd);
 
-        [DllImport("user32.dll", EntryPoint = "GetNextWindow", SetLastError = true)]
+        [DllImport("user32.dll", EntryPoint = "GetWindow", SetLastError = true)]
         public static extern IntPtr GetNextWindow(IntPtr hWnd, UInt32 wCmd);
 
         #endregion
