@@ -25,7 +25,7 @@ namespace CockpitSX.util
 
         /// <summary>
         /// Only files named "&lt;number&gt;_&lt;name&gt;.xml" (any case) are listed, sorted by full path.
-        /// A name whose part before "_" is not a number throws, which ends the whole list.
+        /// A name whose part before "_" is not a number is skipped.
         /// </summary>
         public static List<ModelFile> list(string modelDataPath)
         {
@@ -37,7 +37,8 @@ namespace CockpitSX.util
                     // Upper-cased, so the model name shown to the user is upper case too. For
                     // example "3_Glider.xml" becomes number 3, name "GLIDER".
                     String name = Path.GetFileName(file).ToUpper();
-                    if (name.IndexOf("_") != -1 && name.EndsWith(".XML")) {
+                    int number;
+                    if (name.IndexOf("_") != -1 && name.EndsWith(".XML") && int.TryParse(name.Substring(0, name.IndexOf("_")), out number)) {
                         ModelFile model = fromName(name);
                         model.Filename = file;
                         // An unreadable file is still listed, its type unknown.
