@@ -60,18 +60,19 @@ namespace Ixridor_1_3_6
                 // after each send is what lets a change made during a send still go out.
                 while (value != lastTransmitted)
                 {
+                    int sending = value;
                     RCServoTrimMessage msg = new RCServoTrimMessage();
                     msg.servo = servo;
                     msg.type = type;
                     // Minimum, position and maximum all carry the same value, so the type field
                     // alone tells which trim is previewed.
-                    msg.minimum = value;
-                    msg.position = value;
-                    msg.maximum = value;
+                    msg.minimum = sending;
+                    msg.position = sending;
+                    msg.maximum = sending;
 
                     IxridorDevice.getInstance().sendMessageAndReceive(RCServoTrimMessage.RCSERVO_TRIM, msg.getBuffer());
 
-                    lastTransmitted = value;
+                    lastTransmitted = sending;
                     // Holds the send rate for trim previews to at most one message per 100 ms.
                     Thread.Sleep(100);
                 }
