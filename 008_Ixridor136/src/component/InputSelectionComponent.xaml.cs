@@ -144,6 +144,10 @@ namespace Ixridor_1_3_6.component
             {
                 OnToolTipOpening(null, null);
             }
+            if (!(selector.ToolTip is ToolTip))
+            {
+                return;
+            }
             ((ToolTip)selector.ToolTip).IsOpen = true;
             // Focusing the image lets the tip close when focus moves away. The handler removes
             // itself, so each tap adds exactly one.
