@@ -27,6 +27,19 @@ namespace Tests.Dispatcher
         }
 
         [Fact]
+        public void InfoFileReadsAKeyWithAnEmptyValue()
+        {
+            File.WriteAllLines(file, new[] { "date:", "english: Firmware 1.3.6" });
+            var info = new FirmwareInfoFile(file);
+            Assert.Equal("", info.get("date", "none"));
+            Assert.Equal("Firmware 1.3.6", info.get("english"));
+
+            var plugin = new Ixridor_1_3_6.util.FirmwareInfoFile(file);
+            Assert.Equal("", plugin.get("date", "none"));
+            Assert.Equal("Firmware 1.3.6", plugin.get("english"));
+        }
+
+        [Fact]
         public void UpdateFileReadsThePayloadAndRejectsABadChecksum()
         {
             byte[] image = { 0x10, 0x20, 0x30, 0x40, 0x50 };

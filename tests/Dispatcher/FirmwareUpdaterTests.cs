@@ -83,6 +83,15 @@ namespace Tests.Dispatcher
         }
 
         [Fact]
+        public void ErasesFromThePageAfterAnImageOfWholePages()
+        {
+            var progress = new Progress();
+            Assert.True(FirmwareUpdater.updateFromFile(progress, MakeImage(2, 2, 0, 1, 512)));
+            Assert.Contains("FIRMWAREUPDATE_ACTION_CHECK_FIRMWARE 2", progress.Actions);
+            Assert.DoesNotContain("FIRMWAREUPDATE_ACTION_CHECK_FIRMWARE 6", progress.Actions);
+        }
+
+        [Fact]
         public void FailsCleanlyWhenTheDeviceDoesNotAcknowledge()
         {
             // 1024-byte pages (hardware 2.x) are no page of this hardware 1.0 bootloader: it stays silent.

@@ -87,6 +87,31 @@ namespace Tests.Ixridor111
         }
 
         [Fact]
+        public void AFrameWithAWrongCrcIsNotReturned()
+        {
+            using var standIn = new StandIn("ixridor.py", "1.1.1");
+            IxridorDevice.dispose();
+            using var port = new SerialPort(standIn.PortName, 115200);
+            port.Open();
+            IxridorDevice device = IxridorDevice.getInstance();
+            Assert.True(device.open(port));
+            device.sendMessage(VersionMessage.GETVERSION);
+            Assert.Equal(VersionMessage.GETVERSION, device.readMessage().messageID);
+
+            // A status frame with a wrong CRC, as line noise leaves it: the stand-in echoes it
+            // back and does not answer it.
+            byte[] frame = { Message.HEADERSYNC, StatusMessage.GETSTATUS, 1, 0, 0, 0x55 };
+            frame[4] = (byte)(IButtonCRC.getCRC(frame) ^ 0xFF);
+            port.Write(frame, 0, frame.Length);
+            // The frame is dropped and the last request is sent again.
+            Assert.Equal(VersionMessage.GETVERSION, device.readMessage().messageID);
+            port.Write(frame, 0, frame.Length);
+            Assert.Null(device.readMessage(false));
+            Assert.False(device.connected());
+            IxridorDevice.dispose();
+        }
+
+        [Fact]
         public void StatusAndRcInputOfTheOneOneOneLayoutAreAccepted()
         {
             using var standIn = new StandIn("ixridor.py", "1.1.1");

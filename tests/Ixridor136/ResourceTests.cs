@@ -30,6 +30,22 @@ namespace Tests.Ixridor136
             Assert.Equal(-100, config.getField("mode2.aileron_to_rudder_mix").getMinValue());
         }
 
+        [Fact]
+        public void SelfClosingMessageAndUInt32LimitLoad()
+        {
+            try
+            {
+                MessageFactory.dispose();
+                MessageFactory.getInstance().load("<messages><message name=\"Ping\"/><message name=\"Big\"><variable name=\"v\" type=\"uint32\" min=\"0\" max=\"4294967295\"/></message></messages>");
+                Assert.Empty(MessageFactory.getInstance().getMessage("Ping").fields);
+                Assert.Equal(4294967295L, MessageFactory.getInstance().getMessage("Big").getField("v").getMaxValue());
+            }
+            finally
+            {
+                LoadMessages();
+            }
+        }
+
         [Theory]
         [InlineData("deutsch", "Modelltyp")]
         [InlineData("english", "Model type")]

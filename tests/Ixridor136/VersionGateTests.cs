@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO.Ports;
 using Ixridor_1_3_6;
 using Ixridor_1_3_6.communication;
@@ -40,6 +41,14 @@ namespace Tests.Ixridor136
         {
             Assert.False(Accepts("boot", "WS_7"));
             Assert.False(Accepts("1.1.1", "WS_7"));
+        }
+
+        [Fact]
+        public void FirmwareFoldersSortNewestFirstWithNamesLast()
+        {
+            var folders = new List<string> { @"ixridor\1.3.6", @"ixridor\1.3.beta", @"ixridor\1.10.0", @"ixridor\1.9.0" };
+            folders.Sort(new Ixridor_1_3_6.util.VersionHelper.DirectorySort());
+            Assert.Equal(new[] { @"ixridor\1.10.0", @"ixridor\1.9.0", @"ixridor\1.3.6", @"ixridor\1.3.beta" }, folders);
         }
     }
 }

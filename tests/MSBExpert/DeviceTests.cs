@@ -60,6 +60,13 @@ namespace Tests.MSBExpert
         }
 
         [Fact]
+        public void SaveWithoutConfigurationReportsFailure()
+        {
+            Assert.False(Device.getInstance().sendConfiguration());
+            Assert.False(Device.getInstance().connected());
+        }
+
+        [Fact]
         public void ResetSendsTheDefaults()
         {
             Device device = Device.getInstance();
