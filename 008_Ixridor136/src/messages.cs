@@ -1,5 +1,3 @@
-// The configuration values by dotted key, as ConfigurationDefaultValues.getDefaults() returns them.
-global using ConfigurationValues = System.Collections.Generic.Dictionary<string, long>;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,6 @@
 using Ixridor_1_3_6.communication;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -107,7 +108,7 @@ namespace Ixridor_1_3_6.component
                 // before CommunicationName set it.
                 value.MinValue = (int)minValue;
                 value.MaxValue = (int)maxValue;
-                ConfigurationValues defaults = ConfigurationDefaultValues.getDefaults();
+                Dictionary<string, long> defaults = ConfigurationDefaultValues.getDefaults();
                 long defaultVal = defaults[this.communicationName];
 
                 // Servo values are stored at double resolution, so the tooltip halves them; for

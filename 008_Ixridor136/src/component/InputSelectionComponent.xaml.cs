@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Ixridor_1_3_6.communication.messages;
@@ -79,7 +80,7 @@ namespace Ixridor_1_3_6.component
                 // Rebuilt on each opening so it reflects the current items. The default shows the
                 // text of the item whose key equals the stored default, or stays blank if none
                 // matches.
-                ConfigurationValues values = ConfigurationDefaultValues.getDefaults();
+                Dictionary<string, long> values = ConfigurationDefaultValues.getDefaults();
 
                 long deflt = values[communicationName];
 

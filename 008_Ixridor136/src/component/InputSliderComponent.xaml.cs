@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Ixridor_1_3_6.communication.messages;
@@ -145,7 +146,7 @@ namespace Ixridor_1_3_6.component
                     slider.Minimum = min;
                     slider.Maximum = max;
 
-                    ConfigurationValues values = ConfigurationDefaultValues.getDefaults();
+                    Dictionary<string, long> values = ConfigurationDefaultValues.getDefaults();
 
                     long deflt = values[communicationName];
 

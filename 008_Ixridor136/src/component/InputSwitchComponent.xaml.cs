@@ -1,5 +1,6 @@
 using Ixridor_1_3_6.communication;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Ixridor_1_3_6.communication.messages;
@@ -78,7 +79,7 @@ namespace Ixridor_1_3_6.component
         {
             if ((this.communicationName != null) && (this.communicationName != ""))
             {
-                ConfigurationValues defaults = ConfigurationDefaultValues.getDefaults();
+                Dictionary<string, long> defaults = ConfigurationDefaultValues.getDefaults();
                 long defaultVal = defaults[this.communicationName];
 
                 string name = this.communicationName;
