@@ -66,19 +66,19 @@ namespace Ixridor_1_3_6.pages.flaps
 
                 // Airbrake controls appear only when some servo is mapped to function 112; 254
                 // fills unused slots in the check.
-                bool flag1 = IxridorDevice.getInstance().isServoFunctionMapped(112, 254, 254);
-                this.airbrake_label.Visibility = flag1 ? Visibility.Visible : Visibility.Collapsed;
-                this.static_airbrake.Visibility = flag1 ? Visibility.Visible : Visibility.Collapsed;
-                this.prop_airbrake.Visibility = flag1 ? Visibility.Visible : Visibility.Collapsed;
+                bool airbrakeMapped = IxridorDevice.getInstance().isServoFunctionMapped(112, 254, 254);
+                this.airbrake_label.Visibility = airbrakeMapped ? Visibility.Visible : Visibility.Collapsed;
+                this.static_airbrake.Visibility = airbrakeMapped ? Visibility.Visible : Visibility.Collapsed;
+                this.prop_airbrake.Visibility = airbrakeMapped ? Visibility.Visible : Visibility.Collapsed;
 
                 // The snapflap toggle appears only when rcout_snapflap_function is 3.
                 this.enable_snapflap.Visibility = IxridorDevice.getInstance().systemConfig.system.rcout_snapflap_function == 3 ? Visibility.Visible : Visibility.Collapsed;
 
-                bool flag2 = IxridorDevice.getInstance().isServoFunctionMapped(110, 111, 254);
-                this.enable_aileronmix_middle.Visibility = flag2 ? Visibility.Visible : Visibility.Collapsed;
+                bool middleFlapsMapped = IxridorDevice.getInstance().isServoFunctionMapped(110, 111, 254);
+                this.enable_aileronmix_middle.Visibility = middleFlapsMapped ? Visibility.Visible : Visibility.Collapsed;
 
-                bool flag3 = IxridorDevice.getInstance().isServoFunctionMapped(107, 108, 254);
-                this.enable_aileronmix_inner.Visibility = flag3 ? Visibility.Visible : Visibility.Collapsed;
+                bool innerFlapsMapped = IxridorDevice.getInstance().isServoFunctionMapped(107, 108, 254);
+                this.enable_aileronmix_inner.Visibility = innerFlapsMapped ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
