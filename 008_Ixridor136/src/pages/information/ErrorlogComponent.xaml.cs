@@ -14,11 +14,7 @@ namespace Ixridor_1_3_6.pages.information
         }
 
         #region dependency properties
-        /// <summary>
-        /// Registered under "ErrorName" although the field is named IntegratorNameProperty; lookups
-        /// by name must use "ErrorName".
-        /// </summary>
-        public static readonly DependencyProperty IntegratorNameProperty =
+        public static readonly DependencyProperty ErrorNameProperty =
             DependencyProperty.RegisterAttached("ErrorName",
                 typeof(string), typeof(ErrorlogComponent),
                 new FrameworkPropertyMetadata("def",
