@@ -73,7 +73,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
         /**
          * Occurs when the 4 flaps with spoiler image is selected
          */
-        private void OnDeltaSelected(object sender, MouseButtonEventArgs e)
+        private void On4FlapsSpoilerSelected(object sender, MouseButtonEventArgs e)
         {
             selectType(FlapsSettings.FlapsType.FLAPS4_SPOILER);
         }
@@ -81,7 +81,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
         /**
          * Occurs when the 4 flaps image is selected
          */
-        private void OnClassicSelected(object sender, MouseButtonEventArgs e)
+        private void On4FlapsSelected(object sender, MouseButtonEventArgs e)
         {
             selectType(FlapsSettings.FlapsType.FLAPS4);
         }
@@ -89,7 +89,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
         /**
          * Occurs when the 6 flaps image is selected
          */
-        private void OnVTailSelected(object sender, MouseButtonEventArgs e)
+        private void On6FlapsSelected(object sender, MouseButtonEventArgs e)
         {
             selectType(FlapsSettings.FlapsType.FLAPS6);
         }
