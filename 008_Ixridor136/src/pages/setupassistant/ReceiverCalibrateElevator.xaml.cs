@@ -17,8 +17,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
         private SetupAssistantFrame parentFrame;
 
         /// <summary>
-        /// Builds one calibration page for the elevator channel. The bar control keeps the name
-        /// prgAileron from the shared layout.
+        /// Builds one calibration page for the elevator channel.
         /// </summary>
         public ReceiverCalibrateElevator(SetupAssistantFrame parentFrame)
         {
@@ -29,17 +28,17 @@ namespace Ixridor_1_3_6.pages.setupassistant
 
             // Bar scale is the raw reading minus 3000. Green bands mark centre ±40 and ends at
             // ±900..1000, with orange bands around them.
-            prgAileron.Padding = 12;
-            prgAileron.addBackroundRange(-1100, -1000, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(1000, 1100, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(-1000, -900, System.Windows.Media.Color.FromRgb(100, 210, 70));
-            prgAileron.addBackroundRange(900, 1000, System.Windows.Media.Color.FromRgb(100, 210, 70));
-            prgAileron.addBackroundRange(-900, -800, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(800, 900, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(-40, 40, System.Windows.Media.Color.FromRgb(100, 210, 70));
-            prgAileron.addBackroundRange(-195, -40, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(40, 195, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(80, 100, 100, 100));
+            prgElevator.Padding = 12;
+            prgElevator.addBackroundRange(-1100, -1000, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgElevator.addBackroundRange(1000, 1100, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgElevator.addBackroundRange(-1000, -900, System.Windows.Media.Color.FromRgb(100, 210, 70));
+            prgElevator.addBackroundRange(900, 1000, System.Windows.Media.Color.FromRgb(100, 210, 70));
+            prgElevator.addBackroundRange(-900, -800, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgElevator.addBackroundRange(800, 900, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgElevator.addBackroundRange(-40, 40, System.Windows.Media.Color.FromRgb(100, 210, 70));
+            prgElevator.addBackroundRange(-195, -40, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgElevator.addBackroundRange(40, 195, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgElevator.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(80, 100, 100, 100));
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
 
                     // A raw 3000 gives bar 0 and shows 1500, and a raw 2100 gives bar -900 and
                     // shows 1050.
-                    prgAileron.Value = (statusBuffer.rcin_elevator - 3000);
+                    prgElevator.Value = (statusBuffer.rcin_elevator - 3000);
                     int value = statusBuffer.rcin_elevator / 2;
 
                     // The bands 1401..1599, 1901..2099 and 901..1099 are disjoint, so at most one

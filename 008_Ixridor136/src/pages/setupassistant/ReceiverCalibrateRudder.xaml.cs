@@ -17,8 +17,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
         private SetupAssistantFrame parentFrame;
 
         /// <summary>
-        /// Builds one calibration page for the rudder channel. The bar control keeps the name
-        /// prgAileron from the shared layout.
+        /// Builds one calibration page for the rudder channel.
         /// </summary>
         public ReceiverCalibrateRudder(SetupAssistantFrame parentFrame)
         {
@@ -29,17 +28,17 @@ namespace Ixridor_1_3_6.pages.setupassistant
 
             // Bar scale is the raw reading minus 3000, with green at centre ±40 and ends
             // ±900..1000, and orange around them.
-            prgAileron.Padding = 12;
-            prgAileron.addBackroundRange(-1100, -1000, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(1000, 1100, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(-1000, -900, System.Windows.Media.Color.FromRgb(100, 210, 70));
-            prgAileron.addBackroundRange(900, 1000, System.Windows.Media.Color.FromRgb(100, 210, 70));
-            prgAileron.addBackroundRange(-900, -800, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(800, 900, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(-40, 40, System.Windows.Media.Color.FromRgb(100, 210, 70));
-            prgAileron.addBackroundRange(-195, -40, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.addBackroundRange(40, 195, System.Windows.Media.Color.FromRgb(236, 141, 56));
-            prgAileron.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(80, 100, 100, 100));
+            prgRudder.Padding = 12;
+            prgRudder.addBackroundRange(-1100, -1000, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgRudder.addBackroundRange(1000, 1100, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgRudder.addBackroundRange(-1000, -900, System.Windows.Media.Color.FromRgb(100, 210, 70));
+            prgRudder.addBackroundRange(900, 1000, System.Windows.Media.Color.FromRgb(100, 210, 70));
+            prgRudder.addBackroundRange(-900, -800, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgRudder.addBackroundRange(800, 900, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgRudder.addBackroundRange(-40, 40, System.Windows.Media.Color.FromRgb(100, 210, 70));
+            prgRudder.addBackroundRange(-195, -40, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgRudder.addBackroundRange(40, 195, System.Windows.Media.Color.FromRgb(236, 141, 56));
+            prgRudder.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(80, 100, 100, 100));
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
 
                     // A raw 3000 gives bar 0 and shows 1500, and a raw 3960 gives bar 960 and
                     // shows 1980.
-                    prgAileron.Value = (statusBuffer.rcin_rudder - 3000);
+                    prgRudder.Value = (statusBuffer.rcin_rudder - 3000);
                     int value = statusBuffer.rcin_rudder / 2;
 
                     // The three bands do not overlap, so only one can set the target. Outside them

@@ -23,22 +23,22 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
             // The background bands are drawn on the value centred on 3000 (raw minus 3000). Green
             // marks the target zones, near plus or minus 950 and near 0; orange marks the
             // surrounding tolerance.
-            this.prgAileron.Padding = 12;
+            this.prgFlaps.Padding = 12;
 
-            this.prgAileron.addBackroundRange(-1100, -1000, Color.FromRgb(236, 141, 56));
-            this.prgAileron.addBackroundRange(1000, 1100, Color.FromRgb(236, 141, 56));
+            this.prgFlaps.addBackroundRange(-1100, -1000, Color.FromRgb(236, 141, 56));
+            this.prgFlaps.addBackroundRange(1000, 1100, Color.FromRgb(236, 141, 56));
 
-            this.prgAileron.addBackroundRange(-1000, -900, Color.FromRgb(100, 210, 70));
-            this.prgAileron.addBackroundRange(900, 1000, Color.FromRgb(100, 210, 70));
+            this.prgFlaps.addBackroundRange(-1000, -900, Color.FromRgb(100, 210, 70));
+            this.prgFlaps.addBackroundRange(900, 1000, Color.FromRgb(100, 210, 70));
 
-            this.prgAileron.addBackroundRange(-900, -800, Color.FromRgb(236, 141, 56));
-            this.prgAileron.addBackroundRange(800, 900, Color.FromRgb(236, 141, 56));
+            this.prgFlaps.addBackroundRange(-900, -800, Color.FromRgb(236, 141, 56));
+            this.prgFlaps.addBackroundRange(800, 900, Color.FromRgb(236, 141, 56));
 
-            this.prgAileron.addBackroundRange(-40, 40, Color.FromRgb(100, 210, 70));
-            this.prgAileron.addBackroundRange(-195, -40, Color.FromRgb(236, 141, 56));
-            this.prgAileron.addBackroundRange(40, 195, Color.FromRgb(236, 141, 56));
+            this.prgFlaps.addBackroundRange(-40, 40, Color.FromRgb(100, 210, 70));
+            this.prgFlaps.addBackroundRange(-195, -40, Color.FromRgb(236, 141, 56));
+            this.prgFlaps.addBackroundRange(40, 195, Color.FromRgb(236, 141, 56));
 
-            this.prgAileron.Foreground = new SolidColorBrush(Color.FromArgb(80, 100, 100, 100));
+            this.prgFlaps.Foreground = new SolidColorBrush(Color.FromArgb(80, 100, 100, 100));
         }
 
         private void OnStatusDataAvailable(object sender, EventArgs args)
@@ -53,7 +53,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
 
                     // The bar shows raw minus 3000, while the label shows raw halved. For example,
                     // a raw 3000 gives 0 on the bar and 1500 on the label.
-                    this.prgAileron.Value = msg.rcin_flaps_proportional_flaps - 3000;
+                    this.prgFlaps.Value = msg.rcin_flaps_proportional_flaps - 3000;
 
                     int value = msg.rcin_flaps_proportional_flaps/2;
 

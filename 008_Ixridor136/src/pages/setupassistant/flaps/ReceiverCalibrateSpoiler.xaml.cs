@@ -21,19 +21,19 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
             this.Resources.MergedDictionaries.Add(IxridorInterface.dict);
 
 
-            this.prgAileron.Padding = 12;
+            this.prgSpoiler.Padding = 12;
 
             // The bands are not symmetric: the green zone is -1050 to -970 on the low side and 900
             // to 1000 on the high side.
-            this.prgAileron.addBackroundRange(-1100, -1050, Color.FromRgb(236, 141, 56));
-            this.prgAileron.addBackroundRange(-1050, -970, Color.FromRgb(100, 210, 70));
-            this.prgAileron.addBackroundRange(-970, -830, Color.FromRgb(236, 141, 56));
+            this.prgSpoiler.addBackroundRange(-1100, -1050, Color.FromRgb(236, 141, 56));
+            this.prgSpoiler.addBackroundRange(-1050, -970, Color.FromRgb(100, 210, 70));
+            this.prgSpoiler.addBackroundRange(-970, -830, Color.FromRgb(236, 141, 56));
 
-            this.prgAileron.addBackroundRange(1000, 1100, Color.FromRgb(236, 141, 56));
-            this.prgAileron.addBackroundRange(900, 1000, Color.FromRgb(100, 210, 70));
-            this.prgAileron.addBackroundRange(800, 900, Color.FromRgb(236, 141, 56));
+            this.prgSpoiler.addBackroundRange(1000, 1100, Color.FromRgb(236, 141, 56));
+            this.prgSpoiler.addBackroundRange(900, 1000, Color.FromRgb(100, 210, 70));
+            this.prgSpoiler.addBackroundRange(800, 900, Color.FromRgb(236, 141, 56));
 
-            this.prgAileron.Foreground = new SolidColorBrush(Color.FromArgb(80, 100, 100, 100));
+            this.prgSpoiler.Foreground = new SolidColorBrush(Color.FromArgb(80, 100, 100, 100));
         }
 
         private void OnStatusDataAvailable(object sender, EventArgs args)
@@ -46,7 +46,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
                     bool valueState = false;
                     bool labelState = false;
 
-                    this.prgAileron.Value = msg.rcin_flaps_proportional_spoiler - 3000;
+                    this.prgSpoiler.Value = msg.rcin_flaps_proportional_spoiler - 3000;
 
                     // Halved raw value. Unlike the flap page there is no centre window, only the
                     // end targets 1990 and 990.
