@@ -249,9 +249,9 @@ namespace Ixridor_1_3_6
             directControl.Expanded += OnDirectControlChanged;
             directControl.Collapsed += OnDirectControlChanged;
             directControlSlider.ValueChanged += OnDirectControlPositionChanged;
-            btnGoMaximum.MouseLeftButtonDown += OGoMaximum;
-            btnGoMiddle.MouseLeftButtonDown += OGoMiddle;
-            btnGoMinimum.MouseLeftButtonDown += OGoMinimum;
+            btnGoMaximum.MouseLeftButtonDown += OnGoMaximum;
+            btnGoMiddle.MouseLeftButtonDown += OnGoMiddle;
+            btnGoMinimum.MouseLeftButtonDown += OnGoMinimum;
 
             directControl.ToolTip = UITool.createTooltip((string)FindResource("SERVO_DIRECTCONTROL_TOOLTIP"), "", "");
             btnGoMaximum.ToolTip = UITool.createTooltip((string)FindResource("SERVO_DIRECTCONTROL_GO_MAXIMUM_TOOLTIP"), "", "");
@@ -340,19 +340,19 @@ namespace Ixridor_1_3_6
             servoTrimPreviewThread.transmit(servo, 3, limitMaximum.getValue());
         }
 
-        private void OGoMaximum(object sender, EventArgs e)
+        private void OnGoMaximum(object sender, EventArgs e)
         {
             // These buttons only move the slider; its ValueChanged handler does the sending,
             // within the -1000 to 1000 slider range.
             directControlSlider.Value = 1000;
         }
 
-        private void OGoMiddle(object sender, EventArgs e)
+        private void OnGoMiddle(object sender, EventArgs e)
         {
             directControlSlider.Value = 0;
         }
 
-        private void OGoMinimum(object sender, EventArgs e)
+        private void OnGoMinimum(object sender, EventArgs e)
         {
             directControlSlider.Value = -1000;
         }
