@@ -106,8 +106,8 @@ namespace Ixridor_1_3_6.util
 
             // Code page 1252 must match the encoding loadFromFile uses for ServoNames.txt, or
             // non-ASCII names change on reload.
-            byte[] assistantText2 = System.Text.Encoding.GetEncoding(1252).GetBytes(servoNamesData);
-            zip.Write(assistantText2, 0, assistantText2.Length);
+            byte[] servoNamesBytes = System.Text.Encoding.GetEncoding(1252).GetBytes(servoNamesData);
+            zip.Write(servoNamesBytes, 0, servoNamesBytes.Length);
 
             zip.Flush();
             zip.Close();
