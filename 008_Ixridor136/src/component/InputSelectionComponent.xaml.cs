@@ -179,10 +179,10 @@ namespace Ixridor_1_3_6.component
 
         private void internal_updateValue()
         {
-            Int64? eintlVal = IxridorDevice.getInstance().getConfigValue(CommunicationName);
-            if (eintlVal != null)
+            Int64? configValue = IxridorDevice.getInstance().getConfigValue(CommunicationName);
+            if (configValue != null)
             {
-                setValue((Int32)eintlVal);
+                setValue((Int32)configValue);
             }
         }
         public void updateValue()

@@ -222,11 +222,11 @@ namespace Ixridor_1_3_6.component
 
         private void internal_updateValue()
         {
-            Int64? eintlVal = IxridorDevice.getInstance().getConfigValue(CommunicationName);
-            if (eintlVal != null)
+            Int64? configValue = IxridorDevice.getInstance().getConfigValue(CommunicationName);
+            if (configValue != null)
             {
                 // Casting Int64 to Int32 keeps only the low 32 bits for values outside int range.
-                setValue((Int32)eintlVal);
+                setValue((Int32)configValue);
             }
         }
 
