@@ -238,10 +238,10 @@ namespace Ixridor_1_3_6.communication
                 byte[] buffer = new byte[5];
                 buffer[0] = Message.HEADERSYNC;
                 buffer[1] = messageID;
-                // SERVO_FUNCTION_DISABLED is 255, so this masks the low byte of the length. The
+                // The 0xFF mask keeps the low byte of the length. The
                 // header is little-endian: a 300-byte payload gives buffer[2] = 0x2C and buffer[3]
                 // = 0x01.
-                buffer[2] = (byte)(length & Ixridor_1_3_6.communication.IxridorDevice.SERVO_FUNCTION_DISABLED);
+                buffer[2] = (byte)(length & 0xFF);
                 buffer[3] = (byte)((length & 0xFF00) >> 8);
                 // The CRC slot must be zero while the CRC is computed, because readMessage zeroes
                 // the same slot before recomputing it.
@@ -1007,7 +1007,7 @@ namespace Ixridor_1_3_6.communication
                 index++;
             }
             
-            crc ^= IxridorDevice.SERVO_FUNCTION_DISABLED;
+            crc ^= 0xFF;
 
             temp[temp.Length-1] = crc;
 
