@@ -243,7 +243,7 @@ namespace Ixridor_1_3_6
                     dragAndDropActive = true; 
                     // The payload is the source button's Tag (6..9). Drop handlers subtract 5 to
                     // get the mode number 1..4.
-                    DataObject dragData = new DataObject("flightphase", ((int)id));
+                    DataObject dragData = new DataObject("flightphase", id);
                     // This call blocks until the drop ends, so the cleanup below runs after
                     // OnDrop.
                     DragDrop.DoDragDrop(((Image)sender), dragData, DragDropEffects.Copy);

@@ -1031,7 +1031,7 @@ namespace Ixridor_1_3_6.communication
                 }
                 else
                 {
-                    temp.Add((byte)(b));
+                    temp.Add(b);
                 }
             }
             // The checksum is escaped along with the payload, since it may equal a control byte

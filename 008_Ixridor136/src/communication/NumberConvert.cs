@@ -160,7 +160,7 @@ namespace Ixridor_1_3_6.communication
             // Truncates to the low 8 bits without a range check; 256 is written as 0.
             byte switchValue = (byte)value;
 
-            buffer[0] = (byte)(switchValue);
+            buffer[0] = switchValue;
 
             return buffer;
         }

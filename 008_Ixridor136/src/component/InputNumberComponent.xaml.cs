@@ -102,7 +102,7 @@ namespace Ixridor_1_3_6.component
                       string infoText = StringResource.getString(resourceName + ".info");
                       if ( infoText == "")
                       {
-                           infoText = (string)StringResource.getResourceString("TOOLTIP_MISSING");
+                           infoText = StringResource.getResourceString("TOOLTIP_MISSING");
                       }
                       string infoUnit = "";
                       if (Unit != null && Unit != "")
@@ -143,7 +143,7 @@ namespace Ixridor_1_3_6.component
                     Nullable<long> value;
                     value = IxridorDevice.getInstance().getConfigValue(CommunicationName);
                     if ( value != null) {
-                        setValue( (int)((Int64)value) );
+                        setValue( (int)value );
                     } 
         }
         public void updateValue() {

@@ -122,7 +122,7 @@ namespace Ixridor_1_3_6.component {
                     value = IxridorDevice.getInstance().getConfigValue(CommunicationName);
                     if ( value != null) {
 
-                        functionSelection.SelectedIndex = (int)((Int64)value);
+                        functionSelection.SelectedIndex = (int)value;
                     }
                     if ( communicationNameReverse != null && communicationNameReverse != "") {
                         value = IxridorDevice.getInstance().getConfigValue(communicationNameReverse);

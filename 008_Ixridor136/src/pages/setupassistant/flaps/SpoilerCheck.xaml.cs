@@ -78,8 +78,8 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
             cfg.system.flaps_phase_switch = 3;
             // Reverse is toggled on each output separately, so an output that was not reversed
             // before becomes reversed.
-            cfg.system.rcout[5].reverse = cfg.system.rcout[5].reverse == 1 ? (byte)0 : (byte)1;
-            cfg.system.rcout[6].reverse = cfg.system.rcout[6].reverse == 1 ? (byte)0 : (byte)1;
+            cfg.system.rcout[5].reverse = cfg.system.rcout[5].reverse == 1 ? 0 : 1;
+            cfg.system.rcout[6].reverse = cfg.system.rcout[6].reverse == 1 ? 0 : 1;
             IxridorDevice.getInstance().sendConfiguration(true);
         }
 
