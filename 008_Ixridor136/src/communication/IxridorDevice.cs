@@ -314,7 +314,6 @@ namespace Ixridor_1_3_6.communication
 
                  if (crccalc.getCRC() != crc)
                  {
-                    byte temp = crccalc.getCRC();
                     throw new Exception("Error reading message: crc failed!");
                  }
             }
@@ -443,8 +442,7 @@ namespace Ixridor_1_3_6.communication
                 // parses; any other non-null reply is treated as incompatible.
                 if (message != null && message.isMessageIDVersion(StatusMessage.GETSTATUS, StatusMessage.VERSION))
                 {
-                    StatusMessage temp = new StatusMessage(message.data);                    
-                    this.statusData = temp;
+                    this.statusData = new StatusMessage(message.data);
                     if (this.StatusDataAvailable != null)
                     {
                         this.StatusDataAvailable(this, EventArgs.Empty);
@@ -470,8 +468,7 @@ namespace Ixridor_1_3_6.communication
 
                 if (message != null && message.isMessageIDVersion(ErrorLog.GETERRORLOG, ErrorLog.VERSION))
                 {
-                    ErrorLog temp = new ErrorLog(message.data);
-                    this.errorLog = temp;
+                    this.errorLog = new ErrorLog(message.data);
                     if (this.ErrorLogAvailable != null)
                     {
                         this.ErrorLogAvailable(this, EventArgs.Empty);
@@ -498,8 +495,7 @@ namespace Ixridor_1_3_6.communication
 
                 if (message != null && message.isMessageIDVersion(RAWRCInputMessage.GETRAWRCINPUT, RAWRCInputMessage.VERSION))
                 {
-                    RAWRCInputMessage temp = new RAWRCInputMessage(message.data);
-                    this.rcInput = temp;
+                    this.rcInput = new RAWRCInputMessage(message.data);
                     if (this.RCInputAvailable != null)
                     {
                         this.RCInputAvailable(this, EventArgs.Empty);

@@ -106,7 +106,6 @@ namespace Ixridor_1_3_6.pages.receiver
 
 			// Positions the picker near the right edge of the owning window, 100 px in and 160 px
 			// below its top.
-			Point pos = Window.GetWindow(this).TranslatePoint(new Point(0, 0), this);
 			Point screenpos = Window.GetWindow(this).PointToScreen(new Point(0, 0));
 
 			channelWindow.Left = screenpos.X + Window.GetWindow(this).ActualWidth - channelWindow.Width - 100;
