@@ -318,7 +318,7 @@ namespace Ixridor_1_3_6
                         // The servo output message with state 0 is sent and its reply awaited
                         // before the defaults are written and sent.
                         ServoOutputDisableMessage reqSOD = new ServoOutputDisableMessage();
-                        reqSOD.state = 0; // turn off
+                        reqSOD.state = IxridorDevice.SERVO_DISABLE_MESSAGE_DISABLE_ALL; // turn off
 
                         IxridorDevice.getInstance().sendMessageAndReceive(ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, reqSOD.getBuffer());
                         
@@ -448,7 +448,7 @@ namespace Ixridor_1_3_6
 
                     // disable output control
                     ServoOutputDisableMessage reqSOD = new ServoOutputDisableMessage();
-                    reqSOD.state = 2;
+                    reqSOD.state = IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_ALL;
 
                     IxridorDevice.getInstance().sendMessageAndReceive(ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, reqSOD.getBuffer());
                 }

@@ -337,7 +337,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
 
                 communication.messages.ServoOutputDisableMessage disableMessage = new communication.messages.ServoOutputDisableMessage();
                 // The same state 2 is sent by the manual exit path right before closing the frame.
-                disableMessage.state = 2;
+                disableMessage.state = communication.IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_ALL;
                 communication.IxridorDevice.getInstance().sendMessageAndReceive(communication.messages.ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, disableMessage.getBuffer());
                 parentFrame.close();
             }
@@ -365,7 +365,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
             hint.ShowDialog();
 
             communication.messages.ServoOutputDisableMessage disableMessage = new communication.messages.ServoOutputDisableMessage();
-            disableMessage.state = 2;
+            disableMessage.state = communication.IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_ALL;
             communication.IxridorDevice.getInstance().sendMessageAndReceive(communication.messages.ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, disableMessage.getBuffer());
 
             parentFrame.close();

@@ -125,7 +125,7 @@ namespace Ixridor_1_3_6.pages.setupassistant
             IxridorDevice.getInstance().sendMessageAndReceive(SetupModeMessage.EXITSETUPMODE, null);
 
             ServoOutputDisableMessage msg = new ServoOutputDisableMessage();
-            msg.state = 0x02;
+            msg.state = IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_ALL;
             IxridorDevice.getInstance().sendMessageAndReceive(ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, msg.getBuffer());
         }
 

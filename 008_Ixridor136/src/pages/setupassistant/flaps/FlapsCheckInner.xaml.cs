@@ -71,7 +71,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
             IxridorDevice.getInstance().sendMessageAndReceive(SetupModeMessage.SETSETUPMODE, setupmode.getBuffer());
 
             ServoOutputDisableMessage disable = new ServoOutputDisableMessage();
-            disable.state = 1;
+            disable.state = IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_NO_THROTTLE;
             IxridorDevice.getInstance().sendMessageAndReceive(ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, disable.getBuffer());
 
             // Subscribed here and removed in deactivated, so the slider only tracks input while

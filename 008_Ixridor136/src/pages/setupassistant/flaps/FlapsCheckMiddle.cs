@@ -67,7 +67,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
 
             // turn servoout off
             ServoOutputDisableMessage servoOutputDisableMessage = new ServoOutputDisableMessage();
-            servoOutputDisableMessage.state = 1;
+            servoOutputDisableMessage.state = IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_NO_THROTTLE;
             IxridorDevice.getInstance().sendMessageAndReceive(ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, servoOutputDisableMessage.getBuffer());
 
             IxridorDevice.getInstance().StatusDataAvailable += new EventHandler(OnStatusData);

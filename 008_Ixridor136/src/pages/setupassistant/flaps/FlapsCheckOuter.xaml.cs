@@ -64,7 +64,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
             IxridorDevice.getInstance().sendMessageAndReceive(SetupModeMessage.SETSETUPMODE, msg1.getBuffer());
 
             ServoOutputDisableMessage msg2 = new ServoOutputDisableMessage();
-            msg2.state = 1;
+            msg2.state = IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_NO_THROTTLE;
             IxridorDevice.getInstance().sendMessageAndReceive(ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, msg2.getBuffer());
 
             IxridorDevice.getInstance().StatusDataAvailable += new EventHandler(OnStatusData);

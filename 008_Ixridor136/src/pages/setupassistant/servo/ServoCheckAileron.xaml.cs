@@ -82,11 +82,11 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
 
             IxridorDevice.getInstance().sendMessageAndReceive(SetupModeMessage.SETSETUPMODE, msg.getBuffer());
             
-            // Disable all servo outputs!
+            // Enable all servo outputs but the throttle.
             ServoOutputDisableMessage outputDisableMsg = new ServoOutputDisableMessage();
             // Sent after setup mode is set; deactivated() does not send a matching message with
             // another state.
-            outputDisableMsg.state = 1;
+            outputDisableMsg.state = IxridorDevice.SERVO_DISABLE_MESSAGE_ENABLE_NO_THROTTLE;
             IxridorDevice.getInstance().sendMessageAndReceive(ServoOutputDisableMessage.SERVO_OUTPUT_DISABLE, outputDisableMsg.getBuffer());
 
             IxridorDevice.getInstance().StatusDataAvailable += OnStatusData;
