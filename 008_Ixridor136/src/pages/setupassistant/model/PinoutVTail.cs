@@ -31,7 +31,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.model
         }
 
         /// <summary>
-        /// Entered only for wing type 4; when the device has no wing type yet, the page is still
+        /// Entered only for wing type VTAIL; when the device has no wing type yet, the page is still
         /// allowed unless NO_PINOUT is set.
         /// </summary>
         public bool canEnter()
@@ -39,7 +39,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.model
             long? wingType = Ixridor_1_3_6.communication.IxridorDevice.getInstance().getConfigValue("system.wingtype");
             if (wingType.HasValue)
             {
-                if (wingType != 4L) return false;
+                if (wingType != (int)Ixridor_1_3_6.communication.messages.WingType.VTAIL) return false;
             }
 
             if (parentFrame.CustomData.ContainsKey("NO_PINOUT") && (bool)parentFrame.CustomData["NO_PINOUT"]) return false;

@@ -40,8 +40,8 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
         public bool canEnter()
         {
             Configuration config = IxridorDevice.getInstance().systemConfig;
-            // Hidden for wingtype 4 once a configuration is loaded.
-            if (config != null && config.system.wingtype == 4) return false;
+            // Hidden for wingtype VTAIL once a configuration is loaded.
+            if (config != null && config.system.wingtype == (int)WingType.VTAIL) return false;
             return !parentFrame.CustomData.ContainsKey("ELEVATOR") || (bool)parentFrame.CustomData["ELEVATOR"];
         }
 

@@ -40,7 +40,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
         public bool canEnter()
         {
             Configuration config = IxridorDevice.getInstance().systemConfig;
-            if (config != null && config.system.wingtype == 4) return false;
+            if (config != null && config.system.wingtype == (int)WingType.VTAIL) return false;
             // A missing "RUDDER" entry counts as enabled; only an explicit false skips the page.
             return !parentFrame.CustomData.ContainsKey("RUDDER") || (bool)parentFrame.CustomData["RUDDER"];
         }
@@ -55,7 +55,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
             {
                 // Suppresses the change handler while the checkbox is set from the device state.
                 noReverse = true;
-                if (config.system.wingtype != 4)
+                if (config.system.wingtype != (int)WingType.VTAIL)
                 {
                     // get first servo function mapped
                     int index = IxridorDevice.getInstance().findFirstServoFunctionMapped((int)ServoFunction.RUDDER);
@@ -66,7 +66,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
                 }
                 else
                 {
-                    // Only reached for wingtype 4, which canEnter() excludes when a configuration
+                    // Only reached for wingtype VTAIL, which canEnter() excludes when a configuration
                     // is present.
                     cbServoDirection.IsChecked = config.system.rcout_mix_rudder < 0;
                 }
@@ -107,7 +107,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
             if (noReverse == false)
             {
                 Configuration config = IxridorDevice.getInstance().systemConfig;
-                if (config.system.wingtype != 4)
+                if (config.system.wingtype != (int)WingType.VTAIL)
                 {
                     // Flips the reverse flag of the outputs mapped to rudder; the new value is
                     // only applied by the following sendConfiguration.

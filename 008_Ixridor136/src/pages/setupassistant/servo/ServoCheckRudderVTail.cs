@@ -12,7 +12,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
     public partial class ServoCheckRudderVTail : UserControl, SetupAssistantPageInterface
     {
         /// <summary>
-        /// Page for reversing the rudder when rudder is mixed (wingtype 4); the direction lives in
+        /// Page for reversing the rudder when rudder is mixed (wingtype VTAIL); the direction lives in
         /// the sign of rcout_mix_rudder rather than a per-output reverse flag.
         /// </summary>
         private SetupAssistantFrame parentFrame;
@@ -44,9 +44,9 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
         public bool canEnter()
         {
             Configuration config = IxridorDevice.getInstance().systemConfig;
-            // Shown only for wingtype 4; with no configuration loaded yet the page is not filtered
+            // Shown only for wingtype VTAIL; with no configuration loaded yet the page is not filtered
             // by wingtype.
-            if (config != null && config.system.wingtype != 4) return false;
+            if (config != null && config.system.wingtype != (int)WingType.VTAIL) return false;
             // A missing "RUDDER" entry counts as enabled; only an explicit false skips the page.
             return !parentFrame.CustomData.ContainsKey("RUDDER") || (bool)parentFrame.CustomData["RUDDER"];
         }

@@ -25,7 +25,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
         }
 
         /// <summary>
-        /// Shown only for wingtype 4; with no configuration loaded the wingtype check is skipped.
+        /// Shown only for wingtype VTAIL; with no configuration loaded the wingtype check is skipped.
         /// It is also skipped when CustomData holds ELEVATOR = false.
         /// </summary>
         public bool canEnter()
@@ -33,7 +33,7 @@ namespace Ixridor_1_3_6.pages.setupassistant.servo
             Configuration config = IxridorDevice.getInstance().systemConfig;
             if (config != null)
             {
-                if (config.system.wingtype != 4)
+                if (config.system.wingtype != (int)WingType.VTAIL)
                 {
                     return false;
                 }
