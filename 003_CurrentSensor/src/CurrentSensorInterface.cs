@@ -31,7 +31,7 @@ namespace CurrentSensor
         public static string userDataPath = "";
 
         // Used for notifying Launcher about quitting
-        private EventHandler bw;
+        private EventHandler finish;
 
         // Always used device and launcher instances
         public static DeviceInterface device = null;
@@ -146,26 +146,26 @@ namespace CurrentSensor
             add
             {
                 EventHandler handler2;
-                EventHandler finished = this.bw;
+                EventHandler finished = this.finish;
                 do
                 {
                     handler2 = finished;
                     EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    // If another thread changed bw in the meantime, the loop retries with the
+                    // If another thread changed finish in the meantime, the loop retries with the
                     // newer delegate.
-                    finished = Interlocked.CompareExchange<EventHandler>(ref this.bw, handler3, handler2);
+                    finished = Interlocked.CompareExchange<EventHandler>(ref this.finish, handler3, handler2);
                 }
                 while (finished != handler2);
             }
             remove
             {
                 EventHandler handler2;
-                EventHandler finished = this.bw;
+                EventHandler finished = this.finish;
                 do
                 {
                     handler2 = finished;
                     EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    finished = Interlocked.CompareExchange<EventHandler>(ref this.bw, handler3, handler2);
+                    finished = Interlocked.CompareExchange<EventHandler>(ref this.finish, handler3, handler2);
                 }
                 while (finished != handler2);
             }
@@ -183,13 +183,13 @@ namespace CurrentSensor
                 MessageFactory.dispose();
                 // Finished is raised after the statics are cleared, so listeners see the plug-in
                 // already reset.
-                if (this.bw != null)
+                if (this.finish != null)
                 {
-                    this.bw(this, EventArgs.Empty);
+                    this.finish(this, EventArgs.Empty);
                 }
                 // Dropping the handlers means a later disconnect does not notify the same
                 // listeners twice.
-                this.bw = null;
+                this.finish = null;
             }
         }
     }
