@@ -175,11 +175,11 @@ namespace CurrentSensor.communication
                     {
                         for (int i = 0; i < array.Length; i++)
                         {
-                            object juice = array.GetValue(i);
+                            object element = array.GetValue(i);
                             // ToDictionary throws ArgumentException on a duplicate key. Each merge
                             // copies the whole result, so the cost grows quadratically with the
                             // field count.
-                            result = result.Concat(analyse(prefix + "." + prop.Name + "." + i, juice)).ToDictionary(k => k.Key, v => v.Value);
+                            result = result.Concat(analyse(prefix + "." + prop.Name + "." + i, element)).ToDictionary(k => k.Key, v => v.Value);
                         }
                     }
                 }

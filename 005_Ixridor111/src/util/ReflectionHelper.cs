@@ -168,10 +168,10 @@ namespace Ixridor_1_1_1.util
                     Array arr = (Array)fieldInfo.GetValue(ana);
                     for (int i = 0; i < arr.Length; i++)
                     {
-                        var testvar = arr.GetValue(i);
+                        var element = arr.GetValue(i);
                         // Concat and ToDictionary throw on a duplicate key, so two paths must
                         // never flatten to the same name.
-                        result = result.Concat(analyse(prefix + "." + fieldInfo.Name + "." + i, testvar)).ToDictionary(e => e.Key, e => e.Value);
+                        result = result.Concat(analyse(prefix + "." + fieldInfo.Name + "." + i, element)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 }
                 else if (type.IsClass && type != typeof(string)) // Class
