@@ -41,9 +41,9 @@ namespace CockpitSX
 
                 Assembly requestedAssembly = null;
 
-                string achieved = new AssemblyName(args.Name).Name + ".dll";
+                string name = new AssemblyName(args.Name).Name + ".dll";
                 string resourceName = GetType().Assembly.GetManifestResourceNames().
-                    FirstOrDefault(element => element.EndsWith(achieved));
+                    FirstOrDefault(element => element.EndsWith(name));
 
                 if (resourceName != null)
                 {
