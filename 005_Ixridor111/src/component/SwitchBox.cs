@@ -52,12 +52,12 @@ namespace Ixridor_1_1_1.component
 
         private void internal_updateValue()
         {
-            Int64? eintlVal = communication.IxridorDevice.getInstance().getConfigValue(CommunicationName);
-            if (eintlVal != null)
+            Int64? configValue = communication.IxridorDevice.getInstance().getConfigValue(CommunicationName);
+            if (configValue != null)
             {
                 // Only a stored value of exactly 1 counts as checked; any other value unchecks.
                 // Setting IsChecked in code does not raise Click, so this never writes back.
-                setValue((Int32)eintlVal == 1);
+                setValue((Int32)configValue == 1);
             }
         }
 
