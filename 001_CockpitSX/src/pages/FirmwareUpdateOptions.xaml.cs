@@ -224,7 +224,7 @@ namespace CockpitSX.pages
         private void setProgress(int progress)
         {
             this.progress = progress;
-            this.Dispatcher.BeginInvoke((Action)(() => { this.pgProgress.Value = (int)progress; }));
+            this.Dispatcher.BeginInvoke((Action)(() => { this.pgProgress.Value = progress; }));
         }
 
         private int getProgress()

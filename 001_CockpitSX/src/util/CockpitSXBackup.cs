@@ -264,7 +264,7 @@ namespace CockpitSX.util
 
                     // Snaps to the exact end of this language's share, so truncation in the
                     // per-file updates cannot leave the next language starting lower.
-                    setProgress(startProgress + (int)progressAll);
+                    setProgress(startProgress + progressAll);
                 }
 
                 if (CopyAudioEnglish)
@@ -285,7 +285,7 @@ namespace CockpitSX.util
 
                     englishDirectoryCopy.copy();
 
-                    setProgress(startProgress + (int)progressAll);
+                    setProgress(startProgress + progressAll);
                 }
 
                 if (CopyAudioFrench)
@@ -306,7 +306,7 @@ namespace CockpitSX.util
 
                     frenchDirectoryCopy.copy();
 
-                    setProgress(startProgress + (int)progressAll);
+                    setProgress(startProgress + progressAll);
                 }
 
                 // The device settings file is optional; its absence is not an error and it is

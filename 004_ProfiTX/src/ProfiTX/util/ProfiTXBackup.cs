@@ -262,7 +262,7 @@ namespace ProfiTX.util
 
                     // Snaps to the exact end of this language's share, so truncation in the
                     // per-file updates cannot leave the next language starting lower.
-                    setProgress(startProgress + (int)progressAll);
+                    setProgress(startProgress + progressAll);
                 }
 
                 if (CopyAudioEnglish)
@@ -283,7 +283,7 @@ namespace ProfiTX.util
 
                     englishDirectoryCopy.copy();
 
-                    setProgress(startProgress + (int)progressAll);
+                    setProgress(startProgress + progressAll);
                 }
 
                 if (CopyAudioFrench)
@@ -304,7 +304,7 @@ namespace ProfiTX.util
 
                     frenchDirectoryCopy.copy();
 
-                    setProgress(startProgress + (int)progressAll);
+                    setProgress(startProgress + progressAll);
                 }
 
                 // The device settings file is optional; its absence is not an error and it is
