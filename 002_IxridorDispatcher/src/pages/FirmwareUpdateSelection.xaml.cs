@@ -149,7 +149,7 @@ namespace Ixridor_Dispatcher.pages
                         item.SelectionChanged += new EventHandler(OnFirmwareItemSelection);
                         item.Clicked += new EventHandler(OnFirmwareUpdateClicked);
 
-                        firmwareList.Children.Add(item as UIElement);
+                        firmwareList.Children.Add(item);
                     }
                 }
 

@@ -48,7 +48,7 @@ namespace Ixridor_Dispatcher.util
             progress.setFirmwareUpdateAction("FIRMWAREUPDATE_ACTION_CALCULATE");
             // Rounds up. For example, 1000 bytes gives 3 full pages plus 1 partial page, so 4
             // pages.
-            int pages = (int)buffer.Count / PAGESIZE;
+            int pages = buffer.Count / PAGESIZE;
             if (pages * PAGESIZE < buffer.Count)
             {
                 pages++;
