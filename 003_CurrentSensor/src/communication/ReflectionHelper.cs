@@ -42,8 +42,7 @@ namespace CurrentSensor.communication
                     }
                     else if (rField.field.FieldType.Name == "Int64")
                     {
-                        Int64 tmpVal = (Int64)value;
-                        rField.field.SetValue(rField.instance, tmpVal);
+                        rField.field.SetValue(rField.instance, value);
                         retVal = true;
                     }
                 }

@@ -171,7 +171,7 @@ namespace CurrentSensor.component
                             Int32 to = (Int32)calculateWidth(range.to);
                             // A range with `to` less than `from` gives a negative width, and Rect
                             // throws ArgumentException for that.
-                            drawingContext.DrawRectangle((SolidColorBrush)range.brush, null, new Rect(this.ActualWidth / 2+from, 0, to-from, this.ActualHeight));
+                            drawingContext.DrawRectangle(range.brush, null, new Rect(this.ActualWidth / 2+from, 0, to-from, this.ActualHeight));
                         }
 
                         if (positive)
