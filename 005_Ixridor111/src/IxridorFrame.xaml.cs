@@ -172,7 +172,7 @@ namespace Ixridor_1_1_1
                 QuestionWindow win = new QuestionWindow();
                 // The error dialog is placed 160 px right of and below the top-left corner of the
                 // launcher window.
-                Point wndPos = Window.GetWindow((DependencyObject)IxridorInterface.launcher.getMainWindow()).PointToScreen(new Point(0, 0));
+                Point wndPos = Window.GetWindow(IxridorInterface.launcher.getMainWindow()).PointToScreen(new Point(0, 0));
                 win.Left = wndPos.X + 160;
                 win.Top = wndPos.Y + 160;
                 win.Header = (String)FindResource("TRANSFER_ERROR_TITLE");

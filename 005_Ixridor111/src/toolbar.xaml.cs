@@ -291,13 +291,13 @@ namespace Ixridor_1_1_1
 
                 // The dialog is placed 160 px right of and below the window's top-left corner on
                 // screen.
-                Point pt = Window.GetWindow((DependencyObject)this).PointToScreen(new Point(0, 0));
+                Point pt = Window.GetWindow(this).PointToScreen(new Point(0, 0));
 
                 questionWindow.Left = pt.X+160;
                 questionWindow.Top = pt.Y+160;
                 questionWindow.Header = (string)this.FindResource("MODE_COPY_TITLE");
                 questionWindow.Content = ((string)this.FindResource("MODE_COPY_TEXT")).Replace("$FROM$", "" + (fromindex)).Replace("$TO$", ""+ (index));
-                questionWindow.Owner = Window.GetWindow((DependencyObject)this);
+                questionWindow.Owner = Window.GetWindow(this);
                 // The dialog is modal, and the mode is copied only when it was confirmed with OK.
                 questionWindow.ShowDialog();
 

@@ -102,7 +102,7 @@ namespace Ixridor_1_1_1.component
                       string infoText = StringResource.getString(resourceName + ".info");
                       if ( infoText == "")
                       {
-                           infoText = (string)StringResource.getResourceString("TOOLTIP_MISSING");
+                           infoText = StringResource.getResourceString("TOOLTIP_MISSING");
                       }
                       string infoUnit = "";
                       if (Unit != null && Unit != "")

@@ -87,7 +87,7 @@ namespace Ixridor_1_1_1.component
                 }
                 selector.ToolTip = UITool.createTooltip(htmlinfo,
                           StringResource.getString(communicationName),
-                          (string)StringResource.getResourceString("TOOLTIP_DEFAULT") + " " + defaultString);
+                          StringResource.getResourceString("TOOLTIP_DEFAULT") + " " + defaultString);
             }
         }
 

@@ -161,7 +161,7 @@ namespace Ixridor_1_1_1.pages.setupassistant.model
             Ixridor_1_1_1.communication.IxridorDevice.getInstance().setConfigValue("system.wingtype", this.selectedType);
 
             // Servo update rate: 42000 when btnDigitalServosNo is checked, otherwise 10000.
-            int frequency = (bool)this.btnDigitalServosNo.IsChecked ? 42000 : 10000;
+            int frequency = this.btnDigitalServosNo.IsChecked ? 42000 : 10000;
 
             // Delta leaves output 4 unassigned (function 255) and sets its frequency to a fixed
             // 42000.
