@@ -42,8 +42,7 @@ namespace CurrentSensor.communication
                     }
                     else if (rField.field.FieldType.Name == "Int64")
                     {
-                        Int64 tmpVal = (Int64)value;
-                        rField.field.SetValue(rField.instance, tmpVal);
+                        rField.field.SetValue(rField.instance, value);
                         retVal = true;
                     }
                 }
@@ -175,11 +174,11 @@ namespace CurrentSensor.communication
                     {
                         for (int i = 0; i < array.Length; i++)
                         {
-                            object juice = array.GetValue(i);
+                            object element = array.GetValue(i);
                             // ToDictionary throws ArgumentException on a duplicate key. Each merge
                             // copies the whole result, so the cost grows quadratically with the
                             // field count.
-                            result = result.Concat(analyse(prefix + "." + prop.Name + "." + i, juice)).ToDictionary(k => k.Key, v => v.Value);
+                            result = result.Concat(analyse(prefix + "." + prop.Name + "." + i, element)).ToDictionary(k => k.Key, v => v.Value);
                         }
                     }
                 }
