@@ -107,17 +107,17 @@ namespace MSBExpert.communication {
                 port.Write(buffer, 0, 1);
                 // Short pause so the controller can start answering before the first Read.
                 Thread.Sleep(10);
-                int num = port.Read(buffer, 0, buffer.Length);
-                if (num <= 1) {
+                int count = port.Read(buffer, 0, buffer.Length);
+                if (count <= 1) {
                     throw new Exception("No reply from esc!");
                 }
-                text = Encoding.ASCII.GetString(buffer, 0, num);
-                if (text.StartsWith("vERSC") && num >= 8) {
-                    int num2 = (int)buffer[6];
-                    int num3 = (int)buffer[7];
-                    int num4 = (int)buffer[8];
-                    this.type = num2.ToString();
-                    text = num3.ToString("X") + "." + num4.ToString("X");
+                text = Encoding.ASCII.GetString(buffer, 0, count);
+                if (text.StartsWith("vERSC") && count >= 8) {
+                    int deviceType = buffer[6];
+                    int major = buffer[7];
+                    int minor = buffer[8];
+                    this.type = deviceType.ToString();
+                    text = major.ToString("X") + "." + minor.ToString("X");
                     this.version = text;
                     if (VersionInformationAvailable != null) {
                         VersionInformationAvailable(this, EventArgs.Empty);
