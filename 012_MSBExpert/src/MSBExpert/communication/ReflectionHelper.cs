@@ -127,7 +127,7 @@ namespace MSBExpert.communication {
                     for (int i = 0; i < a.Length; i++) {
                         Object o = a.GetValue(i);
                         // ToDictionary throws ArgumentException if two paths produce the same key.
-                        values = values = values.Concat(analyse(prefix + "." + field.Name + "." + i, o)).ToDictionary(e => e.Key, e => e.Value);
+                        values = values.Concat(analyse(prefix + "." + field.Name + "." + i, o)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 }
                 else if (t.IsClass == true && t != typeof(String)) {

@@ -161,7 +161,7 @@ namespace MSBExpert.util
                     for (int i = 0; i < arr.Length; i++)
                     {
                         Object arri = arr.GetValue(i);
-                        paths = paths = paths.Concat(analyse(prefix + "." + fi.Name + "."+i, arri)).ToDictionary(e => e.Key, e => e.Value);
+                        paths = paths.Concat(analyse(prefix + "." + fi.Name + "."+i, arri)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 } else if (ft.IsClass && ft != typeof(String)) 
                 {
