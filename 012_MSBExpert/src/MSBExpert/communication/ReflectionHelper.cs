@@ -48,10 +48,10 @@ namespace MSBExpert.communication {
         /// </summary>
         public static long? getAttribute(String attribute, object config) {
             long? ret = null;
-            ReflectionField rficon = getField(attribute, config);
+            ReflectionField rfield = getField(attribute, config);
 
-            if (rficon != null && rficon.field != null) {
-                object ret_value = rficon.field.GetValue(rficon.instance);
+            if (rfield != null && rfield.field != null) {
+                object ret_value = rfield.field.GetValue(rfield.instance);
                 if (ret_value is int) {
                     ret = (int)ret_value;
                 }
