@@ -39,8 +39,7 @@ namespace Speedsensor.communication
                     }
                     else if (reflectionField.field.FieldType.Name == "Int64")
                     {
-                        long val = (long)value;
-                        reflectionField.field.SetValue(reflectionField.instance, val);
+                        reflectionField.field.SetValue(reflectionField.instance, value);
                         done = true;
                     }
                 }

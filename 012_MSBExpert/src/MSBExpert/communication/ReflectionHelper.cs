@@ -31,7 +31,7 @@ namespace MSBExpert.communication {
                         ret = true;
                     }
                     else if (rfield.field.FieldType.Name == "Int64") {
-                        Int64 ival = (Int64)value;
+                        Int64 ival = value;
                         rfield.field.SetValue(rfield.instance, ival);
                         ret = true;
                     }

@@ -42,8 +42,7 @@ namespace MSBExpert.util
                     {
                         if (reflectionField.field.FieldType.Name == "Int64")
                         {
-                            long longValue = value;
-                            reflectionField.field.SetValue(reflectionField.instance, longValue);
+                            reflectionField.field.SetValue(reflectionField.instance, value);
                             result = true;
                         }
                     }
@@ -68,13 +67,13 @@ namespace MSBExpert.util
                 object value = reflectionField.field.GetValue(reflectionField.instance);
                 if (value is int)
                 {
-                    result = new long?((long)((int)value));
+                    result = (int)value;
                 }
                 else
                 {
                     if (value is long)
                     {
-                        result = new long?((long)value);
+                        result = (long)value;
                     }
                 }
             }
