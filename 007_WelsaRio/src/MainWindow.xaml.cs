@@ -13,8 +13,7 @@ namespace WelsaRio
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// Width of the invisible resize strip along the right and bottom edges; getCursor uses the
-        /// literal 5, so change both together.
+        /// Width of the invisible resize strip along the right and bottom edges.
         /// </summary>
         public const int BORDER_WIDTH = 5;
         /// <summary>
@@ -202,15 +201,15 @@ namespace WelsaRio
         {
             Cursor cursor = null;
 
-            if (pos.Y > this.Height - 5 && pos.X > this.Width - 5)
+            if (pos.Y > this.Height - BORDER_WIDTH && pos.X > this.Width - BORDER_WIDTH)
             {
                 cursor = Cursors.SizeNWSE;
             }
-            else if (pos.Y > this.Height - 5)
+            else if (pos.Y > this.Height - BORDER_WIDTH)
             {
                 cursor = Cursors.SizeNS;
             }
-            else if (pos.Y > HEADER_HEIGHT && pos.X > this.Width - 5)
+            else if (pos.Y > HEADER_HEIGHT && pos.X > this.Width - BORDER_WIDTH)
             {
                 cursor = Cursors.SizeWE;
             }
