@@ -39,16 +39,16 @@ namespace WelsaRio.news
             // A line starting with "_ENTRY_:" opens an entry, and its rest is the header. The
             // following lines form the body. The file must start with a marker, or leading text is
             // flushed with an empty header and addNews throws.
-            string dir = Path.Combine(appfolder, "news_"+locale+".txt");
-            if (File.Exists(dir)) {
-                FileStream fileStream = new FileStream(dir, FileMode.Open, FileAccess.Read);
+            string newsFile = Path.Combine(appfolder, "news_"+locale+".txt");
+            if (File.Exists(newsFile)) {
+                FileStream fileStream = new FileStream(newsFile, FileMode.Open, FileAccess.Read);
                 StreamReader sr = new StreamReader(fileStream, Encoding.UTF8);
 
                 OnlineUpdate.onlineupdate.NewsManager nMgr = new OnlineUpdate.onlineupdate.NewsManager(appfolder);
                 lastRead = nMgr.getLastRead();
 
-                string title_time = "";
-                string title = "";
+                string header = "";
+                string body = "";
                 
                 string line = "";
                 long highestRead=0;
@@ -56,20 +56,20 @@ namespace WelsaRio.news
                     if (line.StartsWith("_ENTRY_:")) {
                         // An entry is emitted only when its body is non-empty. An entry without
                         // body lines is dropped and does not count toward highestRead.
-                        if (title != "") { //out put last entry
-                            long isRead = addNews(title_time, title);
-                            if (isRead > highestRead) highestRead = isRead;
+                        if (body != "") { //out put last entry
+                            long stamp = addNews(header, body);
+                            if (stamp > highestRead) highestRead = stamp;
                         }
-                        title_time = line.Substring("_ENTRY_:".Length);
-                        title = "";
+                        header = line.Substring("_ENTRY_:".Length);
+                        body = "";
                     }
                     else {
-                        title += line + "\n";
+                        body += line + "\n";
                     }
                 }
-                if (title != "") {  //out put last entry
-                    long isRead = addNews(title_time, title);
-                    if (isRead > highestRead) highestRead = isRead;
+                if (body != "") {  //out put last entry
+                    long stamp = addNews(header, body);
+                    if (stamp > highestRead) highestRead = stamp;
                 }
                 sr.Close();
                 fileStream.Close();
@@ -83,14 +83,14 @@ namespace WelsaRio.news
         /// Header layout is "YYYYMMDDhhmm", one separator character, then the title. It is shown as
         /// "DD.MM.YYYY". A header shorter than 13 characters or a non-numeric stamp throws.
         /// </summary>
-        long addNews(string title, string text) {
-            string time = title.Substring(0,12);
-            string nicetime = title.Substring(6,2)+"."+title.Substring(4,2)+"."+title.Substring(0,4);
-            string ntitle = title.Substring(13);
+        long addNews(string header, string text) {
+            string time = header.Substring(0,12);
+            string nicetime = header.Substring(6,2)+"."+header.Substring(4,2)+"."+header.Substring(0,4);
+            string title = header.Substring(13);
                 
             NewsItem item = new NewsItem();
             item.date.Content = nicetime;
-            item.title.Content = ntitle;
+            item.title.Content = title;
             
             item.content.Text = text.Trim();
             // Entries newer than the stored stamp get the orange header, and the rest get grey.
