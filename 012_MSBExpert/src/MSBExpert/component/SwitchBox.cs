@@ -51,12 +51,12 @@ namespace MSBExpert.component
 
         private void internal_updateValue()
         {
-            Int64? eintlVal = communication.Device.getInstance().getConfigValue(CommunicationName);
-            if (eintlVal != null)
+            Int64? configValue = communication.Device.getInstance().getConfigValue(CommunicationName);
+            if (configValue != null)
             {
                 // Only a stored value of exactly 1 counts as checked; any other value unchecks.
                 // Setting IsChecked in code does not raise Click, so this never writes back.
-                setValue((Int32)eintlVal == 1);
+                setValue((Int32)configValue == 1);
             }
         }
 
