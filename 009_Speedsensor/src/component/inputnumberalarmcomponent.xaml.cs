@@ -55,9 +55,9 @@ namespace Speedsensor.component
 
         private static void OnInputNameChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            InputNumberAlarmComponent inputnumoberalarmcomponent = (InputNumberAlarmComponent)source;
+            InputNumberAlarmComponent component = (InputNumberAlarmComponent)source;
 
-            inputnumoberalarmcomponent.InputName = (string)e.NewValue;
+            component.InputName = (string)e.NewValue;
         }
 
         public static readonly DependencyProperty CommunicationNameProperty =
@@ -102,8 +102,8 @@ namespace Speedsensor.component
 
         private static void OnCommunicationNameChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            InputNumberAlarmComponent inputnumoberalarmcomponent = (InputNumberAlarmComponent)source;
-            inputnumoberalarmcomponent.CommunicationName = (string)e.NewValue;
+            InputNumberAlarmComponent component = (InputNumberAlarmComponent)source;
+            component.CommunicationName = (string)e.NewValue;
         }
 
         public void registerValueChange()

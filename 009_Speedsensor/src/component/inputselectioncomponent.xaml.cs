@@ -45,9 +45,9 @@ namespace Speedsensor.component
 
         private static void OnInputNameChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            InputSelectionComponent inputnumbercomponent = (InputSelectionComponent)source;
+            InputSelectionComponent component = (InputSelectionComponent)source;
 
-            inputnumbercomponent.InputName = (string)e.NewValue;
+            component.InputName = (string)e.NewValue;
         }
 
         private string communicationName = null;
