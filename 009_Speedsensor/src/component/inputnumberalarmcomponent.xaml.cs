@@ -140,14 +140,14 @@ namespace Speedsensor.component
                     dv = dv / 2;
 				}
 
-				string nameForease = communicationName;
+				string resourceName = communicationName;
 				// AlternameResourceName, when not empty, selects the resource strings instead of
 				// the communication name; the range still comes from communicationName.
 				if (AlternameResourceName != "")
 				{
-					nameForease = AlternameResourceName;
+					resourceName = AlternameResourceName;
 				}
-				string tooltip = StringResource.getString(nameForease + ".info" );
+				string tooltip = StringResource.getString(resourceName + ".info" );
 				if (tooltip == "")
 				{
 					tooltip = StringResource.getResourceString("TOOLTIP_MISSING");
@@ -159,13 +159,13 @@ namespace Speedsensor.component
 					unitstr = Unit + " ";
 				}
 
-				value.setToolTip(tooltip, StringResource.getString(nameForease), 
+				value.setToolTip(tooltip, StringResource.getString(resourceName), 
 					StringResource.getResourceString("TOOLTIP_DEFAULT")+" "+StringResource.getResourceString("TOOLTIP_DEFAULT_ALARM")+"\r"+
 					StringResource.getResourceString("TOOLTIP_RANGE") + " " + number2display(minValue) + ".." + number2display(maxValue) + unitstr);
 
                     // One tooltip object is shared by the check box and its label so both show the
                     // same text.
-                    ToolTip tt = UITool.createTooltip(tooltip, StringResource.getString(nameForease),
+                    ToolTip tt = UITool.createTooltip(tooltip, StringResource.getString(resourceName),
 						StringResource.getResourceString("TOOLTIP_DEFAULT") + " " + StringResource.getResourceString("TOOLTIP_DEFAULT_ALARM") + "\r" +
 						StringResource.getResourceString("TOOLTIP_RANGE") + " " + number2display(minValue) + ".." + number2display(maxValue) + unitstr);
                     btnEnable.ToolTip = tt;

@@ -118,12 +118,12 @@ namespace Speedsensor.component
                     dv = dv / 2;
 				}
 
-				string nameForease = communicationName;
+				string resourceName = communicationName;
 				if (AlternameResourceName != "")
 				{
-					nameForease = AlternameResourceName;
+					resourceName = AlternameResourceName;
 				}
-				string tooltip = StringResource.getString(nameForease + ".info" );
+				string tooltip = StringResource.getString(resourceName + ".info" );
 				if (tooltip == "")
 				{
 					tooltip = StringResource.getResourceString("TOOLTIP_MISSING");
@@ -136,7 +136,7 @@ namespace Speedsensor.component
 				}
                 // Unlike the alarm variant, this tooltip shows the actual default value followed
                 // by the unit.
-                value.setToolTip(tooltip, StringResource.getString(nameForease),
+                value.setToolTip(tooltip, StringResource.getString(resourceName),
                     StringResource.getResourceString("TOOLTIP_DEFAULT") + " " + number2display(dv) + unitstr + "\r" +
                     StringResource.getResourceString("TOOLTIP_RANGE") + " " + number2display(minValue) + ".." + number2display(maxValue) + unitstr);
 
