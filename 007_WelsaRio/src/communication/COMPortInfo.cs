@@ -149,9 +149,9 @@ namespace WelsaRio.communication
 									if(bluetoothAdress != "000000000000") {
 										string bluetoothName = null;
 										try {
-											ObjectQuery adrSearcher = new ObjectQuery("SELECT Caption FROM Win32_PnPEntity WHERE DeviceID LIKE 'BTHENUM\\\\DEV_" + bluetoothAdress + "%'");
-											ManagementObjectSearcher adrSearcher2 = new ManagementObjectSearcher(scope, adrSearcher);
-											foreach(ManagementObject adress in adrSearcher2.Get()) {
+											ObjectQuery adrQuery = new ObjectQuery("SELECT Caption FROM Win32_PnPEntity WHERE DeviceID LIKE 'BTHENUM\\\\DEV_" + bluetoothAdress + "%'");
+											ManagementObjectSearcher adrSearcher = new ManagementObjectSearcher(scope, adrQuery);
+											foreach(ManagementObject adress in adrSearcher.Get()) {
 												bluetoothName = (string)adress["Caption"];
 												break;
 											}
@@ -168,9 +168,9 @@ namespace WelsaRio.communication
 						}
 						catch(Exception) { }
 						try {
-							var devicemanagerObject = obj["Manufacturer"];
-							if(devicemanagerObject != null) {
-								device.Manufacturer = devicemanagerObject.ToString();
+							var manufacturerObject = obj["Manufacturer"];
+							if(manufacturerObject != null) {
+								device.Manufacturer = manufacturerObject.ToString();
 							}
 						}
 						catch { }
