@@ -78,19 +78,19 @@ namespace MSBExpert.util {
 
             SetupMessage config = null;
             ZipInputStream zInput = new ZipInputStream(File.OpenRead(filename));
-            ZipEntry binfile;
+            ZipEntry entry;
             string textinfo = null;
-            while ((binfile = zInput.GetNextEntry()) != null) {
-                if (binfile.IsFile) {
+            while ((entry = zInput.GetNextEntry()) != null) {
+                if (entry.IsFile) {
                     MemoryStream outstream = new MemoryStream();
                     zInput.CopyTo(outstream);
                     outstream.Flush();
 
-                    if (binfile.Name == "Configuration.txt") {
+                    if (entry.Name == "Configuration.txt") {
                         ASCIIEncoding encoding = new ASCIIEncoding();
                         textinfo = encoding.GetString(outstream.GetBuffer(), 0, (int)outstream.Length);
                     }
-                    if (binfile.Name == "Configuration.bin") {
+                    if (entry.Name == "Configuration.bin") {
                         byte[] configbytes = outstream.GetBuffer().Take((int)outstream.Length).ToArray();
                     }
                     outstream.Close();
