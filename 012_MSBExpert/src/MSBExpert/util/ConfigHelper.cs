@@ -90,9 +90,6 @@ namespace MSBExpert.util {
                         ASCIIEncoding encoding = new ASCIIEncoding();
                         textinfo = encoding.GetString(outstream.GetBuffer(), 0, (int)outstream.Length);
                     }
-                    if (entry.Name == "Configuration.bin") {
-                        byte[] configbytes = outstream.GetBuffer().Take((int)outstream.Length).ToArray();
-                    }
                     outstream.Close();
                 }
             }
