@@ -812,7 +812,7 @@ namespace WelsaRio
 				settingsWindow.Scaling=Convert.ToInt16(regkey.GetValue("DisplayScale",100));
 				settingsWindow.Fullscreen=(regkey.GetValue("Fullscreen","false").ToString()=="true");
 				settingsWindow.Owner=getMainWindow();
-				bool ofs=settingsWindow.Fullscreen;int s=settingsWindow.Scaling;
+				bool oldFullscreen=settingsWindow.Fullscreen;int oldScaling=settingsWindow.Scaling;
                 settingsWindow.ShowDialog();
                 regkey.SetValue("Fullscreen", (settingsWindow.Fullscreen	? "true" : "false"));
                 regkey.SetValue("DisplayScale", settingsWindow.Scaling.ToString());
@@ -821,7 +821,7 @@ namespace WelsaRio
 				// Language, fullscreen and scale take effect only in a newly created window, so on
 				// a change the search is stopped and a new main window is opened modally from
 				// here.
-				if(launcherData["locale"]!=settingsWindow.Language || ofs!=settingsWindow.Fullscreen ||s!=settingsWindow.Scaling)
+				if(launcherData["locale"]!=settingsWindow.Language || oldFullscreen!=settingsWindow.Fullscreen ||oldScaling!=settingsWindow.Scaling)
 				{
 					launcherData["scale"]=settingsWindow.Scaling.ToString();
 					launcherData["locale"]=settingsWindow.Language;
