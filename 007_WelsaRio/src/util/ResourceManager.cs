@@ -9,13 +9,13 @@ namespace WelsaRio.util
     /// </summary>
     public class ResourceManager {
 		public static ImageSource getImageResource(string psResourceName) {
-			return (ImageSource)UITool.getImageResource(psResourceName);
+			return UITool.getImageResource(psResourceName);
 		}
         public static BitmapSource getBitmapResource(string psResourceName) {
-			return (BitmapSource)UITool.getBitmapResource(psResourceName);
+			return UITool.getBitmapResource(psResourceName);
         }
         public static string getStringResource(string psResourceName) {
-			return (string)UITool.getStringResource(psResourceName);
+			return UITool.getStringResource(psResourceName);
         }
     }
 }

@@ -162,12 +162,12 @@ namespace WelsaRio.util
 		public static ImageSource getImageResource(string assemblyname, string psResourceName) {
 			// The pack URI addresses a resource compiled into the named assembly, and
 			// BitmapFrame.Create decodes it.
-			return (ImageSource)
+			return
 				BitmapFrame.Create( new Uri( ("pack://application:,,,/"+assemblyname+";component/"+psResourceName), UriKind.RelativeOrAbsolute));
 		}
 
         public static BitmapSource getBitmapResource(string psResourceName) {
-			return (BitmapSource)
+			return
 				BitmapFrame.Create( new Uri( ("pack://application:,,,/"+ASSEMBLYNAME+";component/"+psResourceName), UriKind.RelativeOrAbsolute));
         }
 		
@@ -178,7 +178,7 @@ namespace WelsaRio.util
 			// The text is read with StreamReader's default UTF-8 decoding and byte order mark
 			// detection.
 			StreamReader s = new StreamReader(Application.GetResourceStream(new Uri( ("pack://application:,,,/"+assemblyname+";component/"+psResourceName), UriKind.RelativeOrAbsolute)).Stream);
-            return (string)s.ReadToEnd();
+            return s.ReadToEnd();
         }
         public static Uri getResourceURI(string psResourceName) {
             return getResourceURI(ASSEMBLYNAME, psResourceName);
