@@ -158,8 +158,8 @@ namespace MSBExpert.pages
                     dialog.Content = FindResource("RESETDEFAULT_TEXT") as string;
                     // The frame point (0,0) is converted to screen coordinates, so the dialog
                     // opens 160 px right of and below the frame's top-left corner.
-                    var relativePoint = ((UserControl)this).TranslatePoint(new Point(0, 0), (UserControl)this);
-                    Point absolutePoint = ((UserControl)this).PointToScreen(relativePoint);
+                    var relativePoint = this.TranslatePoint(new Point(0, 0), this);
+                    Point absolutePoint = this.PointToScreen(relativePoint);
                     dialog.Left = absolutePoint.X + 160;
                     dialog.Top = absolutePoint.Y + 160;
                     dialog.Owner = Window.GetWindow(this);
