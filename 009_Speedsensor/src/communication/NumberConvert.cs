@@ -268,7 +268,7 @@ namespace Speedsensor.communication
             List<byte> buffer = new List<byte>();
             foreach (int value in values)
             {
-                buffer.AddRange(toBufferUInt32((Int64)value));
+                buffer.AddRange(toBufferUInt32(value));
             }
             return buffer.ToArray();
         }
@@ -291,7 +291,7 @@ namespace Speedsensor.communication
             List<byte> buffer = new List<byte>();
             foreach (int value in values)
             {
-                buffer.AddRange(toBufferInt32((Int64)value));
+                buffer.AddRange(toBufferInt32(value));
             }
             return buffer.ToArray();
         }
