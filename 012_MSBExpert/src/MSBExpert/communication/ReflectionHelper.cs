@@ -31,7 +31,7 @@ namespace MSBExpert.communication {
                         ret = true;
                     }
                     else if (rfield.field.FieldType.Name == "Int64") {
-                        Int64 ival = (Int64)value;
+                        Int64 ival = value;
                         rfield.field.SetValue(rfield.instance, ival);
                         ret = true;
                     }
@@ -48,10 +48,10 @@ namespace MSBExpert.communication {
         /// </summary>
         public static long? getAttribute(String attribute, object config) {
             long? ret = null;
-            ReflectionField rficon = getField(attribute, config);
+            ReflectionField rfield = getField(attribute, config);
 
-            if (rficon != null && rficon.field != null) {
-                object ret_value = rficon.field.GetValue(rficon.instance);
+            if (rfield != null && rfield.field != null) {
+                object ret_value = rfield.field.GetValue(rfield.instance);
                 if (ret_value is int) {
                     ret = (int)ret_value;
                 }
@@ -127,7 +127,7 @@ namespace MSBExpert.communication {
                     for (int i = 0; i < a.Length; i++) {
                         Object o = a.GetValue(i);
                         // ToDictionary throws ArgumentException if two paths produce the same key.
-                        values = values = values.Concat(analyse(prefix + "." + field.Name + "." + i, o)).ToDictionary(e => e.Key, e => e.Value);
+                        values = values.Concat(analyse(prefix + "." + field.Name + "." + i, o)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 }
                 else if (t.IsClass == true && t != typeof(String)) {
