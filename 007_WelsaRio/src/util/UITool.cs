@@ -162,13 +162,11 @@ namespace WelsaRio.util
 		public static ImageSource getImageResource(string assemblyname, string psResourceName) {
 			// The pack URI addresses a resource compiled into the named assembly, and
 			// BitmapFrame.Create decodes it.
-			return
-				BitmapFrame.Create( new Uri( ("pack://application:,,,/"+assemblyname+";component/"+psResourceName), UriKind.RelativeOrAbsolute));
+			return BitmapFrame.Create( new Uri( ("pack://application:,,,/"+assemblyname+";component/"+psResourceName), UriKind.RelativeOrAbsolute));
 		}
 
         public static BitmapSource getBitmapResource(string psResourceName) {
-			return
-				BitmapFrame.Create( new Uri( ("pack://application:,,,/"+ASSEMBLYNAME+";component/"+psResourceName), UriKind.RelativeOrAbsolute));
+			return BitmapFrame.Create( new Uri( ("pack://application:,,,/"+ASSEMBLYNAME+";component/"+psResourceName), UriKind.RelativeOrAbsolute));
         }
 		
 		public static string getStringResource(string psResourceName) {
