@@ -46,11 +46,10 @@ namespace Ixridor_1_3_6.pages.setupassistant.flaps
             // Unlike the proportional inner check, this uses phase switch mode 2, the mode the
             // switch-driven pages share.
             cfg.system.flaps_phase_switch = 2;
-            // The inner flap outputs are set up here too, so the middle-flap check runs with the
-            // inner servos also mapped.
-            cfg.system.rcout[5].function = (byte)OutputMapping.Function.FLP_I;
-            cfg.system.rcout[5].reverse = 1;
-            cfg.system.rcout[6].function = (byte)OutputMapping.Function.FLP_I_AUX;
+            // The middle flap outputs are mapped, as in the proportional middle check.
+            cfg.system.rcout[7].function = IxridorDevice.SERVO_FUNCTION_MIDDLE_FLAPS_1;
+            cfg.system.rcout[7].reverse = 1;
+            cfg.system.rcout[8].function = IxridorDevice.SERVO_FUNCTION_MIDDLE_FLAPS_2;
             cfg.system.flaps_speed = 200;
             cfg.system.flaps_proportional_middle_up = 100;
             cfg.system.flaps_proportional_middle_down = 100;
