@@ -181,7 +181,7 @@ namespace Speedsensor.communication
 
                     runningOffset += item.getSize();
                 }
-                File.WriteAllLines(@"d:\dump.txt", dumpfile);
+                File.WriteAllLines(Path.Combine(Path.GetTempPath(), "dump.txt"), dumpfile);
             }
 
             public Field getField(string name)
