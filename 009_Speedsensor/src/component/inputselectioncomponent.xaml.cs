@@ -232,10 +232,10 @@ namespace Speedsensor.component
                 }
             }
 
-            if (!setOk)
+            if (!setOk && value != notFoundDefault)
             {
-                // Recursion with the fallback tag; if notFoundDefault is no item tag this never
-                // ends.
+                // Recursion with the fallback tag, once: a fallback that is no item tag selects
+                // nothing.
                 setValue(notFoundDefault);
             }
 
