@@ -100,6 +100,24 @@ namespace Tests.CurrentSensor
             Assert.Equal(355, device.getConfigValue("threshold_LipoAlarm"));
         }
 
+        [Fact]
+        public void ClearedByteOrderFlagTurnsThirtyTwoBitValuesAsSixteenBitOnes()
+        {
+            NumberConvert.little_endian = false;
+            try
+            {
+                Assert.Equal(new byte[] { 1, 2 }, NumberConvert.toBufferUInt16(0x0102));
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, NumberConvert.toBufferUInt32(0x01020304));
+                Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0xFE }, NumberConvert.toBufferInt32(-2));
+                Assert.Equal(0x01020304, NumberConvert.getUInt32(new byte[] { 1, 2, 3, 4 }, 0));
+                Assert.Equal(-2, NumberConvert.getInt32(new byte[] { 0xFF, 0xFF, 0xFF, 0xFE }, 0));
+            }
+            finally
+            {
+                NumberConvert.little_endian = true;
+            }
+        }
+
         [Theory]
         [InlineData("current")]
         [InlineData("cell")]

@@ -103,8 +103,10 @@ namespace CurrentSensor.communication
 
         public static long getUInt32(byte[] buffer, int position)
         {
-            // The 32-bit readers ignore little_endian and always read the lowest byte first. For
-            // example, 01 00 00 00 gives 1.
+            // The 32-bit readers follow little_endian like the 16-bit ones. For example,
+            // 01 00 00 00 gives 1 in little-endian order.
+            if (!little_endian)
+                return Convert.ToUInt32(buffer[position].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 3].ToString("X2"), 16);
             return Convert.ToUInt32(buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position].ToString("X2"), 16);
         }
 
@@ -120,6 +122,8 @@ namespace CurrentSensor.communication
 
         public static long getInt32(byte[] buffer, int position)
         {
+            if (!little_endian)
+                return Convert.ToInt32(buffer[position].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 3].ToString("X2"), 16);
             return Convert.ToInt32(buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position].ToString("X2"), 16);
         }
 
@@ -243,14 +247,16 @@ namespace CurrentSensor.communication
             byte[] result = new byte[4];
 
 
-            // The 32-bit writers ignore little_endian and always write the lowest byte first. For
-            // example, 0x01020304 gives 04 03 02 01.
+            // The 32-bit writers follow little_endian like the 16-bit ones. For example,
+            // 0x01020304 gives 04 03 02 01 in little-endian order.
             uint val1 = (uint)value;
 
             result[0] = (byte)(val1);
             result[1] = (byte)((val1 & 0x0000ff00) >> 8);
             result[2] = (byte)((val1 & 0x00ff0000) >> 16);            
             result[3] = (byte)((val1 & 0xff000000) >> 24);
+            if (!little_endian)
+                Array.Reverse(result);
 
             return result;
         }
@@ -280,6 +286,8 @@ namespace CurrentSensor.communication
             // The long mask avoids the sign problem of an int constant. Shifting the long result
             // still yields the top byte, so -1 gives FF.
             result[3] = (byte)((val1 & 0xff000000L) >> 24);
+            if (!little_endian)
+                Array.Reverse(result);
 
             return result;
         }

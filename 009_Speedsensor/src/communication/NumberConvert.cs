@@ -13,8 +13,7 @@ namespace Speedsensor.communication
     class NumberConvert
     {
         /// <summary>
-        /// Shared switch for all 16-bit reads and writes; the 32-bit helpers ignore it and always
-        /// use little-endian order.
+        /// Shared switch for all 16-bit and 32-bit reads and writes.
         /// </summary>
         public static bool little_endian = true;
 
@@ -109,8 +108,10 @@ namespace Speedsensor.communication
 
         public static Int64 getUInt32(byte[] buffer, int position)
         {
-            // Always little-endian: bytes 0x78,0x56,0x34,0x12 become "12345678", which is
+            // Little-endian: bytes 0x78,0x56,0x34,0x12 become "12345678", which is
             // 305419896. The result is widened to Int64 so values above int.MaxValue fit.
+            if (!little_endian)
+                return System.Convert.ToUInt32(buffer[position].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 3].ToString("X2"), 16);
             return System.Convert.ToUInt32((((uint)buffer[position + 3]).ToString("X2") + ((uint)buffer[position + 2]).ToString("X2") +
                 ((uint)buffer[position + 1]).ToString("X2") + ((uint)buffer[position]).ToString("X2")), 16);
         }
@@ -128,6 +129,8 @@ namespace Speedsensor.communication
         public static Int64 getInt32(byte[] buffer, int position)
         {
             // Parsed as Int32, so "FFFFFFFF" becomes -1 before it is widened to Int64.
+            if (!little_endian)
+                return System.Convert.ToInt32(buffer[position].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 3].ToString("X2"), 16);
             return System.Convert.ToInt32((((uint)buffer[position + 3]).ToString("X2") + ((uint)buffer[position + 2]).ToString("X2") +
                 ((uint)buffer[position + 1]).ToString("X2") + ((uint)buffer[position]).ToString("X2")), 16);
         }
@@ -247,14 +250,15 @@ namespace Speedsensor.communication
         public static byte[] toBufferUInt32(Int64 value)
         {
             byte[] buffer = new byte[4];
-            // Always writes little-endian regardless of little_endian, matching getUInt32 and
-            // getInt32.
+            // Follows little_endian, matching getUInt32 and getInt32.
             UInt32 val = (UInt32)value;
 
             buffer[0] = (byte)val;
             buffer[1] = (byte)((val & 0xFF00) >> 8);
             buffer[2] = (byte)((val & 0xFF0000) >> 16);
             buffer[3] = (byte)((val & 0xFF000000) >> 24);
+            if (!little_endian)
+                Array.Reverse(buffer);
 
             return buffer;
         }
@@ -282,6 +286,8 @@ namespace Speedsensor.communication
             buffer[1] = (byte)((val & 0xFF00) >> 8);
             buffer[2] = (byte)((val & 0xFF0000) >> 16);
             buffer[3] = (byte)((val & 0xFF000000) >> 24);
+            if (!little_endian)
+                Array.Reverse(buffer);
 
             return buffer;
         }

@@ -5,8 +5,7 @@ using System.Collections.Generic;
 
 namespace MSBExpert.communication {
     /// <summary>
-    /// Converts values to and from raw buffers. The 16-bit methods follow little_endian, while the
-    /// 32-bit methods are always little-endian.
+    /// Converts values to and from raw buffers. The 16-bit and 32-bit methods follow little_endian.
     /// </summary>
     class NumberConvert {
         public static bool little_endian = true;
@@ -79,7 +78,8 @@ namespace MSBExpert.communication {
         }
 
         public static long getUInt32(byte[] buffer, int position) {
-            // Always little-endian, whatever little_endian is set to.
+            if (!little_endian)
+                return Convert.ToUInt32(buffer[position + 0].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 3].ToString("X2"), 16);
             return Convert.ToUInt32(buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 0].ToString("X2"), 16);
         }
 
@@ -92,6 +92,8 @@ namespace MSBExpert.communication {
         }
 
         public static long getInt32(byte[] buffer, int position) {
+            if (!little_endian)
+                return Convert.ToInt32(buffer[position + 0].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 3].ToString("X2"), 16);
             return Convert.ToInt32(buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position + 0].ToString("X2"), 16);
         }
 
@@ -186,10 +188,11 @@ namespace MSBExpert.communication {
             byte[] buffer = new byte[4];
             UInt32 uix = (UInt32)value;
             buffer[0] = (byte)(uix);
-            // The byte order is fixed low to high, independent of little_endian.
             buffer[1] = (byte)((uix & 0xFF00) >> 8);
             buffer[2] = (byte)((uix & 0xFF0000) >> 16);
             buffer[3] = (byte)((uix & 0xFF000000) >> 24);
+            if (!little_endian)
+                Array.Reverse(buffer);
             return buffer;
         }
 
@@ -208,6 +211,8 @@ namespace MSBExpert.communication {
             buffer[1] = (byte)((ix & 0xFF00) >> 8);
             buffer[2] = (byte)((ix & 0xFF0000) >> 16);
             buffer[3] = (byte)((ix & 0xFF000000) >> 24);
+            if (!little_endian)
+                Array.Reverse(buffer);
             return buffer;
         }
 
